@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Tekla.Structures.Dialog;
+using Tekla.Structures.Drawing;
+using pelnovel;
+
+namespace CS_Draw_Rebar_Symbols_DR002
+{
+    /// <summary>
+    /// Main form of the appllication.
+    /// </summary>
+    public partial class MainForm : ApplicationFormBase
+    {
+        #region Methods
+        private void PopulateSortedLists()
+        {
+            List<string> ch = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33372));
+            ch.Sort();
+
+            for (; ; )//Move the default item to the top
+            {
+                if (ch.Remove(StringTable.GetString(33147)))
+                {
+                    ch.Insert(0, StringTable.GetString(33147));
+                    break;
+                }
+                if (ch.Count == 0) { ch.Add(String.Empty); }
+                break;
+            }
+
+            string[] chs = ch.ToArray();
+            ComboBox97.Items.AddRange(chs); ComboBox96.Items.AddRange(chs); ComboBox103.Items.AddRange(chs);
+            ComboBox102.Items.AddRange(chs); ComboBox108.Items.AddRange(chs); ComboBox107.Items.AddRange(chs);
+            ComboBox113.Items.AddRange(chs); ComboBox112.Items.AddRange(chs);
+            ComboBox118.Items.AddRange(chs); ComboBox117.Items.AddRange(chs);
+
+            string[] pns = BuildItemList(StringTable.GetString(33369), StringTable.GetString(33326));
+            ComboBox98.Items.Clear(); ComboBox98.Items.AddRange(pns);
+            ComboBox104.Items.Clear(); ComboBox104.Items.AddRange(pns);
+            ComboBox109.Items.Clear(); ComboBox109.Items.AddRange(pns);
+            ComboBox114.Items.Clear(); ComboBox114.Items.AddRange(pns);
+            ComboBox119.Items.Clear(); ComboBox119.Items.AddRange(pns);
+
+            string[] nrs = BuildItemList(StringTable.GetString(33783), StringTable.GetString(33716));
+            ComboBox100.Items.Clear(); ComboBox100.Items.AddRange(nrs);
+            ComboBox101.Items.Clear(); ComboBox101.Items.AddRange(nrs);
+            ComboBox106.Items.Clear(); ComboBox106.Items.AddRange(nrs);
+            ComboBox111.Items.Clear(); ComboBox111.Items.AddRange(nrs);
+            ComboBox116.Items.Clear(); ComboBox116.Items.AddRange(nrs);
+        }//PopulateSortedLists()
+
+        private void PopulateLists()
+        {
+            List<string> pn = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33677));
+            List<string> ch = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33675));
+            pn.Sort();
+            ch.Sort();
+
+            if (pn.Remove(StringTable.GetString(33147)))//Move the default item to the top
+            {
+                pn.Insert(0, StringTable.GetString(33147));
+            }
+            if (ch.Remove(StringTable.GetString(33147)))
+            {
+                ch.Insert(0, StringTable.GetString(33147));
+            }
+            pn.Insert(0, string.Empty);
+            ch.Insert(0, string.Empty);
+
+            string[] pns = pn.ToArray();
+            string[] chs = ch.ToArray();
+
+            ComboBox6.Items.AddRange(pns); ComboBox19.Items.AddRange(pns); ComboBox14.Items.AddRange(pns); ComboBox9.Items.AddRange(pns);
+            ComboBox57.Items.AddRange(pns); ComboBox52.Items.AddRange(pns); ComboBox47.Items.AddRange(pns); ComboBox42.Items.AddRange(pns);
+            ComboBox37.Items.AddRange(pns); ComboBox32.Items.AddRange(pns); ComboBox27.Items.AddRange(pns); ComboBox22.Items.AddRange(pns);
+
+            ComboBox5.Items.AddRange(chs); ComboBox18.Items.AddRange(chs); ComboBox13.Items.AddRange(chs); ComboBox8.Items.AddRange(chs);
+            ComboBox56.Items.AddRange(chs); ComboBox51.Items.AddRange(chs); ComboBox46.Items.AddRange(chs); ComboBox41.Items.AddRange(chs);
+            ComboBox36.Items.AddRange(chs); ComboBox31.Items.AddRange(chs); ComboBox26.Items.AddRange(chs); ComboBox21.Items.AddRange(chs);
+        }//PopulateLists()
+
+        private bool LoadComboItems()
+        {
+            object[] items = new object[256];
+            for (int i = 0; i < items.Length; i++) { items[i] = i; }
+
+            ComboBox4.Items.AddRange(items); ComboBox74.Items.AddRange(items); ComboBox16.Items.AddRange(items); ComboBox11.Items.AddRange(items);
+            ComboBox59.Items.AddRange(items); ComboBox54.Items.AddRange(items); ComboBox49.Items.AddRange(items); ComboBox44.Items.AddRange(items);
+            ComboBox39.Items.AddRange(items); ComboBox34.Items.AddRange(items); ComboBox29.Items.AddRange(items); ComboBox24.Items.AddRange(items);
+
+            string[] ro = new string[] { angles[0].ToString() + StringTable.GetString(33650), angles[1].ToString() + StringTable.GetString(33650), angles[2].ToString() + StringTable.GetString(33650), angles[3].ToString() + StringTable.GetString(33650) };
+            ComboBox7.Items.AddRange(ro); ComboBox20.Items.AddRange(ro); ComboBox15.Items.AddRange(ro); ComboBox10.Items.AddRange(ro);
+            ComboBox58.Items.AddRange(ro); ComboBox53.Items.AddRange(ro); ComboBox48.Items.AddRange(ro); ComboBox43.Items.AddRange(ro);
+            ComboBox38.Items.AddRange(ro); ComboBox33.Items.AddRange(ro); ComboBox28.Items.AddRange(ro); ComboBox23.Items.AddRange(ro);
+
+            StringList slb = SymbolLibrary.GetSymbolLibraries(true);
+            if (slb == null || slb.Count < 1)
+            {
+                ShowMessageBox(GetText(StringTable.GetString(33661)), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+
+            string[] rs = slb.ToArray();
+            ComboBox3.Items.AddRange(rs); ComboBox75.Items.AddRange(rs); ComboBox17.Items.AddRange(rs); ComboBox12.Items.AddRange(rs);
+            ComboBox60.Items.AddRange(rs); ComboBox55.Items.AddRange(rs); ComboBox50.Items.AddRange(rs); ComboBox45.Items.AddRange(rs);
+            ComboBox40.Items.AddRange(rs); ComboBox35.Items.AddRange(rs); ComboBox30.Items.AddRange(rs); ComboBox25.Items.AddRange(rs);
+
+            PopulateLists();
+            PopulateSortedLists();
+
+            return true;
+        }//LoadComboItems()
+
+        /// <summary>
+        /// Set default values 
+        /// </summary>
+        public static void SetDefaultValue(Control parent, MainForm form)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                string name = form.structuresExtender.GetAttributeName(child);
+                for (; ; )
+                {
+                    if (name == null) { break; }
+                    if (name != string.Empty)
+                    {
+                        string type = form.structuresExtender.GetAttributeTypeName(child);
+                        if (type == StringTable.GetString(33605)) { form.SetAttributeValue(child, 0); break; }
+                        if (type == StringTable.GetString(33613)) { form.SetAttributeValue(child, 0.0); break; }
+                        if (type == StringTable.GetString(33588)) { form.SetAttributeValue(child, String.Empty); break; }
+                        if (type == StringTable.GetString(33587)) { form.SetAttributeValue(child, 0.0); break; }
+                    }
+                    break;
+                }
+
+                SetDefaultValue(child, form);
+            }
+        }//SetDefaultValue(Control parent, MainForm form)
+
+        public string GetText(string text)
+        {
+            return localization.GetText(text);
+        }
+
+        public void ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            MessageBox.Show(this, text, Text, buttons, icon);
+        }//ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
+
+        private DimensionLineCreator.DimensionQuadrant ReadPlacement(ComboBox cb)
+        {
+            int n = GetAttributeValue<int>(cb);
+            for (; ; )
+            {
+                if (n == 1) { return DimensionLineCreator.DimensionQuadrant.Second; }
+                if (n == 2) { return DimensionLineCreator.DimensionQuadrant.Third; }
+                if (n == 3) { return DimensionLineCreator.DimensionQuadrant.Fourth; }
+                break;
+            }
+            return DimensionLineCreator.DimensionQuadrant.First;
+        }//ReadPlacement(ComboBox cb)
+        #endregion
+
+        private bool SaveNoteSettings()
+        {
+            RebarNoteDrawer a = modelContext;
+            a.IsActive = GetAttributeValue<int>(ComboBox64) == 0;
+
+            if (Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex))
+            { modelContext.ApplyOptions = (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex; }
+            else { modelContext.ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING; }
+
+            if (modelContext.ApplyOptions == RebarSymbolBase.ApplyToObjectsOptions.NOTHING) { return true; }
+
+            if (false
+                | !ParseAndAddIndexes(TextBox27.Text, 0, modelContext.PositionPairs)
+                | !ParseAndAddIndexes(TextBox26.Text, 1, modelContext.PositionPairs)
+                | !ParseAndAddIndexes(TextBox25.Text, 2, modelContext.PositionPairs)
+                | !ParseAndAddIndexes(TextBox24.Text, 3, modelContext.PositionPairs))
+            {
+                ShowMessageBox(GetText(StringTable.GetString(33572)), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return false;
+            }
+
+            int[] tmp = new int[4] {
+                ImageListComboBox44.SelectedIndex, 
+                ImageListComboBox42.SelectedIndex, 
+                ImageListComboBox40.SelectedIndex, 
+                ImageListComboBox38.SelectedIndex 
+            };
+            for (int i = 0; i < tmp.Length; i++)
+            {
+                if (Enum.IsDefined(typeof(RebarNoteDrawer.NotePosition), (RebarNoteDrawer.NotePosition)tmp[i]))
+                { modelContext.NoteSlots[i].NotePlace = (RebarNoteDrawer.NotePosition)tmp[i]; }
+                else { modelContext.NoteSlots[i].NotePlace = RebarNoteDrawer.NotePosition.NOTHING; }
+            }
+            tmp = new int[4] {
+                ImageListComboBox43.SelectedIndex, 
+                ImageListComboBox41.SelectedIndex, 
+                ImageListComboBox39.SelectedIndex, 
+                ImageListComboBox37.SelectedIndex 
+            };
+            for (int i = 0; i < tmp.Length; i++)
+            {
+                if (Enum.IsDefined(typeof(RebarNoteDrawer.NotePosition), (RebarNoteDrawer.NotePosition)tmp[i]))
+                { modelContext.NoteSlots[i].UpNotePlace = (RebarNoteDrawer.NotePosition)tmp[i]; }
+                else { modelContext.NoteSlots[i].UpNotePlace = RebarNoteDrawer.NotePosition.NOTHING; }
+            }
+
+            modelContext.NoteSlots[0].NoteName = ComboBox72.Text;
+            modelContext.NoteSlots[1].NoteName = ComboBox70.Text;
+            modelContext.NoteSlots[2].NoteName = ComboBox68.Text;
+            modelContext.NoteSlots[3].NoteName = ComboBox66.Text;
+
+            modelContext.NoteSlots[0].UpNoteName = ComboBox71.Text;
+            modelContext.NoteSlots[1].UpNoteName = ComboBox69.Text;
+            modelContext.NoteSlots[2].UpNoteName = ComboBox67.Text;
+            modelContext.NoteSlots[3].UpNoteName = ComboBox65.Text;
+
+            return true;
+        }//SaveNoteSettings()
+
+        private bool ParseAndAddIndexes(string text, int i, List<RebarSymbolBase.PositionPair> list)
+        {
+            if (IsDigitsOrSpaces(text))
+            {
+                foreach (int n in ParseIntegerList(text))
+                {
+                    list.Add(new RebarSymbolBase.PositionPair(n, i));
+                }
+                return true;
+            }
+            return false;
+        }
+
+        private bool SaveDimensionSettings()
+        {
+            List<int> l1 = new List<int>();
+            List<int> l2 = new List<int>();
+            List<int> l3 = new List<int>();
+            List<int> l4 = new List<int>();
+            List<int> l5 = new List<int>();
+
+            string d_1 = GetAttributeValue<string>(TextBox42);
+            string d_2 = GetAttributeValue<string>(TextBox45);
+            string d_3 = GetAttributeValue<string>(TextBox48);
+            Input.ParseIntList(d_1, ref l2);
+            Input.ParseIntList(d_2, ref l3);
+            Input.ParseIntList(d_3, ref l4);
+            Input.ParseIntList(GetAttributeValue<string>(TextBox37), ref l5);
+
+            l2 = l2.Distinct().ToList();
+            l3 = l3.Distinct().ToList();
+            l4 = l4.Distinct().ToList();
+            l5 = l5.Distinct().ToList();
+
+            //Unique Ids
+            l3 = l3.Except(l2).ToList();
+            l4 = l4.Except(l3).Except(l2).ToList();
+            l5 = l5.Except(l4).Except(l3).Except(l2).ToList();
+
+            l1.AddRange(l2);
+            l1.AddRange(l3);
+            l1.AddRange(l4);
+            l1.AddRange(l5);
+
+            configuration.DimensionLines[0].VisiblePositions = new DimensionLineCreator.VisibleRebarIndexList(l1, false);
+            configuration.DimensionLines[1].VisiblePositions = new DimensionLineCreator.VisibleRebarIndexList(l2, true);
+            configuration.DimensionLines[2].VisiblePositions = new DimensionLineCreator.VisibleRebarIndexList(l3, true);
+            configuration.DimensionLines[3].VisiblePositions = new DimensionLineCreator.VisibleRebarIndexList(l4, true);
+            configuration.DimensionLines[4].VisiblePositions = new DimensionLineCreator.VisibleRebarIndexList(l5, true);
+
+            if (Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)GetAttributeValue<int>(ComboBox95)))
+            {
+                RebarSymbolBase.ApplyToObjectsOptions t = (RebarSymbolBase.ApplyToObjectsOptions)GetAttributeValue<int>(ComboBox95);
+                configuration.DimensionLines[0].ApplyOptions = t;
+                configuration.DimensionLines[1].ApplyOptions = t;
+                configuration.DimensionLines[2].ApplyOptions = t;
+                configuration.DimensionLines[3].ApplyOptions = t;
+                configuration.DimensionLines[4].ApplyOptions = t;
+            }
+            else
+            {
+                configuration.DimensionLines[0].ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING;
+                configuration.DimensionLines[1].ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING;
+                configuration.DimensionLines[2].ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING;
+                configuration.DimensionLines[3].ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING;
+                configuration.DimensionLines[4].ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING;
+            }
+
+            configuration.DimensionLines[0].Quadrant = ReadPlacement(ComboBox125);
+            configuration.DimensionLines[1].Quadrant = ReadPlacement(ComboBox121);
+            configuration.DimensionLines[2].Quadrant = ReadPlacement(ComboBox122);
+            configuration.DimensionLines[3].Quadrant = ReadPlacement(ComboBox123);
+            configuration.DimensionLines[4].Quadrant = ReadPlacement(ComboBox124);
+
+            configuration.DimensionLines[0].SpacingPercent = GetAttributeValue<double>(TextBox55);
+            configuration.DimensionLines[1].SpacingPercent = GetAttributeValue<double>(TextBox51);
+            configuration.DimensionLines[2].SpacingPercent = GetAttributeValue<double>(TextBox52);
+            configuration.DimensionLines[3].SpacingPercent = GetAttributeValue<double>(TextBox53);
+            configuration.DimensionLines[4].SpacingPercent = GetAttributeValue<double>(TextBox54);
+
+            for (int i = 1; i < 6; i++)
+            {
+                ComboBox cmb = Controls.Find(StringTable.GetString(40176) + i.ToString(), true)[0] as ComboBox;
+                if (Enum.IsDefined(typeof(DimensionLineCreator.CreateDimensionLinesOptions), (DimensionLineCreator.CreateDimensionLinesOptions)GetAttributeValue<int>(cmb)) 
+                    && GetAttributeValue<int>(ComboBox95) != 0)
+                { configuration.DimensionLines[i - 1].CreateOption = (DimensionLineCreator.CreateDimensionLinesOptions)GetAttributeValue<int>(cmb); }
+                else { configuration.DimensionLines[i - 1].CreateOption = DimensionLineCreator.CreateDimensionLinesOptions.NO; }
+
+                cmb = Controls.Find(StringTable.GetString(33044) + i.ToString(), true)[0] as ComboBox;
+                configuration.DimensionLines[i - 1].StandardValuesName = cmb.Text;
+                if (configuration.DimensionLines[i - 1].CreateOption == DimensionLineCreator.CreateDimensionLinesOptions.CreateM038)
+                {
+                    cmb = Controls.Find(StringTable.GetString(33050) + i.ToString(), true)[0] as ComboBox;
+                    configuration.DimensionLines[i - 1].StandardValuesName = cmb.Text;
+                }
+                if (configuration.DimensionLines[i - 1].CreateOption == DimensionLineCreator.CreateDimensionLinesOptions.CreateM042)
+                {
+                    cmb = Controls.Find(StringTable.GetString(33032) + i.ToString(), true)[0] as ComboBox;
+                    configuration.DimensionLines[i - 1].StandardValuesName = cmb.Text;
+                }
+
+                cmb = Controls.Find(StringTable.GetString(33534) + i.ToString(), true)[0] as ComboBox;
+                configuration.DimensionLines[i - 1].DimensionAttributesName = cmb.Text;
+
+                TextBox txb00 = Controls.Find(StringTable.GetString(40186) + i.ToString(), true)[0] as TextBox;
+                double x00 = GetAttributeValue<double>(txb00);
+                if (Compare.EQ(x00, Constants.DEF)) { x00 = 0.0; SetAttributeValue(txb00, x00); }
+                if (x00 < -1E6 || x00 > 1E6) { ShowMessageBox(GetText(StringTable.GetString(40148)), MessageBoxButtons.OK, MessageBoxIcon.Error); return false; }
+                configuration.DimensionLines[i - 1].DimensionOffset = x00;
+
+                for (; ; ) //Minimum length
+                {
+                    if (configuration.DimensionLines[i - 1].CreateOption == DimensionLineCreator.CreateDimensionLinesOptions.NO) { break; }
+                    if (configuration.DimensionLines[i - 1].CreateOption == DimensionLineCreator.CreateDimensionLinesOptions.ONLY_DISTRIBUTION_LINES) { break; }
+                    TextBox txb01 = Controls.Find(StringTable.GetString(40110) + i.ToString(), true)[0] as TextBox;
+                    double x01 = GetAttributeValue<double>(txb01);
+                    if (Compare.EQ(x01, Constants.DEF)) { x01 = 0.0; SetAttributeValue(txb01, x01); }
+                    if (x01 < 0.0 || x01 > 1E6) { ShowMessageBox(GetText(StringTable.GetString(40095)), MessageBoxButtons.OK, MessageBoxIcon.Error); return false; }
+                    configuration.DimensionLines[i - 1].MinimumDimensionLength = x01;
+                    break;
+                }
+            }
+            return true;
+        }//SaveDimensionSettings()
+    }
+}

@@ -1,0 +1,400 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Tekla.Structures;
+using Tekla.Structures.Dialog;
+using Tekla.Structures.Drawing;
+using CS_Draw_Rebar_Symbols_DR002;
+using TSD = Tekla.Structures.Drawing;
+using TSM = Tekla.Structures.Model;
+
+namespace CS_Draw_Rebar_Symbols_DR002
+{
+    
+    public partial class MainForm : ApplicationFormBase
+    {
+        public enum ButtonClickedOptions
+        {
+            SELECTED_PARTS,
+            SELECTED_VIEWS,
+            SELECTED_DRAWINGS,
+            SELECTED_REBARS
+        };
+
+        private static string PrimaryText = string.Empty;
+
+        private static string SecondaryText = string.Empty;
+        
+    }
+}
+
+class ViewSetupDialog : RebarSymbolBase
+{
+    public ViewSetupDialog(MainForm F, RebarSymbolsDrawer I) : base(F, I) {
+        StartParameters = new SymbolParameters();
+        EndParameters = new SymbolParameters();
+    }
+
+    private SymbolParameters Start;
+    public SymbolParameters StartParameters
+    {
+        get { return Start; }
+        set { Start = value; }
+    }
+
+    private SymbolParameters End;
+    public SymbolParameters EndParameters
+    {
+        get { return End; }
+        set { End = value; }
+    }
+
+    public class SymbolParameters
+    {
+        private double[] values;
+        private double spacing;
+        private bool isEnabled;
+        private int index;
+        private string label;
+        private int count;
+        private string prefix;
+        private string suffix;
+        private int rows;
+        private int columns;
+  
+        public SymbolParameters()
+        {
+            IsEnabled = false;
+            Values = new double[2];
+            Spacing = 0;
+            Count = 0;
+            Rows = 0;
+            Columns = 0;
+            Prefix = string.Empty;
+            Suffix = StringTable.GetString(33147);
+            Index = 0;
+            Label = StringTable.GetString(33147);
+        }
+
+        public double[] Values
+        {
+            get { return values; }
+            set { values = value; }
+        }
+
+        public double Spacing
+        {
+            get { return spacing; }
+            set { spacing = value; }
+        }
+
+        public bool IsEnabled
+        {
+            get { return isEnabled; }
+            set { isEnabled = value; }
+        }
+
+        public int Index
+        {
+            get { return index; }
+            set { index = value; }
+        }
+
+        public string Label
+        {
+            get { return label; }
+            set { label = value; }
+        }
+
+        public int Count
+        {
+            get { return count; }
+            set { count = value; }
+        }
+
+        public string Prefix
+        {
+            get { return prefix; }
+            set { prefix = value; }
+        }
+
+        public string Suffix
+        {
+            get { return suffix; }
+            set { suffix = value; }
+        }
+
+        public int Rows
+        {
+            get { return rows; }
+            set { rows = value; }
+        }
+
+        public int Columns
+        {
+            get { return columns; }
+            set { columns = value; }
+        }
+       
+    }
+
+}
+
+internal class ReinforcementGroup2
+{
+    public ReinforcementGroup2()
+    {
+        Identifiers = new List<Identifier>();
+        Reinforcements = new List<TSM.Reinforcement>();
+    }
+
+    private List<TSM.Reinforcement> rbs_only;
+    public List<TSM.Reinforcement> Reinforcements
+    {
+        get { return rbs_only; }
+        set { rbs_only = value; }
+    }
+
+    private List<Identifier> identifiers;
+    public List<Identifier> Identifiers
+    {
+        get { return identifiers; }
+        set { identifiers = value; }
+    }
+}
+
+class ReinforcementCache
+{
+    
+    #region Private Members
+    private Dictionary<ReinforcementBase, ReinforcementGroup2> data_drwbases;
+    private static ReinforcementCache data_drwsingleton;
+    private TSM.Model data_SapModel;
+    #endregion
+
+    #region DataSingleton
+    /// <summary>
+    /// Singleton
+    /// </summary>
+    private ReinforcementCache()
+    {
+        data_drwbases = new Dictionary<ReinforcementBase, ReinforcementGroup2>();
+    }
+
+    public static ReinforcementCache GetInstance()
+    {
+        if (data_drwsingleton == null)
+        {
+            data_drwsingleton = new ReinforcementCache();
+        }
+        return data_drwsingleton;
+    }
+
+
+
+    /// <summary>
+    /// Sets the model.
+    /// </summary>
+    /// <param name="sapModel">The model.</param>
+    public void SetModel(TSM.Model sapModel)
+    {
+        if (sapModel == null) throw new NullReferenceException();
+        data_drwsingleton.data_SapModel = sapModel;
+        data_drwsingleton.ClearEntries();
+    }
+    #endregion
+
+    #region Data Helpers
+    /// <summary>
+    /// Creates the base.
+    /// </summary>
+    /// <param name="drwbase">The drwbase.</param>
+    /// <returns></returns>
+    private ReinforcementGroup2 createBase(ReinforcementBase drwbase)
+    {
+        ReinforcementGroup2 data = null;
+        if (drwbase != null)
+        {
+            Identifier id = null;
+           
+            var ids = new List<Identifier>();
+
+            bool condition = drwbase.GetType().Equals(typeof(ReinforcementSetGroup));
+            if (condition)
+            {
+                ids = (drwbase as ReinforcementSetGroup).GetModelIdentifiers();       
+            }
+            else 
+            {
+                ids.Add(drwbase.ModelIdentifier);
+            }              
+            id = ids.FirstOrDefault();
+            if (id != null) {
+                data = new ReinforcementGroup2();
+                data.Identifiers.Add(id);
+                data.Reinforcements.Add(GetBars(id));
+            }
+        }
+        return data ;
+    }
+
+
+    private TSM.Reinforcement GetBars(Identifier id)
+    {
+        TSM.Reinforcement restraint_bars = null;
+        if (data_SapModel == null)
+        {
+            throw new NullReferenceException();
+        }
+        if (id != null)
+        {
+            restraint_bars = data_SapModel.SelectModelObject(id) as TSM.Reinforcement;
+        }
+        return restraint_bars;
+    }
+    #endregion
+
+    #region Public Data members
+    /// <summary>
+    /// Registers the base.
+    /// </summary>
+    /// <param name="basepoint">The basepoint.</param>
+    public void Register(ReinforcementBase basepoint)
+    {
+        if (basepoint != null)
+        {
+            if (data_drwbases.ContainsKey(basepoint) == false)
+            {
+                ReinforcementGroup2 data = createBase(basepoint);
+                data_drwbases.Add(basepoint, data);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Clears the bases.
+    /// </summary>
+    public void ClearEntries()
+    {
+        data_drwbases.Clear();
+    }
+
+    /// <summary>
+    /// Gets the drawing base bars.
+    /// </summary>
+    /// <param name="basepoint">The basepoint.</param>
+    /// <returns></returns>
+    public List<TSM.Reinforcement> GetReinforcements(ReinforcementBase basepoint)
+    {
+        List<TSM.Reinforcement> base_bar = null;
+        ReinforcementGroup2 data = null;
+        data_drwbases.TryGetValue(basepoint, out data);
+        if (data != null)
+        {
+            base_bar = data.Reinforcements;
+        }
+        return base_bar;
+    }
+
+    /// <summary>
+    /// Gets the drawing base ids.
+    /// </summary>
+    /// <param name="basepoint">The basepoint.</param>
+    /// <returns></returns>
+    public List<Identifier> GetIdentifiers(ReinforcementBase basepoint)
+    {
+        List<Identifier> base_ids = null;
+        ReinforcementGroup2 data = null;
+        data_drwbases.TryGetValue(basepoint, out data);
+        if (data != null)
+        {
+            base_ids = data.Identifiers;
+        }
+        return base_ids;
+    }
+    #endregion
+
+}
+
+internal static class Program
+{
+    /// <summary>
+    /// The main entry point for the application.
+    /// </summary>
+    [STAThread]
+    private static void Main()
+    {
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+
+        pelnovel.Security mine = pelnovel.Security.GetInstance();
+        mine.SecretProgramNameString = StringTable.GetString(49399);
+        mine.SecretVersionNumberString = StringTable.GetString(40423);
+        if (!mine.ObtainPermission(true))
+        {
+            return;
+        }
+ 
+        try
+        {
+            Form Interface = new MainForm();
+            Interface.Show(Tekla.Structures.TeklaStructures.MainWindow);
+            Application.Run(Interface);
+        }
+        catch (Exception exc)
+        {
+            MessageBox.Show(StringTable.GetString(49367) + exc.Message, StringTable.GetString(49317),
+            MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+    }
+}
+
+internal class ViewSymbolBuilder 
+{
+    private string Layer;
+    private string Layers;
+    private string[] Filters;
+    private RebarSymbolsDrawer Drawer;
+    private TSD.View view;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="ViewSymbolBuilder"/> class.
+    /// </summary>
+    /// <param name="input">The drawer.</param>
+    /// <param name="Tekla_View">The drawing view.</param>
+    public ViewSymbolBuilder(RebarSymbolsDrawer input, TSD.View Tekla_View)
+    {
+        view = null;
+        Layer = string.Empty;
+        Layers = string.Empty;
+        Filters = new string[] { StringTable.GetString(35983) };
+        view = Tekla_View;
+        Drawer = input;
+    }
+
+    private class ViewOffset
+    {
+        private double x;
+        private double y;
+
+        public ViewOffset()
+        {
+            this.x = 0;
+            this.y = 0;
+        }
+
+        public double OffsetX
+        {
+            get { return x; }
+            set { x = value; }
+        }
+
+        public double OffsetY
+        {
+            get { return y; }
+            set { y = value; }
+        }
+
+    }
+}

@@ -1,0 +1,735 @@
+#define TRACE
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Windows.Forms;
+using pelnovel;
+using Tsm = Tekla.Structures.Model;
+using Tsd = Tekla.Structures.Drawing;
+using Tekla.Structures.Dialog;
+
+namespace CS_Draw_Rebar_Symbols_DR002
+{
+    public partial class MainForm : ApplicationFormBase
+    {
+        #region Basic Functions
+
+        private void SymbolCreateOptionsChanged(object sender, EventArgs e)
+        {
+            switch (Enum.IsDefined(typeof(RebarSymbolCreator.SymbolCreateOptionsEnum), (RebarSymbolCreator.SymbolCreateOptionsEnum)ImageListComboBox1.SelectedIndex))
+            {
+                case false:
+                    break;
+                default:
+                    switch ((RebarSymbolCreator.SymbolCreateOptionsEnum)ImageListComboBox1.SelectedIndex)
+                    {
+                        case RebarSymbolCreator.SymbolCreateOptionsEnum.NoSymbols_NoRealShape:
+                            SetAllSymbolControlsEnabled(false);
+                            SetImageComboEnabled(false);
+                            break;
+
+                        case RebarSymbolCreator.SymbolCreateOptionsEnum.OnlySymbols_NoRealShape:
+                            SetAllSymbolControlsEnabled(true);
+                            SetImageComboEnabled(true);
+                            break;
+
+                        case RebarSymbolCreator.SymbolCreateOptionsEnum.NoSymbols_OnlyRealShape:
+                            SetAllSymbolControlsEnabled(false);
+                            SetImageComboEnabled(true);
+                            break;
+
+                        case RebarSymbolCreator.SymbolCreateOptionsEnum.Symbols_RealShape:
+                            SetAllSymbolControlsEnabled(true);
+                            SetImageComboEnabled(true);
+                            break;
+                    }
+                    break;
+            }
+        }
+        private void OnDisplayModeChanged(object sender, EventArgs e)
+        {
+            int index_location = ComboBox2.SelectedIndex;
+            int panel_index = 1;
+
+            if (index_location == panel_index)
+            {
+                Panel1.Hide();
+                TabControl2.Show();
+            }
+            else
+            {
+                TabControl2.Hide();
+                Panel1.Show();
+            }
+
+            Rectangle screen = Screen.FromControl(this).WorkingArea;
+            Rectangle form = this.DesktopBounds;
+
+            // check bottom
+            int deltaBottom = form.Bottom - screen.Bottom;
+            int deltaTop = form.Top - screen.Top;
+
+            if (deltaBottom > 0 && deltaTop > 0) // form reaches below the screen
+            {
+                // this moves the form into the screen bounds:
+                int top_location = (deltaTop - deltaBottom > 0) ? deltaTop - deltaBottom : screen.Y;
+                this.SetDesktopLocation(form.X, top_location);
+            }
+        }
+        // Called when the form is closing
+        private void OnFormClosing(object sender, FormClosingEventArgs e)
+        {
+            try
+            {
+                modelEvents.UnRegister();
+            }
+            catch (Exception)
+            {
+                // No error necessary
+            }
+        }
+        // Called when the form loaded
+        private void OnFormLoad(object sender, EventArgs e)
+        {
+            // Creating the events
+            modelEvents = new Tsm.Events();
+            modelEvents.TeklaStructuresExit += new Tsm.Events.TeklaStructuresExitDelegate(ExitApplication);
+            modelEvents.Register();
+
+            // Select every tab page once
+            for (int for_i = this.mainTabs.TabPages.Count - 2; for_i >= 0; for_i--)
+            {
+                this.mainTabs.SelectedIndex = for_i;
+                if (for_i == 0)
+                {
+                    for (int clause_i_2 = this.TabControl2.TabPages.Count - 1; clause_i_2 >= 0; clause_i_2--)
+                    {
+                        this.TabControl2.SelectedIndex = clause_i_2;
+                    }
+                }
+                else if (for_i == 1)
+                {
+                    for (int clause_i_3 = this.TabControl3.TabPages.Count - 1; clause_i_3 >= 0; clause_i_3--)
+                    {
+                        this.TabControl3.SelectedIndex = clause_i_3;
+                    }
+                }
+            }
+
+            // Give default values to all the fields
+            foreach (Control c in this.Controls)
+            {
+                SetDefaultValue(c, this);
+            }
+        }
+        private void UpdateFirstGroupState(object sender, EventArgs e)
+        {
+            bool enable = (ComboBox84.SelectedIndex == 1) ? false : true;
+
+            DoubleListBox1.Enabled = enable;
+            ComboBox79.Enabled = enable;
+            ComboBox80.Enabled = enable;
+            ComboBox81.Enabled = enable;
+            ((Control)ImageListComboBox49).Enabled = enable;
+            ((Control)ImageListComboBox48).Enabled = enable;
+            TextBox32.Enabled = enable;
+            TextBox33.Enabled = enable;
+            TextBox31.Enabled = enable;
+            ComboBox83.Enabled = enable;
+        }
+        private void UpdateSecondGroupState(object sender, EventArgs e)
+        {
+            bool enable = (ComboBox85.SelectedIndex == 1) ? false : true;
+
+            DoubleListBox2.Enabled = enable;
+            ComboBox76.Enabled = enable;
+            ComboBox78.Enabled = enable;
+            ComboBox77.Enabled = enable;
+            ((Control)ImageListComboBox47).Enabled = enable;
+            ((Control)ImageListComboBox46).Enabled = enable;
+            TextBox30.Enabled = enable;
+            TextBox34.Enabled = enable;
+            TextBox29.Enabled = enable;
+            ComboBox82.Enabled = enable;
+        }
+        private void UpdateFirstGroupVisibility(object sender, EventArgs e)
+        {
+            bool enable = (ComboBox83.SelectedIndex == 1) ? true : false;
+
+            TextBox32.Visible = !enable;
+            TextBox33.Visible = enable;
+        }
+        private void UpdateSecondGroupVisibility(object sender, EventArgs e)
+        {
+            bool enable = (ComboBox82.SelectedIndex == 1) ? true : false;
+
+            TextBox30.Visible = !enable;
+            TextBox34.Visible = enable;
+        }
+        private void UpdateThirdGroupState(object sender, EventArgs e)
+        {
+            bool enable = (ComboBox88.SelectedIndex == 1) ? false : true;
+
+            ((Control)ImageListComboBox50).Enabled = enable;
+            ComboBox90.Enabled = enable;
+            ComboBox91.Enabled = enable;
+            TextBox36.Enabled = enable;
+            TextBox35.Enabled = enable;
+            ComboBox87.Enabled = enable;
+            ComboBox89.Enabled = enable;
+            ComboBox92.Enabled = enable;
+            ComboBox93.Enabled = enable;
+            ComboBox94.Enabled = enable;
+        }
+        private void UpdateThirdGroupVisibility(object sender, EventArgs e)
+        {
+            bool enable = (ComboBox87.SelectedIndex == 1) ? true : false;
+
+            TextBox36.Visible = !enable;
+            TextBox35.Visible = enable;
+        }
+        private void ApplyFirstAttribute(object sender, EventArgs e)
+        {
+            ComboBox control = sender as ComboBox;
+            TextBox textBox = this.Controls.Find(StringTable.GetString(33518) + control.Name[control.Name.Length - 1].ToString() + StringTable.GetString(40421), true)[0] as TextBox;
+
+            SetAttributeValue(textBox, (control.SelectedItem.ToString()));
+        }
+        private void ApplySecondAttribute(object sender, EventArgs e)
+        {
+            ComboBox control = sender as ComboBox;
+            TextBox textBox = this.Controls.Find(StringTable.GetString(33518) + control.Name[control.Name.Length - 1].ToString() + StringTable.GetString(40423), true)[0] as TextBox;
+
+            SetAttributeValue(textBox, (control.SelectedItem.ToString()));
+        }
+        private void ApplyThirdAttribute(object sender, EventArgs e)
+        {
+            ComboBox control = sender as ComboBox;
+            TextBox textBox = this.Controls.Find(StringTable.GetString(33518) + control.Name[control.Name.Length - 1].ToString() + StringTable.GetString(40417), true)[0] as TextBox;
+
+            SetAttributeValue(textBox, (control.SelectedItem.ToString()));
+        }
+        private void ApplyFourthAttribute(object sender, EventArgs e)
+        {
+            ComboBox control = sender as ComboBox;
+            TextBox textBox = this.Controls.Find(StringTable.GetString(33518) + control.Name[control.Name.Length - 1].ToString() + StringTable.GetString(40419), true)[0] as TextBox;
+
+            SetAttributeValue(textBox, (control.SelectedItem.ToString()));
+        }
+        private void UpdateRebarControlsState(object sender, EventArgs e)
+        {
+            bool enable = ComboBox95.SelectedIndex != 0;
+
+            int index1 = ComboBox99.SelectedIndex;
+            int index2 = ComboBox105.SelectedIndex;
+            int index3 = ComboBox110.SelectedIndex;
+            int index4 = ComboBox115.SelectedIndex;
+            int index5 = ComboBox120.SelectedIndex;
+
+            TextBox42.Enabled = enable;
+            TextBox45.Enabled = enable;
+            TextBox48.Enabled = enable;
+            TextBox37.Enabled = enable;
+            ComboBox99.Enabled = enable;
+            ComboBox105.Enabled = enable;
+            ComboBox110.Enabled = enable;
+            ComboBox115.Enabled = enable;
+            ComboBox120.Enabled = enable;
+
+            ComboBox96.Enabled = enable && index1 > 1 && index1 < 6;
+            ComboBox102.Enabled = enable && index2 > 1 && index2 < 6;
+            ComboBox107.Enabled = enable && index3 > 1 && index3 < 6;
+            ComboBox112.Enabled = enable && index4 > 1 && index4 < 6;
+            ComboBox117.Enabled = enable && index5 > 1 && index5 < 6;
+
+            ComboBox125.Enabled = enable && index1 > 5 && index1 < 8;
+            ComboBox121.Enabled = enable && index2 > 5 && index2 < 8;
+            ComboBox122.Enabled = enable && index3 > 5 && index3 < 8;
+            ComboBox123.Enabled = enable && index4 > 5 && index4 < 8;
+            ComboBox124.Enabled = enable && index5 > 5 && index5 < 8;
+
+            TextBox55.Enabled = enable && index1 == 6;
+            TextBox51.Enabled = enable && index2 == 6;
+            TextBox52.Enabled = enable && index3 == 6;
+            TextBox53.Enabled = enable && index4 == 6;
+            TextBox54.Enabled = enable && index5 == 6;
+
+            TextBox39.Enabled = enable && (index1 > 1 && index1 < 8);
+            TextBox41.Enabled = enable && (index2 > 1 && index2 < 8);
+            TextBox44.Enabled = enable && (index3 > 1 && index3 < 8);
+            TextBox47.Enabled = enable && (index4 > 1 && index4 < 8);
+            TextBox50.Enabled = enable && (index5 > 1 && index5 < 8);
+
+            TextBox38.Enabled = enable && index1 > 1 && index1 < 6;
+            TextBox40.Enabled = enable && index2 > 1 && index2 < 6;
+            TextBox43.Enabled = enable && index3 > 1 && index3 < 6;
+            TextBox46.Enabled = enable && index4 > 1 && index4 < 6;
+            TextBox49.Enabled = enable && index5 > 1 && index5 < 6;
+
+            ComboBox98.Enabled = enable && index1 == 6;
+            ComboBox98.Visible = index1 == 6;
+            ComboBox104.Enabled = enable && index2 == 6;
+            ComboBox104.Visible = index2 == 6;
+            ComboBox109.Enabled = enable && index3 == 6;
+            ComboBox109.Visible = index3 == 6;
+            ComboBox114.Enabled = enable && index4 == 6;
+            ComboBox114.Visible = index4 == 6;
+            ComboBox119.Enabled = enable && index5 == 6;
+            ComboBox119.Visible = index5 == 6;
+
+            ComboBox100.Enabled = enable && index1 == 7;
+            ComboBox100.Visible = index1 == 7;
+            ComboBox101.Enabled = enable && index2 == 7;
+            ComboBox101.Visible = index2 == 7;
+            ComboBox106.Enabled = enable && index3 == 7;
+            ComboBox106.Visible = index3 == 7;
+            ComboBox111.Enabled = enable && index4 == 7;
+            ComboBox111.Visible = index4 == 7;
+            ComboBox116.Enabled = enable && index5 == 7;
+            ComboBox116.Visible = index5 == 7;
+
+            ComboBox97.Enabled = enable && index1 > 0 && index1 < 4;
+            ComboBox97.Visible = index1 < 6;
+            ComboBox103.Enabled = enable && index2 > 0 && index2 < 4;
+            ComboBox103.Visible = index2 < 6;
+            ComboBox108.Enabled = enable && index3 > 0 && index3 < 4;
+            ComboBox108.Visible = index3 < 6;
+            ComboBox113.Enabled = enable && index4 > 0 && index4 < 4;
+            ComboBox113.Visible = index4 < 6;
+            ComboBox118.Enabled = enable && index5 > 0 && index5 < 4;
+            ComboBox118.Visible = index5 < 6;
+        }
+
+        bool ReadFirstPageSettings()
+        {
+            ViewSetupDialog.SymbolParameters start = configuration.RebarAttributes.StartParameters;
+            start.IsEnabled = ComboBox84.SelectedIndex == 0;
+
+            try
+            {
+                if (TextBox32.Text != string.Empty)
+                    start.Values[0] = double.Parse(TextBox32.Text);
+                else
+                    start.Values[0] = 0;
+            }
+            catch
+            {
+                start.Values[0] = 0;
+            }
+
+            try
+            {
+                if (TextBox33.Text != string.Empty)
+                    start.Values[1] = double.Parse(TextBox33.Text);
+                else
+                    start.Values[1] = 0;
+            }
+            catch
+            {
+                start.Values[1] = 0;
+            }
+
+            start.Count = ComboBox83.SelectedIndex;
+            start.Rows = ImageListComboBox49.SelectedIndex;
+
+            try
+            {
+                if (TextBox31.Text != string.Empty)
+                    start.Spacing = double.Parse(TextBox31.Text);
+                else
+                    start.Spacing = 0;
+            }
+            catch
+            {
+                start.Spacing = 0;
+            }
+
+            start.Columns = ImageListComboBox48.SelectedIndex;
+            start.Prefix = GetAttributeValue<string>(DoubleListBox1);
+            start.Suffix = ComboBox79.SelectedItem as string;
+            start.Index = ComboBox80.SelectedIndex;
+            start.Label = ComboBox81.SelectedItem as string;
+
+            ViewSetupDialog.SymbolParameters end = configuration.RebarAttributes.EndParameters;
+            end.IsEnabled = ComboBox85.SelectedIndex == 0;
+
+            try
+            {
+                if (TextBox30.Text != string.Empty)
+                    end.Values[0] = double.Parse(TextBox30.Text);
+                else
+                    end.Values[0] = 0;
+            }
+            catch
+            {
+                end.Values[0] = 0;
+            }
+
+            try
+            {
+                if (TextBox34.Text != string.Empty)
+                    end.Values[1] = double.Parse(TextBox34.Text);
+                else
+                    end.Values[1] = 0;
+            }
+            catch
+            {
+                end.Values[1] = 0;
+            }
+
+            end.Count = ComboBox82.SelectedIndex;
+            end.Rows = ImageListComboBox47.SelectedIndex;
+
+            try
+            {
+                if (TextBox29.Text != string.Empty)
+                    end.Spacing = double.Parse(TextBox29.Text);
+                else
+                    end.Spacing = 0;
+            }
+            catch
+            {
+                end.Spacing = 0;
+            }
+
+            end.Columns = ImageListComboBox46.SelectedIndex;
+            end.Prefix = GetAttributeValue<string>(DoubleListBox2);
+            end.Suffix = ComboBox76.SelectedItem as string;
+            end.Index = ComboBox78.SelectedIndex;
+            end.Label = ComboBox77.SelectedItem as string;
+
+            return true;
+        }
+        bool ReadSecondPageSettings()
+        {
+            SegmentMarkPlacer placer = configuration.LayoutAttributes;
+
+            placer.IsActive = ComboBox88.SelectedIndex == 0;
+            placer.PlacementType = ImageListComboBox50.SelectedIndex;
+            placer.NumberFormat = ComboBox90.SelectedIndex;
+            placer.UseCustomLength = ComboBox94.SelectedIndex;
+
+            try
+            {
+                if (TextBox36.Text != string.Empty)
+                    placer.Offsets[0] = double.Parse(TextBox36.Text);
+                else
+                    placer.Offsets[0] = 0;
+            }
+            catch
+            {
+                placer.Offsets[0] = 0;
+            }
+
+            try
+            {
+                if (TextBox35.Text != string.Empty)
+                    placer.Offsets[1] = double.Parse(TextBox35.Text);
+                else
+                    placer.Offsets[1] = 0;
+            }
+            catch
+            {
+                placer.Offsets[1] = 0;
+            }
+
+            placer.OffsetMode = ComboBox87.SelectedIndex;
+            placer.TextStyleIndex = ComboBox89.SelectedIndex;
+            placer.FormatIndex = ComboBox92.SelectedIndex;
+            placer.Justification = ComboBox91.SelectedIndex;
+            placer.TextAttributesName = ComboBox93.Text;
+
+            return true;
+        }
+
+        // Called when the user have pressed the button
+        private void RunClickedAction(ButtonClickedOptions optionButton)
+        {
+            bool connected = rebarCatalog.TryConnect();
+            if (connected == false)
+            {
+                ShowMessageBox(GetText(StringTable.GetString(33495)), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
+            SetPlane setStructureCoordSystem = new SetPlane(rebarCatalog.Model);
+            setStructureCoordSystem.Begin();
+
+            try
+            {
+                configuration = new RebarSymbolCreator(this, rebarCatalog);
+                modelContext = new RebarNoteDrawer(this, rebarCatalog);
+
+                Button4.Enabled = false;
+                Button5.Enabled = false;
+                Button3.Enabled = false;
+                Button1.Enabled = false;
+                Button2.Enabled = false;
+
+                this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
+
+                ActualClickedButton = optionButton;
+
+                if (ReadFormSettings() && SaveNoteSettings() && ReadSecondPageSettings() && ReadFirstPageSettings())
+                {
+                    ReinforcementCache.GetInstance().SetModel(rebarCatalog.Model);
+
+                    switch (optionButton)
+                    {
+                        case ButtonClickedOptions.SELECTED_PARTS:
+                            ProcessSelectedParts();
+                            break;
+
+                        case ButtonClickedOptions.SELECTED_VIEWS:
+                            SelectViewParts();
+                            break;
+
+                        case ButtonClickedOptions.SELECTED_DRAWINGS:
+                            ProcessSelectedDrawings();
+                            break;
+
+                        case ButtonClickedOptions.SELECTED_REBARS:
+                            SelectReinforcedParts();
+                            break;
+                    }
+                }
+
+                Button4.Enabled = true;
+                Button5.Enabled = true;
+                Button3.Enabled = true;
+                Button1.Enabled = true;
+                Button2.Enabled = true;
+
+                this.Cursor = System.Windows.Forms.Cursors.Default;
+            }
+            catch (Exception ex)
+            {
+                setStructureCoordSystem.End();
+                throw ex;
+            }
+
+            setStructureCoordSystem.End();
+        }
+        private void ApplyObjectFilters()
+        {
+            ConfigureTracing();
+
+            if (configuration.IncludeSets)
+                rebarCatalog.ApplyButtonAction<Tsd.Symbol>();
+
+            if (configuration.AllowSymbolOverride)
+            {
+                rebarCatalog.ApplyButtonAction<Tsd.StraightDimension>();
+                rebarCatalog.ApplyButtonAction<Tsd.Plugin>();
+            }
+
+            if (configuration.ClearExistingSymbols)
+                rebarCatalog.ApplyButtonAction<Tsd.Line>();
+
+            if (configuration.IncludeMeshes)
+            {
+                rebarCatalog.ApplyButtonAction<Tsd.Text>();
+                rebarCatalog.ApplyButtonAction<Tsd.Plugin>();
+            }
+
+            if (modelContext.IsActive)
+                rebarCatalog.ApplyButtonAction<Tsd.Mark>();
+
+            if (configuration.IncludeStrands)
+                rebarCatalog.DeleteMarks();
+
+            ProcessDrawingObjects();
+            FlushTrace();
+        }
+        private void ProcessDrawingObjects()
+        {
+            configuration.RefreshHasChanges();
+            modelContext.UpdateHasNotes();
+
+            if (configuration.HasChanges)
+            {
+                if (!configuration.CreateBackup())
+                    configuration.HasChanges = false;
+            }
+
+            bool createDimensions = false;
+            foreach (DimensionLineCreator creator in configuration.SymbolBatches)
+            {
+                createDimensions |= creator.ApplyOptions != 0 && creator.CreateOption != 0;
+            }
+
+            if ((configuration.CreateOptions == 0 && !createDimensions) || !configuration.HasChanges)
+            {
+                if (modelContext.ApplyOptions == 0 || !modelContext.HasNotes)
+                    return;
+            }
+
+            List<Tsd.DrawingObject> selectedObjects = null;
+
+            try
+            {
+                rebarCatalog.GetSelectedObjects<Tsd.DrawingObject>(out selectedObjects);
+
+                configuration.PlaneHandler = rebarCatalog.Model.GetWorkPlaneHandler();
+                configuration.LocalPlane = configuration.PlaneHandler.GetCurrentTransformationPlane();
+                modelContext.PlaneHandler = configuration.PlaneHandler;
+                modelContext.LocalPlane = configuration.LocalPlane;
+
+                List<Tsd.View> views = new List<Tsd.View>();
+                List<List<Tsd.ReinforcementBase>> viewReinforcements = new List<List<Tsd.ReinforcementBase>>();
+
+                foreach (RebarSymbolsDrawer.PartGroup group in rebarCatalog.PartGroups)
+                {
+                    int viewIndex = -1;
+                    for (int i = 0; i < views.Count; i++)
+                    {
+                        if (views[i].IsSameDatabaseObject(group.View))
+                        {
+                            viewIndex = i;
+                            break;
+                        }
+                    }
+
+                    if (viewIndex != -1)
+                    {
+                        group.Rebars = viewReinforcements[viewIndex];
+                    }
+                    else
+                    {
+                        views.Add(group.View);
+                        rebarCatalog.LoadReinforcements(group.View);
+                        viewReinforcements.Add(rebarCatalog.ReinforcementBases);
+                        group.Rebars = rebarCatalog.ReinforcementBases;
+                    }
+                }
+
+                foreach (RebarSymbolsDrawer.PartGroup group in rebarCatalog.PartGroups)
+                {
+                    group.ModelPart = rebarCatalog.Model.SelectModelObject(group.DrawingPart.ModelIdentifier) as Tsm.Part;
+
+                    if (group.ModelPart != null)
+                    {
+                        rebarCatalog.ReinforcementBases = group.Rebars;
+
+                        if (rebarCatalog.ReinforcementBases.Count > 0)
+                        {
+                            Tsm.TransformationPlane viewPlane = new Tsm.TransformationPlane(group.View.DisplayCoordinateSystem);
+                            configuration.PlaneHandler.SetCurrentTransformationPlane(viewPlane);
+
+                            if (configuration.HasChanges | createDimensions)
+                                configuration.ProcessRebars(group);
+
+                            if (modelContext.HasNotes)
+                                modelContext.ProcessReinforcements(group.ModelPart, group.View);
+
+                            configuration.PlaneHandler.SetCurrentTransformationPlane(configuration.LocalPlane);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.TraceInformation(ex.ToString());
+            }
+            finally
+            {
+                rebarCatalog.DrawingHandler.GetActiveDrawing().CommitChanges();
+
+                if (configuration.PlaneHandler != null && configuration.LocalPlane != null)
+                    configuration.PlaneHandler.SetCurrentTransformationPlane(configuration.LocalPlane);
+
+                if (configuration.HasChanges)
+                    configuration.RestoreBackup();
+            }
+
+            try
+            {
+                if (selectedObjects != null && selectedObjects.Count > 0)
+                {
+                    ArrayList picked = new ArrayList();
+                    picked.AddRange(selectedObjects);
+                    rebarCatalog.SelectObjects(picked);
+                }
+            }
+            catch
+            {
+            }
+        }
+        private void ProcessSelectedDrawings()
+        {
+            rebarCatalog.LoadSelectedDrawings();
+
+            //Checks if there are no Drawings selected
+            if (rebarCatalog.Drawings.Count < 1)
+            {
+                ShowMessageBox(GetText(StringTable.GetString(40429)), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
+            Tsd.Drawing activeDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
+
+            for (int j = 0; j < rebarCatalog.Drawings.Count; j++)
+            {
+                Tsd.Drawing nDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
+                if (nDrawing != null && nDrawing.IsSameDatabaseObject(rebarCatalog.Drawings[j]) == false)
+                {
+                    rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
+                    rebarCatalog.DrawingHandler.SetActiveDrawing(rebarCatalog.Drawings[j], true);
+                }
+                else if (nDrawing == null)
+                {
+                    rebarCatalog.DrawingHandler.SetActiveDrawing(rebarCatalog.Drawings[j], true);
+                }
+
+                List<Tsd.Part> drawingParts = null;
+                rebarCatalog.GetSheetObjects<Tsd.Part>(out drawingParts);
+
+                if (drawingParts.Count > 0)
+                {
+                    rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+
+                    //Add the parts of the active drawing
+                    foreach (Tsd.Part part in drawingParts)
+                    {
+                        rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
+                    }
+
+                    ApplyObjectFilters();
+                }
+            }
+
+            Tsd.Drawing endDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
+            if (activeDrawing == null && endDrawing != null)
+                rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
+            else if (activeDrawing != null && endDrawing != null && activeDrawing.IsSameDatabaseObject(endDrawing) == false)
+            {
+                rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
+                rebarCatalog.DrawingHandler.SetActiveDrawing(activeDrawing, true);
+            }
+        }
+        private void ProcessSelectedParts()
+        {
+            List<Tsd.Part> selectedParts = null;
+            rebarCatalog.GetSelectedObjects<Tsd.Part>(out selectedParts);
+
+            if (selectedParts.Count > 0)
+            {
+                rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+
+                foreach (Tsd.Part part in selectedParts)
+                {
+                    rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
+                }
+
+                ApplyObjectFilters();
+                return;
+            }
+
+            ShowMessageBox(GetText(StringTable.GetString(40360)), MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+        #endregion
+    }
+}
