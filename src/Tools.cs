@@ -3,6 +3,7 @@ using Tekla.Structures.Drawing;
 using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
 using System;
+using ModelObject = Tekla.Structures.Model.ModelObject;
 
 namespace CS_Draw_Rebar_Symbols_DR002
 {

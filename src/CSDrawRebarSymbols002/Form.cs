@@ -154,12 +154,12 @@ namespace CS_Draw_Rebar_Symbols_DR002
             int n = GetAttributeValue<int>(cb);
             for (; ; )
             {
-                if (n == 1) { return DimensionLineCreator.DimensionQuadrant.Second; }
-                if (n == 2) { return DimensionLineCreator.DimensionQuadrant.Third; }
-                if (n == 3) { return DimensionLineCreator.DimensionQuadrant.Fourth; }
+                if (n == 1) { return DimensionLineCreator.DimensionQuadrant.SecondQuadrant; }
+                if (n == 2) { return DimensionLineCreator.DimensionQuadrant.ThirdQuadrant; }
+                if (n == 3) { return DimensionLineCreator.DimensionQuadrant.FourthQuadrant; }
                 break;
             }
-            return DimensionLineCreator.DimensionQuadrant.First;
+            return DimensionLineCreator.DimensionQuadrant.FirstQuadrant;
         }//ReadPlacement(ComboBox cb)
         #endregion
 
@@ -193,8 +193,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             for (int i = 0; i < tmp.Length; i++)
             {
                 if (Enum.IsDefined(typeof(RebarNoteDrawer.NotePosition), (RebarNoteDrawer.NotePosition)tmp[i]))
-                { modelContext.NoteSlots[i].NotePlace = (RebarNoteDrawer.NotePosition)tmp[i]; }
-                else { modelContext.NoteSlots[i].NotePlace = RebarNoteDrawer.NotePosition.NOTHING; }
+                { modelContext.NoteSlots[i].FirstPosition = (RebarNoteDrawer.NotePosition)tmp[i]; }
+                else { modelContext.NoteSlots[i].FirstPosition = RebarNoteDrawer.NotePosition.NOTHING; }
             }
             tmp = new int[4] {
                 ImageListComboBox43.SelectedIndex, 
@@ -205,19 +205,19 @@ namespace CS_Draw_Rebar_Symbols_DR002
             for (int i = 0; i < tmp.Length; i++)
             {
                 if (Enum.IsDefined(typeof(RebarNoteDrawer.NotePosition), (RebarNoteDrawer.NotePosition)tmp[i]))
-                { modelContext.NoteSlots[i].UpNotePlace = (RebarNoteDrawer.NotePosition)tmp[i]; }
-                else { modelContext.NoteSlots[i].UpNotePlace = RebarNoteDrawer.NotePosition.NOTHING; }
+                { modelContext.NoteSlots[i].SecondPosition = (RebarNoteDrawer.NotePosition)tmp[i]; }
+                else { modelContext.NoteSlots[i].SecondPosition = RebarNoteDrawer.NotePosition.NOTHING; }
             }
 
-            modelContext.NoteSlots[0].NoteName = ComboBox72.Text;
-            modelContext.NoteSlots[1].NoteName = ComboBox70.Text;
-            modelContext.NoteSlots[2].NoteName = ComboBox68.Text;
-            modelContext.NoteSlots[3].NoteName = ComboBox66.Text;
+            modelContext.NoteSlots[0].FirstText = ComboBox72.Text;
+            modelContext.NoteSlots[1].FirstText = ComboBox70.Text;
+            modelContext.NoteSlots[2].FirstText = ComboBox68.Text;
+            modelContext.NoteSlots[3].FirstText = ComboBox66.Text;
 
-            modelContext.NoteSlots[0].UpNoteName = ComboBox71.Text;
-            modelContext.NoteSlots[1].UpNoteName = ComboBox69.Text;
-            modelContext.NoteSlots[2].UpNoteName = ComboBox67.Text;
-            modelContext.NoteSlots[3].UpNoteName = ComboBox65.Text;
+            modelContext.NoteSlots[0].SecondText = ComboBox71.Text;
+            modelContext.NoteSlots[1].SecondText = ComboBox69.Text;
+            modelContext.NoteSlots[2].SecondText = ComboBox67.Text;
+            modelContext.NoteSlots[3].SecondText = ComboBox65.Text;
 
             return true;
         }//SaveNoteSettings()

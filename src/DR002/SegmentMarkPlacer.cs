@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Tekla.Structures.Drawing;
-using Tekla.Structures.Drawing.Text;
 using Tekla.Structures.Geometry3d;
 using pelnovel;
 using CS_Draw_Rebar_Symbols_DR002;

@@ -85,7 +85,7 @@ class RebarNoteDrawer : RebarSymbolBase
 
     public void ProcessReinforcements(TsPart inPart, View inView)
     {
-        if (ApplyOptions == ApplyToObjectsOptions.NONE)
+        if (ApplyOptions == ApplyToObjectsOptions.NOTHING)
             return;
 
         RebarSets.Clear();
@@ -116,7 +116,7 @@ class RebarNoteDrawer : RebarSymbolBase
 
                         if (needThisRebar)
                         {
-                            int [] ListOfInstancePositions = new int[2] {PositionPairs[pairIndex].Instance, PositionPairs[pairIndex].Instance};
+                            int [] ListOfInstancePositions = new int[2] {PositionPairs[pairIndex].GroupIndex, PositionPairs[pairIndex].GroupIndex};
 
                             if (NoteSlots[ListOfInstancePositions[0]].FirstPosition != NotePosition.NOTHING || NoteSlots[ListOfInstancePositions[1]].SecondPosition != NotePosition.NOTHING)
                             {
@@ -171,12 +171,12 @@ class RebarNoteDrawer : RebarSymbolBase
 
     public override bool ShouldSkipSymbol()
     {
-        if (ApplyOptions == ApplyToObjectsOptions.NONE)
+        if (ApplyOptions == ApplyToObjectsOptions.NOTHING)
             return false;
 
         for (int pairIndex = 0; pairIndex < PositionPairs.Count; pairIndex++)
         {
-            int slotIndex = PositionPairs[pairIndex].Instance;
+            int slotIndex = PositionPairs[pairIndex].GroupIndex;
 
             if (NoteSlots[slotIndex].FirstPosition != NotePosition.NOTHING || NoteSlots[slotIndex].SecondPosition != NotePosition.NOTHING)
                 return true;

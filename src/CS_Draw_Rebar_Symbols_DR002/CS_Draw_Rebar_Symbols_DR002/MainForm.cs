@@ -556,7 +556,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
             }
 
             bool createDimensions = false;
-            foreach (DimensionLineCreator creator in configuration.SymbolBatches)
+            foreach (DimensionLineCreator creator in configuration.DimensionLines)
             {
                 createDimensions |= creator.ApplyOptions != 0 && creator.CreateOption != 0;
             }

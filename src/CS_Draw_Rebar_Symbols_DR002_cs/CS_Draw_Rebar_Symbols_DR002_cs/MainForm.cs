@@ -51,7 +51,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 					int idx = Array.FindIndex(_drawingColorNames, color => color.Equals("DC" + _colorCodes[i]));
 					if (Enum.IsDefined(typeof(Tekla.Structures.Drawing.DrawingColors), _drawingColors.GetValue(idx)))
 					{
-						configuration.SymbolSettings[i].OverriddenColor = (Tekla.Structures.Drawing.DrawingColors)_drawingColors.GetValue(idx);
+						configuration.SymbolSettings[i].Color = (Tekla.Structures.Drawing.DrawingColors)_drawingColors.GetValue(idx);
 					}
 				}
 
@@ -75,7 +75,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 						else
 						{
 							// Save the symbol heights
-							configuration.SymbolSettings[i].OverriddenHeight = _symbHeights[i];
+							configuration.SymbolSettings[i].Height = _symbHeights[i];
 						}
 					}
 				}
@@ -172,7 +172,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 					ShowMessageBox(_message, _bt, _icon);
 					return false;
 				}
-				configuration.SymbolSettings[i].LayerHeight = _layerHeights[i];
+				configuration.SymbolSettings[i].Thickness = _layerHeights[i];
 			}
 
 			if (configuration.CreateOptions == RebarSymbolCreator.SymbolCreateOptionsEnum.OnlySymbols_NoRealShape ||
@@ -207,7 +207,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 					int idx = Array.FindIndex(_drawingColorNames, color => color.Equals("DC" + _colorCodes[i]));
 					if (Enum.IsDefined(typeof(Tekla.Structures.Drawing.DrawingColors), _drawingColors.GetValue(idx)))
 					{
-						configuration.SymbolSettings[i].OverriddenColor = (Tekla.Structures.Drawing.DrawingColors)_drawingColors.GetValue(idx);
+						configuration.SymbolSettings[i].Color = (Tekla.Structures.Drawing.DrawingColors)_drawingColors.GetValue(idx);
 					}
 				}
 
@@ -226,13 +226,13 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
 				for (int i = 0; i < _symbHeights.Length; i++)
 				{
-					if (configuration.SymbolSettings[i].LayerHeight >= 0.0001 && !pelnovel.Compare.EQ(_symbHeights[i], pelnovel.Constants.DEF))
+					if (configuration.SymbolSettings[i].Thickness >= 0.0001 && !pelnovel.Compare.EQ(_symbHeights[i], pelnovel.Constants.DEF))
 					{
 						if (!ValidatePositiveValue(_symbHeights[i]))
 						{
 							return false;
 						}
-						configuration.SymbolSettings[i].OverriddenHeight = _symbHeights[i];
+						configuration.SymbolSettings[i].Height = _symbHeights[i];
 					}
 				}
 

@@ -152,11 +152,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         public SymbolSetting()
         {
-            this.Symbol = new SymbolInfo();
+            this.OverriddenValueStart = new SymbolInfo();
             this.Height = RebarSymbolCreator.DefaultSymbolHeight;
         }
 
-        public string MeshSymbolName
+        public string OffsetY
         {
             get
             {
@@ -182,7 +182,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        public string SymbolName
+        public string DistanceToText
         {
             get
             {
@@ -234,7 +234,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        public SymbolInfo Symbol
+        public SymbolInfo OverriddenValueStart
         {
             get
             {
@@ -260,7 +260,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        public double AngleOffset
+        public double OffsetX
         {
             get
             {
@@ -275,7 +275,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         public override string ToString()
         {
-            return this.Symbol.SymbolFile + "_" + this.Symbol.SymbolIndex.ToString();
+            return this.OverriddenValueStart.SymbolFile + "_" + this.OverriddenValueStart.SymbolIndex.ToString();
         }
     }
     #endregion
@@ -309,7 +309,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         this.IncludeMeshes = false;
         this.IncludeStrands = false;
 
-        this.SymbolBatches = new List<DimensionLineCreator>() { new DimensionLineCreator(oDrawer, this.Placer),
+        this.DimensionLines = new List<DimensionLineCreator>() { new DimensionLineCreator(oDrawer, this.Placer),
                                                              new DimensionLineCreator(oDrawer, this.Placer),
                                                              new DimensionLineCreator(oDrawer, this.Placer),
                                                              new DimensionLineCreator(oDrawer, this.Placer),
@@ -331,7 +331,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     public bool IncludeStrands { get; set; }
     public bool IncludeSets { get; set; }
 
-    public List<DimensionLineCreator> SymbolBatches { get; set; }
+    public List<DimensionLineCreator> DimensionLines { get; set; }
 
     public ViewSetupDialog RebarAttributes { get; set; }
     public SegmentMarkPlacer LayoutAttributes { get; set; }
@@ -350,7 +350,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         for (int i = 0; i < this.PositionPairs.Count; i++)
         {
-            if (this.PositionPairs[i].SymbolIndex == pos)
+            if (this.PositionPairs[i].GroupIndex == pos)
             {
                 result = true;
                 break;
@@ -423,8 +423,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
                     if (rebarClass >= 0)
                     {
-                        symbolPositionIndex[0] = this.PositionPairs[rebarClass].SymbolIndex;
-                        symbolPositionIndex[1] = this.PositionPairs[rebarClass].SymbolIndex;
+                        symbolPositionIndex[0] = this.PositionPairs[rebarClass].GroupIndex;
+                        symbolPositionIndex[1] = this.PositionPairs[rebarClass].GroupIndex;
                     }
                 }
 
@@ -590,7 +590,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         if (tempRebarSetSymbolsList.Count > 0)
         {
-            foreach (DimensionLineCreator dimensionLineCreator in this.SymbolBatches)
+            foreach (DimensionLineCreator dimensionLineCreator in this.DimensionLines)
             {
                 dimensionLineCreator.CreateDimensionLines(partGroup, tempRebarSetSymbolsList);
             }
@@ -802,31 +802,31 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         plugin.TrySetAttribute(StringTable.GetString(49536), 3);
 
-        plugin.TrySetAttribute(StringTable.GetString(48950), this.RebarAttributes.StartParameters.IsActive ? 0 : 1);
-        plugin.TrySetAttribute(StringTable.GetString(47230), this.RebarAttributes.StartParameters.SymbolFile);
-        plugin.TrySetAttribute(StringTable.GetString(47174), this.RebarAttributes.StartParameters.SymbolIndex);
-        plugin.TrySetAttribute(StringTable.GetString(49050), this.RebarAttributes.StartParameters.Height);
-        plugin.TrySetAttribute(StringTable.GetString(47150), this.RebarAttributes.StartParameters.Color);
+        plugin.TrySetAttribute(StringTable.GetString(48950), this.RebarAttributes.StartParameters.IsEnabled ? 0 : 1);
+        plugin.TrySetAttribute(StringTable.GetString(47230), this.RebarAttributes.StartParameters.Suffix);
+        plugin.TrySetAttribute(StringTable.GetString(47174), this.RebarAttributes.StartParameters.Index);
+        plugin.TrySetAttribute(StringTable.GetString(49050), this.RebarAttributes.StartParameters.Spacing);
+        plugin.TrySetAttribute(StringTable.GetString(47150), this.RebarAttributes.StartParameters.Rows);
         plugin.TrySetAttribute(StringTable.GetString(49525), 0);
-        plugin.TrySetAttribute(StringTable.GetString(48931), this.RebarAttributes.StartParameters.TextHeight);
-        plugin.TrySetAttribute(StringTable.GetString(47518), this.RebarAttributes.StartParameters.Font);
-        plugin.TrySetAttribute(StringTable.GetString(47142), this.RebarAttributes.StartParameters.Offsets[0]);
-        plugin.TrySetAttribute(StringTable.GetString(47166), this.RebarAttributes.StartParameters.Offsets[1]);
-        plugin.TrySetAttribute(StringTable.GetString(47849), this.RebarAttributes.StartParameters.Angle);
-        plugin.TrySetAttribute(StringTable.GetString(47568), this.RebarAttributes.StartParameters.Placing);
+        plugin.TrySetAttribute(StringTable.GetString(48931), this.RebarAttributes.StartParameters.Prefix);
+        plugin.TrySetAttribute(StringTable.GetString(47518), this.RebarAttributes.StartParameters.Label);
+        plugin.TrySetAttribute(StringTable.GetString(47142), this.RebarAttributes.StartParameters.Values[0]);
+        plugin.TrySetAttribute(StringTable.GetString(47166), this.RebarAttributes.StartParameters.Values[1]);
+        plugin.TrySetAttribute(StringTable.GetString(47849), this.RebarAttributes.StartParameters.Count);
+        plugin.TrySetAttribute(StringTable.GetString(47568), this.RebarAttributes.StartParameters.Columns);
 
-        plugin.TrySetAttribute(StringTable.GetString(47719), this.RebarAttributes.EndParameters.IsActive ? 0 : 1);
-        plugin.TrySetAttribute(StringTable.GetString(47699), this.RebarAttributes.EndParameters.SymbolFile);
-        plugin.TrySetAttribute(StringTable.GetString(48070), this.RebarAttributes.EndParameters.SymbolIndex);
-        plugin.TrySetAttribute(StringTable.GetString(47677), this.RebarAttributes.EndParameters.Height);
-        plugin.TrySetAttribute(StringTable.GetString(48124), this.RebarAttributes.EndParameters.Color);
+        plugin.TrySetAttribute(StringTable.GetString(47719), this.RebarAttributes.EndParameters.IsEnabled ? 0 : 1);
+        plugin.TrySetAttribute(StringTable.GetString(47699), this.RebarAttributes.EndParameters.Suffix);
+        plugin.TrySetAttribute(StringTable.GetString(48070), this.RebarAttributes.EndParameters.Index);
+        plugin.TrySetAttribute(StringTable.GetString(47677), this.RebarAttributes.EndParameters.Spacing);
+        plugin.TrySetAttribute(StringTable.GetString(48124), this.RebarAttributes.EndParameters.Rows);
         plugin.TrySetAttribute(StringTable.GetString(49531), 0);
-        plugin.TrySetAttribute(StringTable.GetString(47817), this.RebarAttributes.EndParameters.TextHeight);
-        plugin.TrySetAttribute(StringTable.GetString(47772), this.RebarAttributes.EndParameters.Font);
-        plugin.TrySetAttribute(StringTable.GetString(47669), this.RebarAttributes.EndParameters.Offsets[0]);
-        plugin.TrySetAttribute(StringTable.GetString(48038), this.RebarAttributes.EndParameters.Offsets[1]);
-        plugin.TrySetAttribute(StringTable.GetString(48117), this.RebarAttributes.EndParameters.Angle);
-        plugin.TrySetAttribute(StringTable.GetString(47645), this.RebarAttributes.EndParameters.Placing);
+        plugin.TrySetAttribute(StringTable.GetString(47817), this.RebarAttributes.EndParameters.Prefix);
+        plugin.TrySetAttribute(StringTable.GetString(47772), this.RebarAttributes.EndParameters.Label);
+        plugin.TrySetAttribute(StringTable.GetString(47669), this.RebarAttributes.EndParameters.Values[0]);
+        plugin.TrySetAttribute(StringTable.GetString(48038), this.RebarAttributes.EndParameters.Values[1]);
+        plugin.TrySetAttribute(StringTable.GetString(48117), this.RebarAttributes.EndParameters.Count);
+        plugin.TrySetAttribute(StringTable.GetString(47645), this.RebarAttributes.EndParameters.Columns);
 
         plugin.TrySetAttribute(StringTable.GetString(47961), this.LayoutAttributes.IsActive ? 0 : 1);
         plugin.TrySetAttribute(StringTable.GetString(46270), this.LayoutAttributes.PlacementType);
@@ -883,14 +883,14 @@ internal class RebarSymbolCreator : RebarSymbolBase
     /// </summary>
     private void FillReinforcementsSymbolsDrawObjectRebarGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].SymbolName;
+        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
         int index = dataRebarExtension.SetNumber;
 
         this.LoadReinforcementAttributeNum(symbolText, index);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
-            !this.RebarAttributes.StartParameters.IsActive && !this.RebarAttributes.EndParameters.IsActive)
+            !this.RebarAttributes.StartParameters.IsEnabled && !this.RebarAttributes.EndParameters.IsEnabled)
             return;
 
 
@@ -967,7 +967,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarElement(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].SymbolName;
+        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
         int index = dataRebarExtension.SetNumber;
 
         this.LoadReinforcementAttributeNum(symbolText, index);
@@ -1001,14 +1001,14 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarSetGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].SymbolName;
+        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
         int index = dataRebarExtension.SetNumber;
 
         this.LoadReinforcementAttributeNum(symbolText, index);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
-            !this.RebarAttributes.StartParameters.IsActive && !this.RebarAttributes.EndParameters.IsActive)
+            !this.RebarAttributes.StartParameters.IsEnabled && !this.RebarAttributes.EndParameters.IsEnabled)
             return;
 
 
@@ -1094,7 +1094,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarMesh(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].MeshSymbolName;
+        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].OffsetY;
         int index = dataRebarExtension.SetNumber;
 
         this.ApplyMeshAttributes(symbolText, index);
@@ -1253,7 +1253,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarStrand(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].SymbolName;
+        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
         int index = dataRebarExtension.SetNumber;
 
         this.LoadReinforcementAttributeNum(symbolText, index);
@@ -1541,7 +1541,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         }
 
 
-        return radians + this.SymbolSettings[posIndex].AngleOffset;
+        return radians + this.SymbolSettings[posIndex].OffsetX;
     }
     #endregion
 
@@ -1829,7 +1829,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #region Draw symbols
     private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View View, Point symbolPosition, double variableLength, RebarSetInfo dataRebarExtension)
     {
-        SymbolInfo symbolInfo = this.SymbolSettings[dataRebarExtension.ActualPosition].Symbol;
+        SymbolInfo symbolInfo = this.SymbolSettings[dataRebarExtension.ActualPosition].OverriddenValueStart;
 
         Symbol.SymbolAttributes symbolAttributes = new Symbol.SymbolAttributes();
 
@@ -1856,7 +1856,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (string.IsNullOrEmpty(symbolText)) return;
 
         this.drawingContext.SelectSingleObject(this.drawingContext.ReinforcementBases[index]);
-        this.Placer.ApplyAttributes(symbolText);
+        this.Placer.ModifyMesh(symbolText);
         this.drawingContext.ClearSelection();
     }
 

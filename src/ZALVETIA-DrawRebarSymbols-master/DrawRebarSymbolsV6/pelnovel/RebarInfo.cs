@@ -1351,6 +1351,18 @@ namespace pelnovel
                 private set { rebarSize = value; }
             }
 
+            private void SetRebarSize(TSM.Reinforcement reinforcement)
+            {
+                if (reinforcement is TSM.SingleRebar)
+                    RebarSize = (reinforcement as TSM.SingleRebar).Size;
+                else if (reinforcement is TSM.RebarGroup)
+                    RebarSize = (reinforcement as TSM.RebarGroup).Size;
+                else if (reinforcement is TSM.RebarStrand)
+                    RebarSize = (reinforcement as TSM.RebarStrand).Size;
+                else
+                    RebarSize = Diameter.ToString(CultureInfo.InvariantCulture);
+            }
+
             public PolyLine Shape
             {
                 get { return shape; }
