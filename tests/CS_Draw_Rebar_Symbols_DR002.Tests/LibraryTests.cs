@@ -97,7 +97,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             try
             {
                 Assert.False(security.ObtainPermission(false));
-                Assert.NotEqual(string.Empty, security.returnMessage);
+                Assert.Equal(StringTable.GetString(74155), security.returnMessage);
             }
             finally
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -36,12 +37,26 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             };
         }
 
-        // A fresh stand-in host and the main window, built behind the licence check as the program builds it.
-        public static MainForm NewForm()
+        // A fresh stand-in host with one symbol library, and the main window built behind the licence check
+        // as the program builds it (setUp writes the host's files before the window reads them).
+        public static MainForm NewForm(Action setUp = null)
         {
             Install();
             Messages.Clear();
+            StandInHost.Reset();
+            File.WriteAllText(Path.Combine(StandInHost.Options["XS_SYMBOLS_FOLDER"], "xsteel.sym"), "");
+            if (setUp != null) setUp();
             return new MainForm();
+        }
+
+        public static T Get<T>(object owner, string field) where T : class
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public static object Call(object owner, string method, params object[] args)
+        {
+            return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(owner, args);
         }
 
         // Runs this test assembly as a program in its own process (for jobs that end the process).
