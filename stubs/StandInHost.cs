@@ -70,6 +70,7 @@ namespace Tekla.Structures
         {
             IsUp = true;
             ModelPath = Folder("model");
+            Folder("model", "modeling", "macros");
             Options.Clear();
             Options["XS_LANGUAGE"] = "ENGLISH";
             Options["XS_MACRO_DIRECTORY"] = Folder("macros");

@@ -615,7 +615,7 @@ internal class RebarSymbolsDrawer
             AddSettingValues(fileNameList, StringTable.GetString(49791));
 
             if (fileNameList.Count <= 0) return te;
-            te = fileNameList[0] + RebarPulloutPictureKey + ".dll";
+            te = fileNameList[0] + @"\drawings\";
 
         }
         catch (Exception)
@@ -629,7 +629,7 @@ internal class RebarSymbolsDrawer
         string te = String.Empty;
         try
         {
-            te = new Model().GetInfo().ModelPath + @"\modeling\macros";
+            te = new Model().GetInfo().ModelPath + @"\modeling\macros\";
         }
         catch (Exception)
         {
