@@ -15,7 +15,8 @@
 // Plugin.Name/StandardValues/PickerInput/Attributes and GetUserProperty.
 //
 // Attribute files (the LoadAttributes methods and new TextAttributes(name)): the file "<name><extension>" is looked
-// up in StandInHost.ModelPath + "/attributes", then in each ';'-separated folder of the options XS_PROJECT, XS_FIRM and
+// up in StandInHost.ModelPath + "/attributes", then in the model macro folder ModelPath + "/modeling/macros" (where the
+// program lists its attribute files), then in each ';'-separated folder of the options XS_PROJECT, XS_FIRM and
 // XS_SYSTEM (StandInHost.Options), in that order; the first one found is read. Extensions: reinforcement ".drbr",
 // then ".drmsh"; mark ".note"; dimension set ".dim"; text attributes: any "<name>.*" (the first in ordinal order),
 // because the callers do not show that extension.
@@ -815,6 +816,7 @@ namespace Tekla.Structures.Drawing
         static IEnumerable<string> Folders()
         {
             if (!string.IsNullOrEmpty(StandInHost.ModelPath)) yield return Path.Combine(StandInHost.ModelPath, "attributes");
+            if (!string.IsNullOrEmpty(StandInHost.ModelPath)) yield return Path.Combine(StandInHost.ModelPath, "modeling", "macros");
             string folders;
             foreach (var option in FolderOptions)
                 if (StandInHost.Options != null && StandInHost.Options.TryGetValue(option, out folders) && folders != null)

@@ -503,6 +503,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 if (this.DependsOn == SymbolDependsOnEnum.Class)
                 {
                     rebarClass = FindPairIndex(singleRebar.Class);
+                    if (rebarClass >= 0) symbolPositionIndex[0] = symbolPositionIndex[1] = this.PositionPairs[rebarClass].GroupIndex;
                 }
 
                 else if (this.DependsOn == SymbolDependsOnEnum.Layer)
@@ -521,7 +522,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                     }
 
 
-                    if (isSelectedRebarSame)
+                    if (isSelectedRebarSame && symbolPositionIndex[0] >= 0 && symbolPositionIndex[1] >= 0)
                     {
                         List<List<Point>> pointList = this.drawingContext.GetRebarPolylines(rebarSetEnum.Current as Reinforcement, true);
                         this.SelectedMeshes.Add(new RebarSetInfo(rebarSet, symbolPositionIndex, rebarNumber, pointList));
