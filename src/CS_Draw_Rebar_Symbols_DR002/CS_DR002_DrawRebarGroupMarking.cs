@@ -718,9 +718,7 @@ internal class RebarSymbolsDrawer
         while (drawingEnumerator.MoveNext())
         {
             Drawing currentDrawing = drawingEnumerator.Current;
-            if (activeDrawing == null)
-                continue;
-            if (activeDrawing.IsSameDatabaseObject(currentDrawing))
+            if (activeDrawing != null && activeDrawing.IsSameDatabaseObject(currentDrawing))
                 continue;
             m_SelectedDrawingList.Add(currentDrawing);
         }
