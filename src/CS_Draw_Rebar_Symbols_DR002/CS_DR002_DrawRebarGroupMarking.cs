@@ -50,7 +50,7 @@ internal class RebarSymbolsDrawer
     private List<ReinforcementBase> m_ReinforcementBases;
     private List<Drawing> m_SelectedDrawingList;
     private List<PartGroup> m_PartGroups;
-    private List<ReinforcementBase> m_SelectedReinforcements = new List<ReinforcementBase>();
+    private List<ReinforcementBase> m_SelectedReinforcements;
     private List<View> m_SelectedViewList;
     private const string ID_SESSION_BASED_PART_ID = "CS_DR002_PART_ID";
     private const string ID_SESSION_BASED_REBAR_ID = "CS_DR002_REBAR_ID";

@@ -472,6 +472,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 
                 ActualClickedButton = optionButton;
+                rebarCatalog.SelectedReinforcements = new List<Tsd.ReinforcementBase>();
 
                 if (ReadFormSettings() && SaveNoteSettings() && ReadSecondPageSettings() && ReadFirstPageSettings())
                 {
