@@ -250,8 +250,8 @@ namespace DoubleListBoxUserControl
             }
 
             target.Items.Add(this.csLocalization.GetText(Drawings.GetTranslationValue(atType)));
-            string EntryRemove = convert == 4 || convert > 17 && convert < 20 ? "×0" : string.Empty;
-            EntryRemove = convert > 8 && convert < 14 ? "⌀" : EntryRemove;
+            string EntryRemove = convert == 4 || convert > 17 && convert < 20 ? ".0.0.0.0" : string.Empty;
+            EntryRemove = convert > 8 && convert < 14 ? ".0.0.0" : EntryRemove;
             AddItems(convert.ToString() + EntryRemove);
         }
 
