@@ -127,7 +127,8 @@ namespace Tekla.Structures.Model
         public Point MinimumPoint { get { return Bounds(true); } }
         public Point MaximumPoint { get { return Bounds(false); } }
 
-        // Where the line through p1 and p2 meets the surface of the box, ordered from p1 towards p2.
+        // Where the segment from p1 to p2 crosses the surface of the box, ordered from p1 towards p2 (the program
+        // reaches past the solid, 10 beyond its edge, to find the edge a point inside faces).
         public ArrayList Intersect(Point p1, Point p2)
         {
             ArrayList result = new ArrayList();
@@ -146,8 +147,8 @@ namespace Tekla.Structures.Model
                 tMax = Math.Min(tMax, Math.Max(t1, t2));
             }
             if (tMin > tMax + 1e-12) return result;
-            result.Add(FromBox(tMin, a, d));
-            if (tMax - tMin > 1e-12) result.Add(FromBox(tMax, a, d));
+            if (tMin >= -1e-12 && tMin <= 1 + 1e-12) result.Add(FromBox(tMin, a, d));
+            if (tMax - tMin > 1e-12 && tMax >= -1e-12 && tMax <= 1 + 1e-12) result.Add(FromBox(tMax, a, d));
             return result;
         }
 
