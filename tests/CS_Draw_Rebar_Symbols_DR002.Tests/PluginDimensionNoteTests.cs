@@ -104,7 +104,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
         // ---- 8. marking plug-in ----
 
         // Symbols for classes 1-3: the single bar, the group and the set each get the plug-in. Text-property lists:
-        // standard, f1..f4. Mark content: Size, Length ("1#4×0") at the start, Grade ("2") at the end. The form values
+        // standard, f1..f4. Mark content: Size, Length ("1#4.0.0.0.0") at the start, Grade ("2") at the end. The form values
         // below are listed in page order (start, end, length marks); "on" is 0 and "off" 1.
         [Fact]
         public void EveryMarkingValueReachesExactlyOnePluginAttributeOfEachTaggedPlugin()
@@ -130,7 +130,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
 
             object[] formValues =
             {
-                0, "f1", 4, "f2", 2, 3, 11.5, 1, 12.5, 13.5, "1#4×0",
+                0, "f1", 4, "f2", 2, 3, 11.5, 1, 12.5, 13.5, "1#4.0.0.0.0",
                 1, "f3", 5, "f4", 1, 2, 21.5, 1, 22.5, 23.5, "2",
                 0, 2, 3, 6, 1, 31.5, 32.5, 8, 5, "standard", 1
             };
