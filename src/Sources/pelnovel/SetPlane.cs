@@ -38,13 +38,10 @@ namespace pelnovel
         public void Begin(Point origin, Vector axisX, Vector axisY)
         {
             Matrix toGlobal = workPlaneHandler.GetCurrentTransformationPlane().TransformationMatrixToGlobal;
-            Point globalOrigin = toGlobal.Transform(new Point(origin));
-            Point globalX = toGlobal.Transform(new Point(origin.X + axisX.X, origin.Y + axisX.Y, origin.Z + axisX.Z));
-            Point globalY = toGlobal.Transform(new Point(origin.X + axisY.X, origin.Y + axisY.Y, origin.Z + axisY.Z));
-
+            Point globalOrigin = toGlobal.Transform(origin);
             ChangePlane(new TransformationPlane(globalOrigin,
-                                                new Vector(globalX.X - globalOrigin.X, globalX.Y - globalOrigin.Y, globalX.Z - globalOrigin.Z),
-                                                new Vector(globalY.X - globalOrigin.X, globalY.Y - globalOrigin.Y, globalY.Z - globalOrigin.Z)));
+                                                toGlobal.Transform(origin + axisX) - globalOrigin,
+                                                toGlobal.Transform(origin + axisY) - globalOrigin));
         }
 
         /// <summary>
@@ -124,7 +121,7 @@ namespace pelnovel
 
             foreach (Point point in points)
             {
-                Point transformed = toLocal.Transform(toGlobal.Transform(new Point(point)));
+                Point transformed = toLocal.Transform(toGlobal.Transform(point));
                 point.X = transformed.X;
                 point.Y = transformed.Y;
                 point.Z = transformed.Z;
