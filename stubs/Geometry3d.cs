@@ -53,6 +53,7 @@ namespace Tekla.Structures.Geometry3d
         // Radians, 0..PI.
         public double GetAngleBetween(Vector v)
         {
+            if (GetLength() == 0 || v.GetLength() == 0) return 0;
             double c = Dot(v) / (GetLength() * v.GetLength());
             return Math.Acos(Math.Max(-1.0, Math.Min(1.0, c)));
         }

@@ -21,10 +21,15 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
 
         static SingleRebar LBar()
         {
-            var bar = new SingleRebar { Size = "12", Class = 2 };
-            var geometry = new Tekla.Structures.Model.RebarGeometry { Diameter = 12 };
-            geometry.Shape.Points = new ArrayList { new Point(0, 0, 0), new Point(1000, 0, 0), new Point(1000, 500, 0) };
-            geometry.BendingRadiuses = new ArrayList { 24.0 };
+            return Bar(12, 24, new Point(0, 0, 0), new Point(1000, 0, 0), new Point(1000, 500, 0));
+        }
+
+        static SingleRebar Bar(int size, double bendingRadius, params Point[] points)
+        {
+            var bar = new SingleRebar { Size = size.ToString(), Class = 2 };
+            var geometry = new Tekla.Structures.Model.RebarGeometry { Diameter = size };
+            geometry.Shape.Points = new ArrayList(points);
+            geometry.BendingRadiuses = new ArrayList(Enumerable.Repeat(bendingRadius, points.Length - 2).ToArray());
             bar.AddBar(geometry);
             bar.Insert();
             return bar;
@@ -44,6 +49,19 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             Assert.Equal(0, info.BendingYAngles[0], 3);
             Assert.Equal(90, info.BendingYAngles[1], 3);
             Assert.Equal(-90, info.RotationXAngles[1], 3);
+        }
+
+        [Fact]
+        public void RebarInfoMeasuresABarThatStartsVertically()
+        {
+            var flat = new RebarInfo(Bar(16, 40, new Point(0, 0, 0), new Point(0, 600, 0), new Point(400, 600, 0), new Point(400, 0, 0)), 0);
+            var standing = new RebarInfo(Bar(16, 40, new Point(0, 0, 0), new Point(0, 0, 600), new Point(400, 0, 600), new Point(400, 0, 0)), 0);
+            var straight = new RebarInfo(Bar(16, 40, new Point(0, 0, 0), new Point(0, 0, 600)), 0);
+
+            Assert.Equal(new[] { 608.0, 416.0, 608.0 }, flat.Select(s => s.Length));
+            Assert.Equal(flat.Select(s => s.Length), standing.Select(s => s.Length));
+            Assert.All(standing.BendingYAngles.Concat(standing.RotationXAngles), a => Assert.False(double.IsNaN(a)));
+            Assert.Equal(600, straight.Single().Length, 1);
         }
 
         [Fact]
