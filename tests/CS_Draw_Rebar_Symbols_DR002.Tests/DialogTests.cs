@@ -139,27 +139,39 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             form.Close();
         }
 
-        // Job 4: saved settings.
+        // Job 4: saved settings, on every page.
         [Fact]
         public void SavedSettingsLoadBackAndThePanelFileCombosFollowTheirBoxes()
         {
-            MainForm form = Ui.NewForm(() => Files("standard.dim", "a.dim"));
+            MainForm form = Ui.NewForm(() => Files("standard.dim", "a.dim", "a.note"));
             form.Show();
             SaveLoad saveLoad = Ui.Get<SaveLoad>(form, "saveLoad");
-            Scene.SetControl(form, "ComboBox95", 1);
-            Scene.SetControl(form, "ComboBox99", 2);
-            Scene.SetControl(form, "TextBox39", "250");
+            var saved = new object[]
+            {
+                "TextBox1", "11 12", "ComboBox3", "xsteel", "ComboBox4", "5", "ImageListComboBox4", 2,
+                "ComboBox60", "xsteel", "ComboBox59", "7", "ComboBox83", 1, "TextBox31", "40",
+                "ComboBox73", 1, "TextBox27", "3", "ComboBox72", "a", "ImageListComboBox44", 2,
+                "ComboBox95", 1, "ComboBox99", 2, "TextBox39", "250"
+            };
+            for (int i = 0; i < saved.Length; i += 2) Scene.SetControl(form, (string)saved[i], saved[i + 1]);
             Choose(form, "ComboBox96", 1);
             Assert.Equal("a", Ui.Get<TextBox>(form, "TextBox59").Text);
             saveLoad.Save("mine");
 
-            Scene.SetControl(form, "ComboBox99", 0);
-            Scene.SetControl(form, "TextBox39", "0");
+            for (int i = 0; i < saved.Length; i += 2)
+            {
+                Control c = Ui.Get<Control>(form, (string)saved[i]);
+                if (c is ComboBox) ((ComboBox)c).SelectedIndex = saved[i + 1] is int ? 0 : -1;
+                else c.Text = "";
+            }
             Choose(form, "ComboBox96", 0);
             saveLoad.Load("mine");
 
-            Assert.Equal(2, Ui.Get<ComboBox>(form, "ComboBox99").SelectedIndex);
-            Assert.Equal("250", Ui.Get<TextBox>(form, "TextBox39").Text);
+            for (int i = 0; i < saved.Length; i += 2)
+            {
+                Control c = Ui.Get<Control>(form, (string)saved[i]);
+                Assert.Equal(saved[i + 1].ToString(), saved[i + 1] is int ? ((ComboBox)c).SelectedIndex.ToString() : c.Text);
+            }
             Assert.Equal("a", Ui.Get<ComboBox>(form, "ComboBox96").Text);
             form.Close();
         }
