@@ -136,7 +136,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             MainForm form = Ui.NewForm();
 
             Assert.Equal(refused, Refused(form, textBox, key));
-            form.Close();
+            form.Dispose();
         }
 
         // Job 4: saved settings, on every page.
@@ -189,7 +189,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             Choose(form, combo, Ui.Get<ComboBox>(form, combo).Items.IndexOf("a"));
 
             Assert.Equal("a", Ui.Get<TextBox>(form, box).Text);
-            form.Close();
+            form.Dispose();
         }
 
         // Settings saved while no file was chosen, loaded after the user chose one: the combo falls back to

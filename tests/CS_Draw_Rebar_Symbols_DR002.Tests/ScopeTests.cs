@@ -15,9 +15,15 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
     // Issue 5, jobs 1-4, 11, 13, 14: what each button processes, what it deletes first, how it tags, commits and
     // restores, and its error messages. Symbols by class (classes 1 and 2: the single rebar and the rebar group) are
     // the thing made.
-    public class ScopeTests
+    public class ScopeTests : IDisposable
     {
         const string PartId = "CS_DR002_PART_ID", RebarId = "CS_DR002_REBAR_ID";
+
+        // Each test closes the window it opened.
+        public void Dispose()
+        {
+            foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList()) form.Close();
+        }
 
         [Fact]
         public void SelectedPartsHaveTheirReinforcementProcessedInTheViewWhereTheyAreSelected()
