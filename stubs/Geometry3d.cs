@@ -53,8 +53,9 @@ namespace Tekla.Structures.Geometry3d
         // Radians, 0..PI.
         public double GetAngleBetween(Vector v)
         {
-            if (GetLength() == 0 || v.GetLength() == 0) return 0;
-            double c = Dot(v) / (GetLength() * v.GetLength());
+            double lengths = GetLength() * v.GetLength();
+            if (lengths == 0) return 0;
+            double c = Dot(v) / lengths;
             return Math.Acos(Math.Max(-1.0, Math.Min(1.0, c)));
         }
 
