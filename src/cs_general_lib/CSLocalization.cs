@@ -87,12 +87,12 @@ namespace pelnovel
             string localized = text;
             if (text != string.Empty)
             {
-	            if (_ApplicationStrings.ContainsKey(text) && _ApplicationStrings[text].ContainsKey(_Language))
-		            localized = _ApplicationStrings[text][_Language];
-	            else if (_DotNetStrings.ContainsKey(text) && _DotNetStrings[text].ContainsKey(_Language))
-		            localized = _DotNetStrings[text][_Language];
-	            else if (_CommonStrings.ContainsKey(text) && _CommonStrings[text].ContainsKey(_Language))
-		            localized = _CommonStrings[text][_Language];
+	            if (_ApplicationStrings.ContainsKey(_Language) && _ApplicationStrings[_Language].ContainsKey(text))
+		            localized = _ApplicationStrings[_Language][text];
+	            else if (_DotNetStrings.ContainsKey(_Language) && _DotNetStrings[_Language].ContainsKey(text))
+		            localized = _DotNetStrings[_Language][text];
+	            else if (_CommonStrings.ContainsKey(_Language) && _CommonStrings[_Language].ContainsKey(text))
+		            localized = _CommonStrings[_Language][text];
 	            else
 	            {
                     try
@@ -139,7 +139,8 @@ namespace pelnovel
 	            Localize(childControl);
 
             if (control.ContextMenu != null)
-	            LocalizeCommon(control.ContextMenu);
+	            foreach (MenuItem item in control.ContextMenu.MenuItems)
+		            Localize(item);
 
             if (control.ContextMenuStrip != null)
 	            LocalizeCommon(control.ContextMenuStrip);
@@ -173,7 +174,7 @@ namespace pelnovel
         string ReadSetting(string input, string[] settings)
         {
             var key = input;
-            var rule = settings.FirstOrDefault(s => s.Trim().StartsWith("XS: " + key));
+            var rule = settings.FirstOrDefault(s => s.Split('=')[0].Trim() == "XS: " + key);
 
             if (rule != null)
             {
@@ -343,7 +344,7 @@ namespace pelnovel
 
 			_ProgramSettins = Path.Combine(_ProgramSettins, COMMON_STRINGS_FOLDER_NAME, Path.GetFileNameWithoutExtension(file));
 
-			string assemblyDir      = Path.GetDirectoryName(new StackTrace().GetFrame(1).GetMethod().DeclaringType.Assembly.Location);
+			string assemblyDir      = Path.GetDirectoryName(new StackTrace().GetFrame(2).GetMethod().DeclaringType.Assembly.Location);
 			_StringsFileApp = new FileInfo(Path.Combine(assemblyDir, file));
 			if (_StringsFileApp.Exists)
 			{
@@ -423,7 +424,7 @@ namespace pelnovel
 			public StringTable()
 			{
 				_TextFile = null;
-				_RegexString = new Regex(@"(?<="").+(?="")");
+				_RegexString = new Regex(@"(?<="").+?(?="")");
 				_RegexLocalizedString = new Regex(@"(?<=\][ \t\:]+\"").+(?=\"")");
 				_RegexLang = new Regex(@"\[[:a-zA-Z0-9-?_ ]+\]");
 			}
@@ -432,7 +433,7 @@ namespace pelnovel
 	        {
 		        string strResult = Regex.Replace(input, @"((:[1-9])|(:\d\d))\?", match =>
 		        {
-			        string group = match.Groups["replace"].Value;
+			        string group = match.Value;
 			        switch (group)
 			        {
 				        case BitConvert.TAIL_COUNTERCLOCKWISE:
@@ -480,7 +481,7 @@ namespace pelnovel
 	        string FindLanguage(string input)
 			{
 				var language = _RegexLang.Match(input);
-				return language.Groups[0].Value;
+				return language.Groups[0].Value.Trim('[', ']');
 			}
 
 			/// <summary>
@@ -504,7 +505,7 @@ namespace pelnovel
 					        var enlish = _RegexString.Match(end);
 					        var localized = _RegexLocalizedString.Match(end);
 					        original = enlish.Groups[0].Value.Replace(@"""""", string.Empty);
-					        localizedString = localized.Groups[1].Value;
+					        localizedString = localized.Groups[0].Value;
 				        }
 				        catch
 				        {
@@ -515,7 +516,8 @@ namespace pelnovel
 				        if (original == string.Empty)
 					        continue;
 
-				        translations.Add(original, ReadString(localizedString));
+				        if (!translations.ContainsKey(original))
+					        translations.Add(original, ReadString(localizedString));
 			        }
 		        }
 	        }

@@ -37,5 +37,27 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             Assert.Empty(Ui.Messages);
             form.Close();
         }
+
+        // The window's texts come from its strings file in the host's strings folder, in the host's language.
+        [Fact]
+        public void TheWindowSpeaksTheHostsLanguageFromItsStringsFile()
+        {
+            MainForm form = Ui.NewForm(() =>
+            {
+                StandInHost.Options["XS_LANGUAGE"] = "GERMAN";
+                File.WriteAllLines(Path.Combine(StandInHost.Options["XS_PROGRAM_DEFAULT_DIR"], "DotAppsStrings", StringTable.GetString(33173)), new[]
+                {
+                    "GROUP [ENGLISH]", "ELEMENT \"11_TEXT10\" [ENGLISH]: \"Select the rebars\"", "END_GROUP",
+                    "GROUP [GERMAN]", "ELEMENT \"11_TEXT10\" [GERMAN]: \"Bewehrung w\u00e4hlen\"", "END_GROUP",
+                });
+            });
+            form.Show();
+            Scene.Build();
+
+            Scene.Press(form, "Button4");
+
+            Assert.Equal(new[] { "Bewehrung w\u00e4hlen" }, Ui.Messages);
+            form.Close();
+        }
     }
 }
