@@ -232,8 +232,11 @@ class ReinforcementCache
             id = ids.FirstOrDefault();
             if (id != null) {
                 data = new ReinforcementGroup2();
-                data.Identifiers.Add(id);
-                data.Reinforcements.Add(GetBars(id));
+                foreach (Identifier groupId in ids)
+                {
+                    data.Identifiers.Add(groupId);
+                    data.Reinforcements.Add(GetBars(groupId));
+                }
             }
         }
         return data ;

@@ -189,12 +189,14 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 if (!invertVector)
                 {
                     positions.Add(percent);
-                    positions.Add(percent + 1);
+                    if (percent + 1 <= numberOfRebars)
+                        positions.Add(percent + 1);
                 }
                 else
                 {
                     percent = numberOfRebars - percent;
-                    positions.Add(percent - 1);
+                    if (percent - 1 >= 0)
+                        positions.Add(percent - 1);
                     positions.Add(percent);
                 }
             }
@@ -234,8 +236,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             if (rebarSet != null)
             {
                 var enumerator = rebarSet.GetReinforcements();
-                enumerator.MoveNext();
-                var current = (enumerator.Current as SingleRebar).GetRebarGeometries(withHooks);
+                var first = enumerator.MoveNext() ? enumerator.Current as SingleRebar : null;
+                var current = first != null ? first.GetRebarGeometries(withHooks) : new System.Collections.ArrayList();
 
                 foreach (RebarGeometry rebarGeometry in current)
                 {

@@ -167,7 +167,7 @@ internal class RebarSymbolsDrawer
 
             var theView = reinforcementBase.GetView() as View;
 
-            if (viewList.Contains(theView))
+            if (viewList.Any(v => v.IsSameDatabaseObject(theView)))
                 continue;
 
             viewList.Add(theView);
@@ -564,7 +564,7 @@ internal class RebarSymbolsDrawer
         var distMax = Double.MinValue;
         int pointIndex = index1;
 
-        for (int i = index1; i < index2; i++)
+        for (int i = index1; i <= index2; i++)
         {
             var distanceBetwwenStartplustEndPoints = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(pList[i][0], pList[i][pList[i].Count - 1]);
             if (Compare.GT(distanceBetwwenStartplustEndPoints, distMax))
@@ -847,9 +847,9 @@ internal class RebarSymbolsDrawer
 
         if (Compare.GT(0, number)) isNegativeValue = true;
 
-        DrawingObjectEnumerator objs = straightDimensionSet.GetObjects();
+        DrawingObjectEnumerator objs = straightDimensionSet != null ? straightDimensionSet.GetObjects() : null;
         bool notFound = true;
-        while (objs.MoveNext() && notFound)
+        while (objs != null && objs.MoveNext() && notFound)
         {
             if (objs.Current is StraightDimension)
             {
@@ -858,7 +858,7 @@ internal class RebarSymbolsDrawer
             }
         }
 
-        measure = _DimSet.Value.GetUnformattedString();
+        measure = _DimSet != null ? _DimSet.Value.GetUnformattedString() : string.Empty;
 
         if (measure.Length > 4)
         {
@@ -885,7 +885,8 @@ internal class RebarSymbolsDrawer
             }
         }
 
-        straightDimensionSet.Delete();
+        if (straightDimensionSet != null)
+            straightDimensionSet.Delete();
         if (_DimSet != null)
             _DimSet.Delete();
 

@@ -318,6 +318,8 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		}
 		catch
 		{
+			setPlane.End();
+			throw;
 		}
 		setPlane.End();
 		if (useJustification)

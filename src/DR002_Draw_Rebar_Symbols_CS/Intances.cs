@@ -247,7 +247,7 @@ class RebarNoteDrawer : RebarSymbolBase
         if (longitudinalVisibility == VisibilityTypes.Customized)
         {
             List<Point> customPath = drawingContext.BuildOffsetPoints(inMeshInfo.Paths, longitudinalFirst, longitudinalFirst + longitudinalCount - 1,
-                drawingMesh.ReinforcementCustomPositionCrossing, rebarMesh.StartPoint, rebarMesh.EndPoint, true);
+                drawingMesh.ReinforcementCustomPositionLongitudinal, rebarMesh.StartPoint, rebarMesh.EndPoint, true);
             inMeshInfo.Paths.Add(customPath);
             DrawNotesOnPath(inView, drawingContext.ReinforcementBases[inMeshInfo.SetNumber], inMeshInfo, inMeshInfo.Paths.Count - 1, longitudinalSize, representation);
         }
@@ -257,7 +257,7 @@ class RebarNoteDrawer : RebarSymbolBase
         if (crossVisibility == VisibilityTypes.Customized)
         {
             List<Point> customPath = drawingContext.BuildOffsetPoints(inMeshInfo.Paths, crossFirst, crossFirst + crossCount - 1,
-                drawingMesh.ReinforcementCustomPositionLongitudinal, rebarMesh.StartPoint, rebarMesh.EndPoint, false);
+                drawingMesh.ReinforcementCustomPositionCrossing, rebarMesh.StartPoint, rebarMesh.EndPoint, false);
             inMeshInfo.Paths.Add(customPath);
             DrawNotesOnPath(inView, drawingContext.ReinforcementBases[inMeshInfo.SetNumber], inMeshInfo, inMeshInfo.Paths.Count - 1, crossSize, representation);
         }

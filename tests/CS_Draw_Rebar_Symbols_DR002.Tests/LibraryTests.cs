@@ -49,6 +49,10 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             Assert.Equal(0, info.BendingYAngles[0], 3);
             Assert.Equal(90, info.BendingYAngles[1], 3);
             Assert.Equal(-90, info.RotationXAngles[1], 3);
+
+            // The same bar turned a quarter about Z (first leg along +Y) reads the same.
+            var turned = new RebarInfo(Bar(12, 24, new Point(0, 0, 0), new Point(0, 1000, 0), new Point(-500, 1000, 0)), 0);
+            Assert.Equal(new[] { 0.0, 90, -90 }, new[] { turned.BendingYAngles[0], turned.BendingYAngles[1], turned.RotationXAngles[1] }.Select(a => System.Math.Round(a, 3)));
         }
 
         [Fact]

@@ -329,6 +329,24 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             form.Close();
         }
 
+        // The customized bars of a mesh (class 6) get their notes (beyond the ends, centred) at their own custom positions:
+        // the longitudinal bar at y 1750 (x 50..2950), the crossing bar at x 1750 (y 1600..2000).
+        [Fact]
+        public void TheCustomizedBarsOfAMeshGetNotesAtTheirOwnCustomPositions()
+        {
+            MainForm form = Ui.NewForm(NoteFiles());
+            form.Show();
+            Scene scene = Scene.Build();
+            SetControls(form, "ComboBox73", 2, NoteRows[0][0], "6", NoteRows[0][1], 3, NoteRows[0][2], 0, NoteRows[0][3], 3, NoteRows[0][4], 1);
+            scene.AddCustomizedMesh(ReinforcementBase.ReinforcementRepresentationTypes.SingleLine);
+            scene.Select(scene.DrawingPart);
+
+            Scene.Press(form, "Button1");
+
+            Assert.Equal(new[] { "10,1750", "1750,1570", "1750,2030", "2990,1750" }, scene.All<Mark>().Select(m => XY(m.InsertionPoint)).OrderBy(t => t, StringComparer.Ordinal));
+            form.Close();
+        }
+
         // The single bar runs from x 50 to x 2950 along y 100. Both notes take the same position; "in" = the mark lies
         // over the bar, from the end inwards, "out" = beyond the end; +1 above the bar, -1 below it, 0 centred on it.
         [Theory]

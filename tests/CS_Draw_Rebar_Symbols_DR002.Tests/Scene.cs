@@ -70,6 +70,23 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             bar.AddBar(geometry);
         }
 
+        // A mesh of class 6, five longitudinal bars y = 1700..1900 (along X) and three crossing bars x = 1000..2000,
+        // shown with both kinds customized: longitudinal at 1/4 across them, crossing at 3/4.
+        public ReinforcementMesh AddCustomizedMesh(ReinforcementBase.ReinforcementRepresentationTypes representation)
+        {
+            var mesh = new RebarMesh { LongitudinalSize = "10", CrossSize = "10", StartPoint = new Point(50, 1700, 170), EndPoint = new Point(2950, 1700, 170), Class = 6, Father = Part };
+            for (int i = 0; i < 5; i++) AddBar(mesh, 10, new Point(50, 1700 + 50 * i, 170), new Point(2950, 1700 + 50 * i, 170));
+            for (int i = 0; i < 3; i++) AddBar(mesh, 10, new Point(1000 + 500 * i, 1600, 170), new Point(1000 + 500 * i, 2000, 170));
+            mesh.Insert();
+            var shown = (ReinforcementMesh)View.Show(mesh);
+            shown.Attributes.ReinforcementRepresentation = representation;
+            shown.Attributes.MeshReinforcementVisibilityLongitudinal = shown.Attributes.MeshReinforcementVisibilityCrossing = ReinforcementBase.ReinforcementVisibilityTypes.Customized;
+            shown.ReinforcementCustomPositionLongitudinal = 0.25;
+            shown.ReinforcementCustomPositionCrossing = 0.75;
+            shown.Modify();
+            return shown;
+        }
+
         public T[] All<T>() where T : DrawingObject
         {
             return Drawing.GetSheet().GetAllObjects(typeof(T)).Cast<T>().ToArray();

@@ -99,6 +99,12 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             ClassRow(form, 1, "2", 12, 2, "6");
             ClassRow(form, 2, " 3 ", 13, 3, "7");
             ClassRow(form, 3, "4  5", 14, 4, "8");
+            // A rebar set of class 3 that the view does not show gets none.
+            var hidden = new TSM.RebarSet();
+            hidden.Insert();
+            var member = new TSM.SingleRebar { Size = "10", Set = hidden, Class = 3, Father = scene.Part };
+            member.AddBar(new TSM.RebarGeometry { Diameter = 10, Shape = { Points = new ArrayList { new Point(100, 1800, 170), new Point(2900, 1800, 170) } } });
+            member.Insert();
 
             // Right-top by default: 3/4 along the segment, off the bar by height/2 x scale 20 + half the bar size.
             Assert.Equal(Sorted(
@@ -151,6 +157,19 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             shown.Modify();
 
             Assert.Equal(barsY.Select(y => (double)y), Press(form, scene).Select(s => s.InsertionPoint.Y).OrderBy(y => y));
+            form.Close();
+        }
+
+        [Fact]
+        public void TheCustomizedBarsOfAMeshGetSymbolsAtTheirOwnCustomPositions()
+        {
+            Scene scene;
+            MainForm form = Open(out scene);
+            ClassRow(form, 0, "6", 11);
+            Set(form, "ImageListComboBox4", 4);
+            scene.AddCustomizedMesh(ReinforcementBase.ReinforcementRepresentationTypes.Symbol);
+
+            Assert.Equal(new[] { "1500,1750", "1750,1800" }, Press(form, scene).Select(s => s.InsertionPoint.X + "," + s.InsertionPoint.Y).OrderBy(t => t));
             form.Close();
         }
 

@@ -522,7 +522,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                     }
 
 
-                    if (isSelectedRebarSame && symbolPositionIndex[0] >= 0 && symbolPositionIndex[1] >= 0)
+                    if (rebarNumber >= 0 && isSelectedRebarSame && symbolPositionIndex[0] >= 0 && symbolPositionIndex[1] >= 0)
                     {
                         List<List<Point>> pointList = this.drawingContext.GetRebarPolylines(rebarSetEnum.Current as Reinforcement, true);
                         this.SelectedMeshes.Add(new RebarSetInfo(rebarSet, symbolPositionIndex, rebarNumber, pointList));
@@ -1186,7 +1186,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.Customized
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointLongitudinal, startingPointLongitudinal + num_L - 1, currentRebarReinforcement.ReinforcementCustomPositionCrossing, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, true);
+            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointLongitudinal, startingPointLongitudinal + num_L - 1, currentRebarReinforcement.ReinforcementCustomPositionLongitudinal, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, true);
 
             dataRebarExtension.Paths.Add(pointList);
 
@@ -1241,7 +1241,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.Customized
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointCross, startingPointCross + num_C - 1, currentRebarReinforcement.ReinforcementCustomPositionLongitudinal, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, false);
+            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointCross, startingPointCross + num_C - 1, currentRebarReinforcement.ReinforcementCustomPositionCrossing, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, false);
 
             dataRebarExtension.Paths.Add(pointList);
 

@@ -1004,7 +1004,7 @@ namespace pelnovel
 
             Vector firstDirection = new Vector(realPoints[1] - realPoints[0]);
             firstDirection.Z = 0;
-            Matrix rotation = MatrixFactory.Rotate(-(firstDirection.GetAngleBetween(new Vector(1, 0, 0)) * Constants.RAD_TO_DEG * Constants.DEG_TO_RAD), new Vector(0, 0, 1000));
+            Matrix rotation = MatrixFactory.Rotate((Compare.LT(firstDirection.Y, 0) ? -1 : 1) * (firstDirection.GetAngleBetween(new Vector(1, 0, 0)) * Constants.RAD_TO_DEG * Constants.DEG_TO_RAD), new Vector(0, 0, 1000));
             TSG.Point yPoint = rotation.Transform(new TSG.Point(0, 0, 0) + new Vector(0, 1000, 0));
             TSG.Point xPoint = rotation.Transform(new TSG.Point(0, 0, 0) + new Vector(1000, 0, 0));
             Vector axisY = new Vector(yPoint - new TSG.Point(0, 0, 0));

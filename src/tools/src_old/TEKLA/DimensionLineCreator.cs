@@ -234,7 +234,7 @@ internal class DimensionLineCreator
                         double val = Geo.GetDistanceBeetveenTwoPoints2D(array[0], array[1]) * (this.spacingPercent / 100.0);
                         if (Compare.LT(Math.Abs(val), 200.0))
                         {
-                            val = 200.0;
+                            val = val < 0.0 ? -200.0 : 200.0;
                         }
                         array[0] = Geo.MovePointOnLine(array[0], array[1], this.DimensionOffset);
                         array[1] = Geo.MovePointOnLine(array[0], array[1], val);
@@ -484,6 +484,9 @@ internal class DimensionLineCreator
             Part part = (Tools.GetModelRebarFather(rebarSet) as Part);
             Solid solid = part.GetSolid();
             reinforcementBase = reinforcement;
+            SingleRebar firstRebar = Tools.GetFirstRebarFromRebarSet(rebarSet);
+            if (firstRebar != null)
+                arrayList = firstRebar.GetRebarGeometries(false);
         }
         else if (rebar is RebarGroup)
         {
@@ -659,7 +662,7 @@ internal class DimensionLineCreator
     {
         double num = double.MinValue;
         int result = firstIndex;
-        for (int i = firstIndex; i < lastIndex; i++)
+        for (int i = firstIndex; i <= lastIndex; i++)
         {
             Point point = rebarPoints[i][0];
             Point point2 = rebarPoints[i][rebarPoints[i].Count - 1];
