@@ -233,6 +233,7 @@ namespace DoubleListBoxUserControl
                     SymbolDialog symboldlg = new SymbolDialog(this.csLocalization);
                     dlgresult = symboldlg.ShowDialog(this);
                     txt = symboldlg.GetText();
+                    symboldlg.Dispose();
                 }
                 else
                 {
@@ -240,6 +241,7 @@ namespace DoubleListBoxUserControl
                     udd.Text = atType == DrawingMark.AttributeTypes.UDA ? this.csLocalization.GetText("Show User defined Attribute") : this.csLocalization.GetText(Drawings.GetTranslationValue(atType));
                     dlgresult = udd.ShowDialog(this);
                     txt = udd.GetText();
+                    udd.Dispose();
                 }
                 if (dlgresult == DialogResult.OK && txt != string.Empty)
                 {

@@ -220,6 +220,27 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             form.Close();
         }
 
+        // A colour combo left without a choice (class row 1, layer 1) leaves the symbol's colour as it is.
+        [Theory]
+        [InlineData(false, "ImageListComboBox2")]
+        [InlineData(true, "ImageListComboBox36")]
+        public void AColourLeftWithoutAChoiceStillGivesTheSymbol(bool byLayer, string colour)
+        {
+            Scene scene;
+            MainForm form = Open(out scene);
+            ClassRow(form, 0, "1", 11);
+            if (byLayer)
+            {
+                Set(form, "ComboBox2", 1);
+                LayerRows(form, "40", "", "", "", "", "", "", "");
+            }
+            Set(form, colour, -1);
+
+            Assert.Contains(byLayer ? 21 : 11, Press(form, scene).Select(s => s.SymbolInfo.SymbolIndex));
+            Assert.Empty(Ui.Messages);
+            form.Close();
+        }
+
         // ---- 6. symbols by layer ----
 
         static void LayerRows(MainForm form, params string[] thicknesses)

@@ -497,7 +497,14 @@ namespace CS_Draw_Rebar_Symbols_DR002
                             break;
                     }
                 }
-
+            }
+            catch (Exception)
+            {
+                setStructureCoordSystem.End();
+                throw;
+            }
+            finally
+            {
                 Button4.Enabled = true;
                 Button5.Enabled = true;
                 Button3.Enabled = true;
@@ -505,11 +512,6 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 Button2.Enabled = true;
 
                 this.Cursor = System.Windows.Forms.Cursors.Default;
-            }
-            catch (Exception ex)
-            {
-                setStructureCoordSystem.End();
-                throw ex;
             }
 
             setStructureCoordSystem.End();

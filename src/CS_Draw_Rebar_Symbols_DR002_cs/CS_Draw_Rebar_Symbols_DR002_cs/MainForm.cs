@@ -49,7 +49,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 				for (int i = 0; i < _colorCodes.Length; i++)
 				{
 					int idx = Array.FindIndex(_drawingColorNames, color => color.Equals("DC" + _colorCodes[i]));
-					if (Enum.IsDefined(typeof(Tekla.Structures.Drawing.DrawingColors), _drawingColors.GetValue(idx)))
+					if (idx >= 0 && Enum.IsDefined(typeof(Tekla.Structures.Drawing.DrawingColors), _drawingColors.GetValue(idx)))
 					{
 						configuration.SymbolSettings[i].Color = (Tekla.Structures.Drawing.DrawingColors)_drawingColors.GetValue(idx);
 					}
@@ -205,7 +205,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 				for (int i = 0; i < _colorCodes.Length; i++)
 				{
 					int idx = Array.FindIndex(_drawingColorNames, color => color.Equals("DC" + _colorCodes[i]));
-					if (Enum.IsDefined(typeof(Tekla.Structures.Drawing.DrawingColors), _drawingColors.GetValue(idx)))
+					if (idx >= 0 && Enum.IsDefined(typeof(Tekla.Structures.Drawing.DrawingColors), _drawingColors.GetValue(idx)))
 					{
 						configuration.SymbolSettings[i].Color = (Tekla.Structures.Drawing.DrawingColors)_drawingColors.GetValue(idx);
 					}
