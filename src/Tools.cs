@@ -235,8 +235,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             if (rebarSet != null)
             {
-                var enumerator = rebarSet.GetReinforcements();
-                var first = enumerator.MoveNext() ? enumerator.Current as SingleRebar : null;
+                var first = GetFirstRebarFromRebarSet(rebarSet);
                 var current = first != null ? first.GetRebarGeometries(withHooks) : new System.Collections.ArrayList();
 
                 foreach (RebarGeometry rebarGeometry in current)
