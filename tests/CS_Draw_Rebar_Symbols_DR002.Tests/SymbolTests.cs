@@ -297,7 +297,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             StandInHost.MacroAnswers["CS_DR002_ModifyMesh.cs"] = () =>
             {
                 selectedForMacro = new DrawingHandler().GetDrawingObjectSelector().GetSelected().Cast<DrawingObject>().ToArray();
-                EventWaitHandle.OpenExisting("CS_DR002_DRAW_REBAR_SYMBOLS_MACRO").Set();
+                using (var done = EventWaitHandle.OpenExisting("CS_DR002_DRAW_REBAR_SYMBOLS_MACRO")) done.Set();
             };
             ClassRow(form, 0, "1", 11);
             ClassRow(form, 1, "2", 12);
@@ -338,7 +338,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             {
                 during = File.ReadAllText(sbl);
                 backupDuring = File.Exists(backup) ? File.ReadAllText(backup) : null;
-                EventWaitHandle.OpenExisting("CS_DR002_DRAW_REBAR_SYMBOLS_MACRO").Set();
+                using (var done = EventWaitHandle.OpenExisting("CS_DR002_DRAW_REBAR_SYMBOLS_MACRO")) done.Set();
             };
             ClassRow(form, 3, "4", 14);
             Set(form, "ComboBox8", "grid");

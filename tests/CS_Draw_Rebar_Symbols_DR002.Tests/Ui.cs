@@ -42,6 +42,10 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
         public static MainForm NewForm(Action setUp = null)
         {
             Install();
+            // The last test's windows are finalized here, while nothing draws: libgdiplus is not safe to free from the
+            // finalizer thread while this one paints.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Messages.Clear();
             StandInHost.Reset();
             File.WriteAllText(Path.Combine(StandInHost.Options["XS_SYMBOLS_FOLDER"], "xsteel.sym"), "");
