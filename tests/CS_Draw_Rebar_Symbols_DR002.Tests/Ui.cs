@@ -42,8 +42,8 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
         public static MainForm NewForm(Action setUp = null)
         {
             Install();
-            // The last test's windows are finalized here, while nothing draws: libgdiplus is not safe to free from the
-            // finalizer thread while this one paints.
+            // The last test's windows are finalized here, while nothing draws, and not on the finalizer thread while
+            // the next window paints (the native aborts seen under Mono come from libgdiplus frees on that thread).
             GC.Collect();
             GC.WaitForPendingFinalizers();
             Messages.Clear();
