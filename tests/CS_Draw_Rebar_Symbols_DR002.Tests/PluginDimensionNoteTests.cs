@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using DoubleListBoxUserControl;
 using Tekla.Structures;
@@ -52,12 +51,6 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
                 Scene.SetControl(form, (string)controlThenValue[i], controlThenValue[i + 1]);
         }
 
-        // The completion signal a host macro gives.
-        static void MacroDone()
-        {
-            using (var done = EventWaitHandle.OpenExisting(StringTable.GetString(32875))) done.Set();
-        }
-
         static List<DrawingObject> Selected()
         {
             return new DrawingHandler().GetDrawingObjectSelector().GetSelected().Cast<DrawingObject>().ToList();
@@ -76,7 +69,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
                     line = new StraightDimension(scene.View, new Point(1500, 300, 0), new Point(1500, 500, 0), new Vector(1, 0, 0), 50, null);
                     line.Insert();
                 }
-                MacroDone();
+                Ui.MacroDone();
             };
             return () => line;
         }
@@ -159,7 +152,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             Scene scene = Scene.Build();
             Func<StraightDimension> distributionLine = DistributionLineAnswer(scene);
             List<DrawingObject> selectedForModify = null;
-            StandInHost.MacroAnswers[StringTable.GetString(34586)] = () => { selectedForModify = Selected(); MacroDone(); };
+            StandInHost.MacroAnswers[StringTable.GetString(34586)] = () => { selectedForModify = Selected(); Ui.MacroDone(); };
             scene.Select(scene.DrawingPart);
 
             Scene.Press(form, "Button1");

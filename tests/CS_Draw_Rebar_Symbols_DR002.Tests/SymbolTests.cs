@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Tekla.Structures;
 using Tekla.Structures.Drawing;
 using Tekla.Structures.Geometry3d;
@@ -297,7 +296,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             StandInHost.MacroAnswers["CS_DR002_ModifyMesh.cs"] = () =>
             {
                 selectedForMacro = new DrawingHandler().GetDrawingObjectSelector().GetSelected().Cast<DrawingObject>().ToArray();
-                using (var done = EventWaitHandle.OpenExisting("CS_DR002_DRAW_REBAR_SYMBOLS_MACRO")) done.Set();
+                Ui.MacroDone();
             };
             ClassRow(form, 0, "1", 11);
             ClassRow(form, 1, "2", 12);
@@ -338,7 +337,7 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             {
                 during = File.ReadAllText(sbl);
                 backupDuring = File.Exists(backup) ? File.ReadAllText(backup) : null;
-                using (var done = EventWaitHandle.OpenExisting("CS_DR002_DRAW_REBAR_SYMBOLS_MACRO")) done.Set();
+                Ui.MacroDone();
             };
             ClassRow(form, 3, "4", 14);
             Set(form, "ComboBox8", "grid");

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Tekla.Structures;
 
@@ -51,6 +52,12 @@ namespace CS_Draw_Rebar_Symbols_DR002.Tests
             File.WriteAllText(Path.Combine(StandInHost.Options["XS_SYMBOLS_FOLDER"], "xsteel.sym"), "");
             if (setUp != null) setUp();
             return new MainForm();
+        }
+
+        // The completion signal a host macro gives.
+        public static void MacroDone()
+        {
+            using (var done = EventWaitHandle.OpenExisting(StringTable.GetString(32875))) done.Set();
         }
 
         public static T Get<T>(object owner, string field) where T : class
