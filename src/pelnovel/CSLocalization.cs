@@ -34,7 +34,7 @@ namespace pelnovel
         /// This dictionary maps a type of the control to localization function.
         /// </summary>
         private readonly Dictionary<Type, LocalizerAction> _LocalizationDictionary = new Dictionary<Type, LocalizerAction>();
-        private string _ProgramSettins;
+        private string _ProgramDirectory;
         private StringTable  _ApplicationStrings;
         private StringTable  _CommonStrings;
         private FileInfo _StringsFileApp;
@@ -112,7 +112,7 @@ namespace pelnovel
         public string GetText(string text, string textEnglish)
         {
 	        var localized = GetText(text);
-	        if (localized.StartsWith("albl_"))
+	        if (localized.StartsWith(LOCALIZATION_TAG_DEFAULT))
 				localized = textEnglish;
 
 	        return localized;
@@ -130,8 +130,8 @@ namespace pelnovel
             Form form = control as Form;
             if (form != null)
             {
-	            if ((control as Form).Menu != null)
-		            foreach (MenuItem item in (control as Form).Menu.MenuItems)
+	            if (form.Menu != null)
+		            foreach (MenuItem item in form.Menu.MenuItems)
 			            Localize(item);
             }
 
@@ -156,11 +156,11 @@ namespace pelnovel
             LocalizeCommon(menuItem);
         }
 
-        private bool IsComponentDialog(Control e)
+        private bool IsComponentDialog(Control control)
         {
 	        PropertyInfo property = typeof (Component).GetProperty("IsNotComponentDialog", BindingFlags.Instance | BindingFlags.NonPublic);
 	        if (property != null)
-	            return e != null && (bool) property.GetValue(e, null);
+	            return control != null && (bool) property.GetValue(control, null);
 
 	        return false;
         }
@@ -168,12 +168,11 @@ namespace pelnovel
         /// <summary>
         /// Finds a setting value in the set of settings
         /// </summary>
-        /// <param name="input"></param>
+        /// <param name="key"></param>
         /// <param name="settings"></param>
         /// <returns></returns>
-        string ReadSetting(string input, string[] settings)
+        string ReadSetting(string key, string[] settings)
         {
-            var key = input;
             var rule = settings.FirstOrDefault(s => s.Split('=')[0].Trim() == "XS: " + key);
 
             if (rule != null)
@@ -209,7 +208,7 @@ namespace pelnovel
             string	str = text;
             if (text != null)
             {
-                bool tag = text.StartsWith("albl_");
+                bool tag = text.StartsWith(LOCALIZATION_TAG_DEFAULT);
                 if (tag && _Language != null)
                 {
                     if (!StringComparer.OrdinalIgnoreCase.Equals(_Language, "English"))
@@ -268,7 +267,7 @@ namespace pelnovel
 		/// </summary>
 		void RegisterLocalizationFunctions()
 		{
-			RegisterLocalizationFunction(new ControlLocalizers.PropertyLocalizer(PropertyNameText).Localize2, typeof(Button), typeof(CheckBox), typeof(Form), typeof(GroupBox), typeof(Label), typeof(MenuItem), typeof(BindableRadioButton), typeof(RadioButton), typeof(TextBox), typeof(TabPage));
+			RegisterLocalizationFunction(new ControlLocalizers.PropertyLocalizer(PropertyNameText).Localize, typeof(Button), typeof(CheckBox), typeof(Form), typeof(GroupBox), typeof(Label), typeof(MenuItem), typeof(BindableRadioButton), typeof(RadioButton), typeof(TextBox), typeof(TabPage));
 			RegisterLocalizationFunction(ControlLocalizers.LocalizeDataGrid, typeof(DataGridView));
 			RegisterLocalizationFunction(ControlLocalizers.LocalizeImageListCombo, typeof(ImageListComboBox));
 			RegisterLocalizationFunction(ControlLocalizers.LocalizeListControls, typeof(CheckedListBox), typeof(ComboBox), typeof(ListBox), typeof(ListControl), typeof(ListView), typeof(TreeView));
@@ -327,22 +326,22 @@ namespace pelnovel
 			const string FieldProgramSetting  = "XS_PROGRAM";
 
 			Misc.GetTeklaAdvancedOption(FieldProgramDefault, ref _InstallationDirectoryApp);
-			Misc.GetTeklaAdvancedOption(FieldProgramSetting, ref _ProgramSettins);
+			Misc.GetTeklaAdvancedOption(FieldProgramSetting, ref _ProgramDirectory);
 
-			if (string.IsNullOrWhiteSpace(_ProgramSettins) || string.IsNullOrWhiteSpace(_InstallationDirectoryApp))
+			if (string.IsNullOrWhiteSpace(_ProgramDirectory) || string.IsNullOrWhiteSpace(_InstallationDirectoryApp))
 			{
 				try
 				{
 					string[] setting = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), BuiltInSettingsFile));
 					_InstallationDirectoryApp = ReadSetting(FieldProgramDefault, setting);
-					_ProgramSettins           = ReadSetting(FieldProgramSetting, setting);
+					_ProgramDirectory         = ReadSetting(FieldProgramSetting, setting);
 				}
 				catch
 				{
 				}
 			}
 
-			_ProgramSettins = Path.Combine(_ProgramSettins, COMMON_STRINGS_FOLDER_NAME, Path.GetFileNameWithoutExtension(file));
+			_ProgramDirectory = Path.Combine(_ProgramDirectory, COMMON_STRINGS_FOLDER_NAME, Path.GetFileNameWithoutExtension(file));
 
 			string assemblyDir      = Path.GetDirectoryName(new StackTrace().GetFrame(2).GetMethod().DeclaringType.Assembly.Location);
 			_StringsFileApp = new FileInfo(Path.Combine(assemblyDir, file));
@@ -368,17 +367,17 @@ namespace pelnovel
 					if (!_StringsFileCommon.Exists)
 						_StringsFileCommon = new FileInfo(Path.Combine(_InstallationDirectoryApp, COMMON_STRINGS_FOLDER_NAME, COMMON_STRINGS_LOCALIZATION_FILE_NAME));
 				}
-				else if (Directory.Exists(_ProgramSettins))
+				else if (Directory.Exists(_ProgramDirectory))
 				{
-					_StringsFileApp = new FileInfo(Path.Combine(_ProgramSettins, file));
+					_StringsFileApp = new FileInfo(Path.Combine(_ProgramDirectory, file));
 					if (!_StringsFileApp.Exists)
 						_StringsFileApp = new FileInfo(Path.Combine(_InstallationDirectoryApp, COMMON_STRINGS_FOLDER_NAME, file));
 
-					_FileDotNet = new FileInfo(Path.Combine(_ProgramSettins, DOTNET_STRINGS_FILE_NAME));
+					_FileDotNet = new FileInfo(Path.Combine(_ProgramDirectory, DOTNET_STRINGS_FILE_NAME));
 					if (!_FileDotNet.Exists)
 						_FileDotNet = new FileInfo(Path.Combine(_InstallationDirectoryApp, COMMON_STRINGS_FOLDER_NAME, DOTNET_STRINGS_FILE_NAME));
 
-					_StringsFileCommon = new FileInfo(Path.Combine(_ProgramSettins, COMMON_STRINGS_LOCALIZATION_FILE_NAME));
+					_StringsFileCommon = new FileInfo(Path.Combine(_ProgramDirectory, COMMON_STRINGS_LOCALIZATION_FILE_NAME));
 					if (!_StringsFileCommon.Exists)
 						_StringsFileCommon = new FileInfo(Path.Combine(_InstallationDirectoryApp, COMMON_STRINGS_FOLDER_NAME, COMMON_STRINGS_LOCALIZATION_FILE_NAME));
 				}
@@ -492,19 +491,19 @@ namespace pelnovel
 	        void FindString(TextReader aReader, ref Dictionary<string, string> translations)
 			{
 				// Read till the end of the group is reached
-		        var end = string.Empty;
-		        while (!end.Contains("END_GROUP"))
+		        var line = string.Empty;
+		        while (!line.Contains("END_GROUP"))
 		        {
-			        end = aReader.ReadLine();
-			        if (end.Contains("ELEMENT"))
+			        line = aReader.ReadLine();
+			        if (line.Contains("ELEMENT"))
 			        {
 				        string original;
 				        string localizedString = string.Empty;
 				        try
 				        {
-					        var enlish = _RegexString.Match(end);
-					        var localized = _RegexLocalizedString.Match(end);
-					        original = enlish.Groups[0].Value.Replace(@"""""", string.Empty);
+					        var english = _RegexString.Match(line);
+					        var localized = _RegexLocalizedString.Match(line);
+					        original = english.Groups[0].Value.Replace(@"""""", string.Empty);
 					        localizedString = localized.Groups[0].Value;
 				        }
 				        catch
@@ -572,8 +571,8 @@ namespace pelnovel
 				// Value fields
 				for (int c = 0; c < dgv.Columns.Count; c++)
 				{
-					colHeaderText.Localize2(localization, dgv.Columns[c]);
-					colToolTipText.Localize2(localization, dgv.Columns[c]);
+					colHeaderText.Localize(localization, dgv.Columns[c]);
+					colToolTipText.Localize(localization, dgv.Columns[c]);
 				}
 
 				// Combo box values
@@ -615,9 +614,9 @@ namespace pelnovel
 					try
 					{
 						ImageListComboBox imageListComboBox = ((ImageListComboBox)control);
-						string o1 = localization.Get(imageListComboBox.ToolTipText);
-						if (o1 != null)
-							imageListComboBox.ToolTipText = o1;
+						string translation = localization.Get(imageListComboBox.ToolTipText);
+						if (translation != null)
+							imageListComboBox.ToolTipText = translation;
 					}
 					catch (Exception)
 					{
@@ -637,10 +636,9 @@ namespace pelnovel
 				if (control == null)
 					return;
 
-				ComboBox cb = control as ComboBox;
-				if (cb != null)
+				ComboBox comboLocalizable = control as ComboBox;
+				if (comboLocalizable != null)
 				{
-					ComboBox comboLocalizable = (ComboBox)control;
 					for (int i = 0; i < comboLocalizable.Items.Count; i++)
 					{
 						try
@@ -727,8 +725,8 @@ namespace pelnovel
 				{
 					ToolStripItem item = items.Dequeue();
 
-					colText.Localize2(localization, item);
-					colToolTipText.Localize2(localization, item);
+					colText.Localize(localization, item);
+					colToolTipText.Localize(localization, item);
 
 					if (item is ToolStripDropDownItem)
 						foreach (var menuItem in ((ToolStripDropDownItem)item).DropDownItems)
@@ -792,7 +790,7 @@ namespace pelnovel
 				/// </summary>
 				/// <param name="localization">Localization object</param>
 				/// <param name="o">Object that is localized (e.g. an instance of C# Control class)</param>
-				public void Localize2(CSLocalization localization, object o)
+				public void Localize(CSLocalization localization, object o)
 				{
 					PropertyInfo prop = o.GetType().GetProperty(_PropertyName);
 					if (prop == null)
