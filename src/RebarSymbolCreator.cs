@@ -79,43 +79,43 @@ internal class RebarSymbolCreator : RebarSymbolBase
     public class LevelRange
     {
         #region Private fields
-        private double _minZ;
+        private double _topZ;
 
-        private double _maxZ;
+        private double _bottomZ;
 
         private int _index;
         #endregion
 
-        public LevelRange(double minZ, double maxZ, int index)
+        public LevelRange(double topZ, double bottomZ, int index)
         {
-            this.MinZ = minZ;
-            this.MaxZ = maxZ;
+            this.TopZ = topZ;
+            this.BottomZ = bottomZ;
             this.Index = index;
         }
 
-        public double MinZ
+        public double TopZ
         {
             get
             {
-                return _minZ;
+                return _topZ;
             }
 
             private set
             {
-                _minZ = value;
+                _topZ = value;
             }
         }
 
-        public double MaxZ
+        public double BottomZ
         {
             get
             {
-                return _maxZ;
+                return _bottomZ;
             }
 
             private set
             {
-                _maxZ = value;
+                _bottomZ = value;
             }
         }
 
@@ -1747,8 +1747,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             foreach (LevelRange levelRange in levelRangeList)
             {
-                if (levelRange.MinZ - point1.Z >= -0.0001 && levelRange.MaxZ - point1.Z <= 0.0001 &&
-                    levelRange.MinZ - point2.Z >= -0.0001 && levelRange.MaxZ - point2.Z <= 0.0001)
+                if (levelRange.TopZ - point1.Z >= -0.0001 && levelRange.BottomZ - point1.Z <= 0.0001 &&
+                    levelRange.TopZ - point2.Z >= -0.0001 && levelRange.BottomZ - point2.Z <= 0.0001)
                 {
                     symbolPositionIndexes[0] = levelRange.Index;
                     break;
@@ -1762,8 +1762,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             foreach (LevelRange levelRange in levelRangeList)
             {
-                if (levelRange.MinZ - point1.Z >= -0.0001 && levelRange.MaxZ - point1.Z <= 0.0001 &&
-                    levelRange.MinZ - point2.Z >= -0.0001 && levelRange.MaxZ - point2.Z <= 0.0001)
+                if (levelRange.TopZ - point1.Z >= -0.0001 && levelRange.BottomZ - point1.Z <= 0.0001 &&
+                    levelRange.TopZ - point2.Z >= -0.0001 && levelRange.BottomZ - point2.Z <= 0.0001)
                 {
                     symbolPositionIndexes[1] = levelRange.Index;
                     break;
