@@ -283,11 +283,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     #region Constructors
 
-    public RebarSymbolCreator(CS_Draw_Rebar_Symbols_DR002.MainForm oMainForm, RebarSymbolsDrawer oDrawer)
-        : base(oMainForm, oDrawer)
+    public RebarSymbolCreator(CS_Draw_Rebar_Symbols_DR002.MainForm form, RebarSymbolsDrawer drawer)
+        : base(form, drawer)
     {
-        this.LayoutAttributes = new SegmentMarkPlacer(oMainForm, oDrawer);
-        this.RebarAttributes = new ViewSetupDialog(oMainForm, oDrawer);
+        this.LayoutAttributes = new SegmentMarkPlacer(form, drawer);
+        this.RebarAttributes = new ViewSetupDialog(form, drawer);
 
         this.SymbolSettings = new RebarSymbolCreator.SymbolSetting[ ]{
                                                             new RebarSymbolCreator.SymbolSetting(),
@@ -309,11 +309,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
         this.IncludeMeshes = false;
         this.IncludeStrands = false;
 
-        this.DimensionLines = new List<DimensionLineCreator>() { new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer)};
+        this.DimensionLines = new List<DimensionLineCreator>() { new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer)};
 
 
         this._backupState = BackupState.Off;
@@ -387,7 +387,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         while (reinEnum.MoveNext())
         {
             //True if the single rebar belongs to a rebar set.
-            bool _rebarsetOrRebarstrand = false;
+            bool belongsToRebarSet = false;
 
             Reinforcement reinforcement = reinEnum.Current as Reinforcement;
             if (reinforcement != null)
@@ -403,7 +403,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 {
                     RebarSet rebarSet = (reinforcement as SingleRebar).GetRebarSet();
 
-                    _rebarsetOrRebarstrand = rebarSet != null;
+                    belongsToRebarSet = rebarSet != null;
 
                     if (rebarSet != null && !addedRebarSetsDictionary.ContainsKey(rebarSet.Identifier))
                     {
@@ -419,12 +419,12 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 //SHOULD THIS SYMBOL DEPENDS OF THE REBAR CLASS:
                 if (this.DependsOn == SymbolDependsOnEnum.Class)
                 {
-                    int rebarClass = FindPairIndex(reinforcement.Class);
+                    int pairIndex = FindPairIndex(reinforcement.Class);
 
-                    if (rebarClass >= 0)
+                    if (pairIndex >= 0)
                     {
-                        symbolPositionIndex[0] = this.PositionPairs[rebarClass].GroupIndex;
-                        symbolPositionIndex[1] = this.PositionPairs[rebarClass].GroupIndex;
+                        symbolPositionIndex[0] = this.PositionPairs[pairIndex].GroupIndex;
+                        symbolPositionIndex[1] = this.PositionPairs[pairIndex].GroupIndex;
                     }
                 }
 
@@ -460,7 +460,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                         //Fills all reinforcements
                         if (this.ApplyOptions != ApplyToObjectsOptions.MESHES_ONLY)
                         {
-                            if (reinEnum.Current is SingleRebar && !_rebarsetOrRebarstrand)
+                            if (reinEnum.Current is SingleRebar && !belongsToRebarSet)
                             {
                                 this.RebarSets.Add(new RebarSetInfo(reinEnum.Current as SingleRebar, symbolPositionIndex, rebarNumber, pointList));
                             }
@@ -497,13 +497,13 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 SingleRebar singleRebar = rebarSetEnum.Current as SingleRebar;
                 int rebarNumber = this.drawingContext.FindReinforcementIndex(singleRebar.Identifier.ID);
 
-                int rebarClass = 0;
+                int pairIndex = 0;
                 int[] symbolPositionIndex = new int[2];
 
                 if (this.DependsOn == SymbolDependsOnEnum.Class)
                 {
-                    rebarClass = FindPairIndex(singleRebar.Class);
-                    if (rebarClass >= 0) symbolPositionIndex[0] = symbolPositionIndex[1] = this.PositionPairs[rebarClass].GroupIndex;
+                    pairIndex = FindPairIndex(singleRebar.Class);
+                    if (pairIndex >= 0) symbolPositionIndex[0] = symbolPositionIndex[1] = this.PositionPairs[pairIndex].GroupIndex;
                 }
 
                 else if (this.DependsOn == SymbolDependsOnEnum.Layer)
@@ -513,7 +513,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
 
 
-                if (rebarClass >= 0)
+                if (pairIndex >= 0)
                 {
                     bool isSelectedRebarSame = true;
                     if (this.mainForm.ActualClickedButton == CS_Draw_Rebar_Symbols_DR002.MainForm.ButtonClickedOptions.SELECTED_REBARS && rebarNumber >= 0)
@@ -895,11 +895,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
             return;
 
 
-        RebarGroup rebar_Group = (RebarGroup)dataRebarExtension.RebarObject;
+        RebarGroup rebarGroup = (RebarGroup)dataRebarExtension.RebarObject;
 
 
         double rebarSizeDouble;
-        double.TryParse(rebar_Group.Size, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out rebarSizeDouble);
+        double.TryParse(rebarGroup.Size, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out rebarSizeDouble);
 
 
         ReinforcementGroup currentRebarReinforcement = (ReinforcementGroup)this.drawingContext.ReinforcementBases[dataRebarExtension.SetNumber];
@@ -955,7 +955,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.Customized
         if (reinfVisibility == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList3 = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, 0, dataRebarExtension.Paths.Count - 1, currentRebarReinforcement.ReinforcementCustomPosition, rebar_Group.StartPoint, rebar_Group.EndPoint, false);
+            List<Point> pointList3 = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, 0, dataRebarExtension.Paths.Count - 1, currentRebarReinforcement.ReinforcementCustomPosition, rebarGroup.StartPoint, rebarGroup.EndPoint, false);
             dataRebarExtension.Paths.Clear();
             dataRebarExtension.Paths.Add(pointList3);
 
@@ -1105,24 +1105,24 @@ internal class RebarSymbolCreator : RebarSymbolBase
             return;
 
 
-        RebarMesh rebar_Mesh = (RebarMesh)dataRebarExtension.RebarObject;
+        RebarMesh rebarMesh = (RebarMesh)dataRebarExtension.RebarObject;
 
 
-        double longitudinalRebars;
-        double.TryParse(rebar_Mesh.LongitudinalSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out longitudinalRebars);
+        double longitudinalSize;
+        double.TryParse(rebarMesh.LongitudinalSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out longitudinalSize);
 
 
-        double crossRebars;
-        double.TryParse(rebar_Mesh.CrossSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out crossRebars);
+        double crossSize;
+        double.TryParse(rebarMesh.CrossSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out crossSize);
 
 
         int startingPointLongitudinal = 0;
-        int num_L = 0;
-        this.drawingContext.FindMeshLongestEdges(rebar_Mesh, out startingPointLongitudinal, out num_L);
+        int longitudinalCount = 0;
+        this.drawingContext.FindMeshLongestEdges(rebarMesh, out startingPointLongitudinal, out longitudinalCount);
 
 
-        int startingPointCross = (startingPointLongitudinal == 0) ? num_L : 0;
-        int num_C = dataRebarExtension.Paths.Count - num_L;
+        int startingPointCross = (startingPointLongitudinal == 0) ? longitudinalCount : 0;
+        int crossCount = dataRebarExtension.Paths.Count - longitudinalCount;
 
         ReinforcementMesh currentRebarReinforcement = (ReinforcementMesh)this.drawingContext.ReinforcementBases[dataRebarExtension.SetNumber];
         currentRebarReinforcement.Select();
@@ -1148,9 +1148,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.All
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.All)
         {
-            for (int i = startingPointLongitudinal; i < startingPointLongitudinal + num_L; i++)
+            for (int i = startingPointLongitudinal; i < startingPointLongitudinal + longitudinalCount; i++)
             {
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, longitudinalRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, longitudinalSize, realShape);
             }
         }
         #endregion
@@ -1159,7 +1159,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.First ||
             reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal, longitudinalRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal, longitudinalSize, realShape);
         }
         #endregion
 
@@ -1167,7 +1167,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.Last ||
             reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + num_L - 1, longitudinalRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + longitudinalCount - 1, longitudinalSize, realShape);
         }
         #endregion
 
@@ -1175,22 +1175,22 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.OneInTheMiddle ||
             reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
         {
-            int rebarNum = this.drawingContext.GetLabelOffset(num_L);
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum, longitudinalRebars, realShape);
+            int rebarNum = this.drawingContext.GetLabelOffset(longitudinalCount);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum, longitudinalSize, realShape);
 
             if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum + 1, longitudinalRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum + 1, longitudinalSize, realShape);
         }
         #endregion
 
         #region ReinforcementsToDraw.Customized
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointLongitudinal, startingPointLongitudinal + num_L - 1, currentRebarReinforcement.ReinforcementCustomPositionLongitudinal, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, true);
+            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointLongitudinal, startingPointLongitudinal + longitudinalCount - 1, currentRebarReinforcement.ReinforcementCustomPositionLongitudinal, rebarMesh.StartPoint, rebarMesh.EndPoint, true);
 
             dataRebarExtension.Paths.Add(pointList);
 
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, longitudinalRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, longitudinalSize, realShape);
         }
         #endregion
         #endregion
@@ -1203,9 +1203,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.All
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.All)
         {
-            for (int i = startingPointCross; i < startingPointCross + num_C; i++)
+            for (int i = startingPointCross; i < startingPointCross + crossCount; i++)
             {
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, crossRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, crossSize, realShape);
             }
         }
         #endregion
@@ -1214,7 +1214,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.First ||
             reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross, crossRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross, crossSize, realShape);
         }
         #endregion
 
@@ -1222,7 +1222,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.Last ||
             reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + num_C - 1, crossRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + crossCount - 1, crossSize, realShape);
         }
         #endregion
 
@@ -1230,22 +1230,22 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.OneInTheMiddle ||
             reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
         {
-            int rebarNum = this.drawingContext.GetLabelOffset(num_C);
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum, crossRebars, realShape);
+            int rebarNum = this.drawingContext.GetLabelOffset(crossCount);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum, crossSize, realShape);
 
             if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum + 1, crossRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum + 1, crossSize, realShape);
         }
         #endregion
 
         #region ReinforcementsToDraw.Customized
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointCross, startingPointCross + num_C - 1, currentRebarReinforcement.ReinforcementCustomPositionCrossing, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, false);
+            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointCross, startingPointCross + crossCount - 1, currentRebarReinforcement.ReinforcementCustomPositionCrossing, rebarMesh.StartPoint, rebarMesh.EndPoint, false);
 
             dataRebarExtension.Paths.Add(pointList);
 
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, crossRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, crossSize, realShape);
         }
         #endregion
         #endregion CROSS
