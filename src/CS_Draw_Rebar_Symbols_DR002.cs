@@ -149,11 +149,11 @@ internal class ReinforcementGroup2
         Reinforcements = new List<TSM.Reinforcement>();
     }
 
-    private List<TSM.Reinforcement> rbs_only;
+    private List<TSM.Reinforcement> reinforcements;
     public List<TSM.Reinforcement> Reinforcements
     {
-        get { return rbs_only; }
-        set { rbs_only = value; }
+        get { return reinforcements; }
+        set { reinforcements = value; }
     }
 
     private List<Identifier> identifiers;
@@ -168,9 +168,9 @@ class ReinforcementCache
 {
     
     #region Private Members
-    private Dictionary<ReinforcementBase, ReinforcementGroup2> data_drwbases;
-    private static ReinforcementCache data_drwsingleton;
-    private TSM.Model data_SapModel;
+    private Dictionary<ReinforcementBase, ReinforcementGroup2> groups;
+    private static ReinforcementCache instance;
+    private TSM.Model model;
     #endregion
 
     #region DataSingleton
@@ -179,16 +179,16 @@ class ReinforcementCache
     /// </summary>
     private ReinforcementCache()
     {
-        data_drwbases = new Dictionary<ReinforcementBase, ReinforcementGroup2>();
+        groups = new Dictionary<ReinforcementBase, ReinforcementGroup2>();
     }
 
     public static ReinforcementCache GetInstance()
     {
-        if (data_drwsingleton == null)
+        if (instance == null)
         {
-            data_drwsingleton = new ReinforcementCache();
+            instance = new ReinforcementCache();
         }
-        return data_drwsingleton;
+        return instance;
     }
 
 
@@ -196,38 +196,38 @@ class ReinforcementCache
     /// <summary>
     /// Sets the model.
     /// </summary>
-    /// <param name="sapModel">The model.</param>
-    public void SetModel(TSM.Model sapModel)
+    /// <param name="model">The model.</param>
+    public void SetModel(TSM.Model model)
     {
-        if (sapModel == null) throw new NullReferenceException();
-        data_drwsingleton.data_SapModel = sapModel;
-        data_drwsingleton.ClearEntries();
+        if (model == null) throw new NullReferenceException();
+        instance.model = model;
+        instance.ClearEntries();
     }
     #endregion
 
     #region Data Helpers
     /// <summary>
-    /// Creates the base.
+    /// Creates the group.
     /// </summary>
-    /// <param name="drwbase">The drwbase.</param>
+    /// <param name="reinforcement">The drawing reinforcement.</param>
     /// <returns></returns>
-    private ReinforcementGroup2 createBase(ReinforcementBase drwbase)
+    private ReinforcementGroup2 CreateGroup(ReinforcementBase reinforcement)
     {
         ReinforcementGroup2 data = null;
-        if (drwbase != null)
+        if (reinforcement != null)
         {
             Identifier id = null;
            
             var ids = new List<Identifier>();
 
-            bool condition = drwbase.GetType().Equals(typeof(ReinforcementSetGroup));
+            bool condition = reinforcement.GetType().Equals(typeof(ReinforcementSetGroup));
             if (condition)
             {
-                ids = (drwbase as ReinforcementSetGroup).GetModelIdentifiers();       
+                ids = (reinforcement as ReinforcementSetGroup).GetModelIdentifiers();       
             }
             else 
             {
-                ids.Add(drwbase.ModelIdentifier);
+                ids.Add(reinforcement.ModelIdentifier);
             }              
             id = ids.FirstOrDefault();
             if (id != null) {
@@ -245,16 +245,16 @@ class ReinforcementCache
 
     private TSM.Reinforcement GetBars(Identifier id)
     {
-        TSM.Reinforcement restraint_bars = null;
-        if (data_SapModel == null)
+        TSM.Reinforcement reinforcement = null;
+        if (model == null)
         {
             throw new NullReferenceException();
         }
         if (id != null)
         {
-            restraint_bars = data_SapModel.SelectModelObject(id) as TSM.Reinforcement;
+            reinforcement = model.SelectModelObject(id) as TSM.Reinforcement;
         }
-        return restraint_bars;
+        return reinforcement;
     }
     #endregion
 
@@ -262,15 +262,15 @@ class ReinforcementCache
     /// <summary>
     /// Registers the base.
     /// </summary>
-    /// <param name="basepoint">The basepoint.</param>
-    public void Register(ReinforcementBase basepoint)
+    /// <param name="reinforcement">The drawing reinforcement.</param>
+    public void Register(ReinforcementBase reinforcement)
     {
-        if (basepoint != null)
+        if (reinforcement != null)
         {
-            if (data_drwbases.ContainsKey(basepoint) == false)
+            if (groups.ContainsKey(reinforcement) == false)
             {
-                ReinforcementGroup2 data = createBase(basepoint);
-                data_drwbases.Add(basepoint, data);
+                ReinforcementGroup2 data = CreateGroup(reinforcement);
+                groups.Add(reinforcement, data);
             }
         }
     }
@@ -280,41 +280,41 @@ class ReinforcementCache
     /// </summary>
     public void ClearEntries()
     {
-        data_drwbases.Clear();
+        groups.Clear();
     }
 
     /// <summary>
     /// Gets the drawing base bars.
     /// </summary>
-    /// <param name="basepoint">The basepoint.</param>
+    /// <param name="reinforcement">The drawing reinforcement.</param>
     /// <returns></returns>
-    public List<TSM.Reinforcement> GetReinforcements(ReinforcementBase basepoint)
+    public List<TSM.Reinforcement> GetReinforcements(ReinforcementBase reinforcement)
     {
-        List<TSM.Reinforcement> base_bar = null;
+        List<TSM.Reinforcement> reinforcements = null;
         ReinforcementGroup2 data = null;
-        data_drwbases.TryGetValue(basepoint, out data);
+        groups.TryGetValue(reinforcement, out data);
         if (data != null)
         {
-            base_bar = data.Reinforcements;
+            reinforcements = data.Reinforcements;
         }
-        return base_bar;
+        return reinforcements;
     }
 
     /// <summary>
     /// Gets the drawing base ids.
     /// </summary>
-    /// <param name="basepoint">The basepoint.</param>
+    /// <param name="reinforcement">The drawing reinforcement.</param>
     /// <returns></returns>
-    public List<Identifier> GetIdentifiers(ReinforcementBase basepoint)
+    public List<Identifier> GetIdentifiers(ReinforcementBase reinforcement)
     {
-        List<Identifier> base_ids = null;
+        List<Identifier> identifiers = null;
         ReinforcementGroup2 data = null;
-        data_drwbases.TryGetValue(basepoint, out data);
+        groups.TryGetValue(reinforcement, out data);
         if (data != null)
         {
-            base_ids = data.Identifiers;
+            identifiers = data.Identifiers;
         }
-        return base_ids;
+        return identifiers;
     }
     #endregion
 
@@ -364,16 +364,16 @@ internal class ViewSymbolBuilder
     /// <summary>
     /// Initializes a new instance of the <see cref="ViewSymbolBuilder"/> class.
     /// </summary>
-    /// <param name="input">The drawer.</param>
-    /// <param name="Tekla_View">The drawing view.</param>
-    public ViewSymbolBuilder(RebarSymbolsDrawer input, TSD.View Tekla_View)
+    /// <param name="drawer">The drawer.</param>
+    /// <param name="drawingView">The drawing view.</param>
+    public ViewSymbolBuilder(RebarSymbolsDrawer drawer, TSD.View drawingView)
     {
         view = null;
         Layer = string.Empty;
         Layers = string.Empty;
         Filters = new string[] { StringTable.GetString(35983) };
-        view = Tekla_View;
-        Drawer = input;
+        view = drawingView;
+        Drawer = drawer;
     }
 
     private class ViewOffset
