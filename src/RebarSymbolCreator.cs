@@ -884,10 +884,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     /// </summary>
     private void FillReinforcementsSymbolsDrawObjectRebarGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
@@ -968,10 +965,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarElement(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -1002,10 +996,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarSetGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
@@ -1095,10 +1086,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarMesh(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].OffsetY;
-        int index = dataRebarExtension.SetNumber;
-
-        this.ApplyMeshAttributes(symbolText, index);
+        this.ApplyMeshAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].OffsetY, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -1254,10 +1242,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarStrand(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -1852,19 +1837,19 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
 
     #region Load attributes from saved component
-    private void ApplyMeshAttributes(string symbolText, int index)
+    private void ApplyMeshAttributes(string attributesName, int index)
     {
-        if (string.IsNullOrEmpty(symbolText)) return;
+        if (string.IsNullOrEmpty(attributesName)) return;
 
         this.drawingContext.SelectSingleObject(this.drawingContext.ReinforcementBases[index]);
-        this.Placer.ModifyMesh(symbolText);
+        this.Placer.ModifyMesh(attributesName);
         this.drawingContext.ClearSelection();
     }
 
 
-    private void LoadReinforcementAttributeNum(string symbolText, int index)
+    private void LoadRebarAttributes(string attributesName, int index)
     {
-        if (string.IsNullOrEmpty(symbolText)) return;
+        if (string.IsNullOrEmpty(attributesName)) return;
 
         if (!(this.drawingContext.ReinforcementBases[index] is ReinforcementSingle) &&
             !(this.drawingContext.ReinforcementBases[index] is ReinforcementGroup) &&
@@ -1875,7 +1860,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         ReinforcementBase.ReinforcementSingleAttributes savedAtributes = new ReinforcementBase.ReinforcementSingleAttributes();
 
-        if (!savedAtributes.LoadAttributes(symbolText))
+        if (!savedAtributes.LoadAttributes(attributesName))
             return;
 
 
