@@ -870,10 +870,10 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         int segmentIndex = this.drawingContext.FindLongestSegmentIndex(pointList);
 
-        double varlength = this.FillReinforcementsSymbolCalculateVariableLength(pointList, segmentIndex, view, dataRebarExtension.ActualPosition);
+        double angle = this.FillReinforcementsSymbolCalculateAngle(pointList, segmentIndex, view, dataRebarExtension.ActualPosition);
         Point point = this.FillReinforcementsSymbolCalculatePointLocation(pointList, segmentIndex, view, representation, rebarSize, dataRebarExtension.ActualPosition);
 
-        this.FillReinforcementsDrawSymbol(view, point, varlength, dataRebarExtension);
+        this.FillReinforcementsDrawSymbol(view, point, angle, dataRebarExtension);
     }
     #endregion
 
@@ -1307,11 +1307,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #endregion
 
 
-    #region Variable length calculations
+    #region Angle calculations
     /// <summary>
     /// Calculates the symbol angle in degrees.
     /// </summary>
-    private double FillReinforcementsSymbolCalculateVariableLength(List<Point> _pointList, int _pointIndex, Tekla.Structures.Drawing.View _view, int posIndex)
+    private double FillReinforcementsSymbolCalculateAngle(List<Point> _pointList, int _pointIndex, Tekla.Structures.Drawing.View _view, int posIndex)
     {
         Point point1 = new Point(_pointList[_pointIndex]);
         Point point2 = new Point(_pointList[_pointIndex + 1]);
@@ -1329,8 +1329,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         Vector vector2 = new LineSegment(realMinPoint, realMaxPoint).GetDirectionVector();
 
-        double cosA2 = vector1.GetAngleBetween(vector2);
-        double radians = cosA2 * 180.0 / Math.PI;
+        double radians = vector1.GetAngleBetween(vector2);
+        double degrees = radians * 180.0 / Math.PI;
 
         Point ny1Pnt1 = point2 - point1;
         if (this.SymbolSettings[posIndex].Direction == SymbolDirectionOptions.SYM_DIR_UP_RIGHT)
@@ -1343,41 +1343,41 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
         }
@@ -1392,26 +1392,26 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else
@@ -1424,7 +1424,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
         }
@@ -1435,17 +1435,17 @@ internal class RebarSymbolCreator : RebarSymbolBase
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
 
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
 
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
@@ -1455,11 +1455,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else
@@ -1472,7 +1472,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
         }
@@ -1483,16 +1483,16 @@ internal class RebarSymbolCreator : RebarSymbolBase
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
 
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
@@ -1502,32 +1502,32 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
         }
 
 
-        return radians + this.SymbolSettings[posIndex].OffsetX;
+        return degrees + this.SymbolSettings[posIndex].OffsetX;
     }
     #endregion
 
@@ -1813,13 +1813,13 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
 
     #region Draw symbols
-    private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View View, Point symbolPosition, double variableLength, RebarSetInfo dataRebarExtension)
+    private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View View, Point symbolPosition, double angle, RebarSetInfo dataRebarExtension)
     {
         SymbolInfo symbolInfo = this.SymbolSettings[dataRebarExtension.ActualPosition].OverriddenValueStart;
 
         Symbol.SymbolAttributes symbolAttributes = new Symbol.SymbolAttributes();
 
-        symbolAttributes.Angle = variableLength;
+        symbolAttributes.Angle = angle;
         symbolAttributes.Color = this.SymbolSettings[dataRebarExtension.ActualPosition].Color;
         symbolAttributes.Frame.Type = FrameTypes.None;
         symbolAttributes.Height = this.SymbolSettings[dataRebarExtension.ActualPosition].Height;
