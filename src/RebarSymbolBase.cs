@@ -168,7 +168,7 @@ internal class RebarSymbolBase
         return false;
     }
 
-    public void RegisterPointPath(List<Point> pointList, out bool start, out bool end)
+    public void RegisterPointPath(List<Point> pointList, out bool alreadyRegistered, out bool isClosed)
     {
         Point firstPoint = new Point(pointList[0]);
         Point lastPoint = new Point(pointList[pointList.Count - 1]);
@@ -178,14 +178,14 @@ internal class RebarSymbolBase
         Point max = lastPoint;
         max.Z = 0;
 
-        start = false;
+        alreadyRegistered = false;
 
         int startIndex = StartPoints.IndexOf(firstPoint);
         int endIndex = EndPoints.IndexOf(lastPoint);
 
         if (startIndex >= 0 && startIndex == endIndex)
         {
-            start = true;
+            alreadyRegistered = true;
         }
         else
         {
@@ -193,7 +193,7 @@ internal class RebarSymbolBase
             EndPoints.Add(lastPoint);
         }
 
-        end = (firstPoint == lastPoint);
+        isClosed = (firstPoint == lastPoint);
     }
 
     private static bool ArePointListsEqual(List<List<Point>> pointLists, List<List<Point>> pointLists_1)

@@ -344,13 +344,13 @@ internal class RebarSymbolCreator : RebarSymbolBase
     /// <summary>
     /// Checks if a position pair uses the given symbol index.
     /// </summary>
-    public bool HasBufferId(int pos)
+    public bool HasBufferId(int symbolIndex)
     {
         bool result = false;
 
         for (int i = 0; i < this.PositionPairs.Count; i++)
         {
-            if (this.PositionPairs[i].GroupIndex == pos)
+            if (this.PositionPairs[i].GroupIndex == symbolIndex)
             {
                 result = true;
                 break;
@@ -650,12 +650,12 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             else if (this._backupState == BackupState.BackedUp)
             {
-                FileInfo SymbolFile = new FileInfo(filePath + TEMP_BACKUP_SYMBOL_FILE);
+                FileInfo backupFile = new FileInfo(filePath + TEMP_BACKUP_SYMBOL_FILE);
 
-                if (SymbolFile.Exists)
+                if (backupFile.Exists)
                 {
-                    SymbolFile.CopyTo(filePath + SYMBOL_FILE, true);
-                    SymbolFile.Delete();
+                    backupFile.CopyTo(filePath + SYMBOL_FILE, true);
+                    backupFile.Delete();
                 }
             }
         }
@@ -669,7 +669,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #region Bool CreateBackup
     public bool CreateBackup()
     {
-        bool returnType = true;
+        bool succeeded = true;
 
 
         switch (this.CreateOptions)
@@ -677,7 +677,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             case (SymbolCreateOptionsEnum.NoSymbols_NoRealShape):
             case (SymbolCreateOptionsEnum.NoSymbols_OnlyRealShape):
                 this._backupState = BackupState.Off;
-                return returnType;    //return, nothing to do
+                return succeeded;    //return, nothing to do
         }
 
         StreamWriter symbolWriter = null;
@@ -685,14 +685,14 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         try
         {
-            FileInfo SymbolFileMod = new FileInfo(filePath + SYMBOL_FILE);
-            if (SymbolFileMod.Exists)
+            FileInfo symbolFile = new FileInfo(filePath + SYMBOL_FILE);
+            if (symbolFile.Exists)
             {
                 //backup the present std file
-                SymbolFileMod.CopyTo(filePath + TEMP_BACKUP_SYMBOL_FILE, true);
+                symbolFile.CopyTo(filePath + TEMP_BACKUP_SYMBOL_FILE, true);
 
 
-                symbolWriter = SymbolFileMod.CreateText();
+                symbolWriter = symbolFile.CreateText();
                 symbolWriter.WriteLine("$Description:1/24 inch rebar BOLD");
                 symbolWriter.WriteLine("$DefaultSize:1");
                 symbolWriter.WriteLine("0|:! old as symbol file, placing must be in lefttop");
@@ -701,7 +701,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             else
             {
-                symbolWriter = SymbolFileMod.CreateText();
+                symbolWriter = symbolFile.CreateText();
                 symbolWriter.WriteLine("$Description:1/24 inch rebar BOLD");
                 symbolWriter.WriteLine("$DefaultSize:1");
                 symbolWriter.WriteLine("0|:! old as symbol file, placing must be in lefttop");
@@ -714,7 +714,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         {
             this.mainForm.ShowMessageBox(this.mainForm.GetText("ERROR") + "\n" + exception.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-            returnType = false;
+            succeeded = false;
         }
 
         finally
@@ -726,7 +726,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        return returnType;
+        return succeeded;
     }
     #endregion
 
@@ -861,8 +861,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
         List<Point> pointList = dataRebarExtension.Paths[pointIndex];
 
         bool isRegistered = false;
-        bool isReversed = false;
-        this.RegisterPointPath(pointList, out isRegistered, out isReversed);
+        bool isClosed = false;
+        this.RegisterPointPath(pointList, out isRegistered, out isClosed);
 
         if (pointList.Count < 2 || isRegistered)
             return;
@@ -1813,7 +1813,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
 
     #region Draw symbols
-    private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View View, Point symbolPosition, double angle, RebarSetInfo dataRebarExtension)
+    private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View view, Point symbolPosition, double angle, RebarSetInfo dataRebarExtension)
     {
         SymbolInfo symbolInfo = this.SymbolSettings[dataRebarExtension.ActualPosition].OverriddenValueStart;
 
@@ -1827,11 +1827,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
 
 
-        Symbol _symbolTemp = new Symbol(View, symbolPosition, symbolInfo, symbolAttributes);
-        _symbolTemp.Placing = new PointPlacing();
-        _symbolTemp.Insert();
+        Symbol symbol = new Symbol(view, symbolPosition, symbolInfo, symbolAttributes);
+        symbol.Placing = new PointPlacing();
+        symbol.Insert();
 
-        this.drawingContext.MarkWithRebarId(_symbolTemp, dataRebarExtension);
+        this.drawingContext.MarkWithRebarId(symbol, dataRebarExtension);
     }
     #endregion
 
