@@ -144,11 +144,11 @@ internal class RebarSymbolBase
                 return false;
             };
 
-            List<RebarSetInfo> pres = source.FindAll(pred);
+            List<RebarSetInfo> matches = source.FindAll(pred);
 
-            if (pres.Count > 0)
+            if (matches.Count > 0)
             {
-                destination.Add(pres[0]);
+                destination.Add(matches[0]);
             }
             source.RemoveAll(pred);
         }
@@ -157,8 +157,8 @@ internal class RebarSymbolBase
 
     public int FindPairIndex(int positionNumber)
     {
-        System.Predicate<PositionPair> by = delegate(PositionPair bd)
-        { return bd.PositionNumber == positionNumber; };
+        System.Predicate<PositionPair> by = delegate(PositionPair pair)
+        { return pair.PositionNumber == positionNumber; };
 
         return PositionPairs.FindIndex(by);
     }
@@ -196,23 +196,23 @@ internal class RebarSymbolBase
         isClosed = (firstPoint == lastPoint);
     }
 
-    private static bool ArePointListsEqual(List<List<Point>> pointLists, List<List<Point>> pointLists_1)
+    private static bool ArePointListsEqual(List<List<Point>> pointLists, List<List<Point>> otherPointLists)
     {
-        if (pointLists.Count != pointLists_1.Count)
+        if (pointLists.Count != otherPointLists.Count)
         {
             return false;
         }
 
         for (int i = 0; i < pointLists.Count; i++)
         {
-            if (pointLists[i].Count != pointLists_1[i].Count)
+            if (pointLists[i].Count != otherPointLists[i].Count)
             {
                 return false;
             }
 
             for (int j = 0; j < pointLists[i].Count; j++)
             {
-                if (!pelnovel.Geo.CompareTwoPoints3D(pointLists[i][j], pointLists_1[i][j]))
+                if (!pelnovel.Geo.CompareTwoPoints3D(pointLists[i][j], otherPointLists[i][j]))
                 {
                     return false;
                 }
@@ -271,24 +271,24 @@ internal class RebarSymbolBase
             private set { mark = value; }
         }
 
-        public RebarSetInfo(RebarSet rebarSet, int[] rebarOrder, int setNumber, List<List<Point>> tempPointLists)
+        public RebarSetInfo(RebarSet rebarSet, int[] positions, int setNumber, List<List<Point>> paths)
         {
             RebarObject = rebarSet;
-            AddRebarOrderAndPoints(rebarOrder, setNumber, tempPointLists);
+            AddPositionsAndPaths(positions, setNumber, paths);
         }
 
-        public RebarSetInfo(Reinforcement rebarSet, int[] rebarOrder, int setNumber, List<List<Point>> tempPointLists)
+        public RebarSetInfo(Reinforcement reinforcement, int[] positions, int setNumber, List<List<Point>> paths)
         {
-            RebarObject = rebarSet;
-            AddRebarOrderAndPoints(rebarOrder, setNumber, tempPointLists);
+            RebarObject = reinforcement;
+            AddPositionsAndPaths(positions, setNumber, paths);
         }
 
-        private void AddRebarOrderAndPoints(int[] rebarOrder, int number, List<List<Point>> tempPointLists)
+        private void AddPositionsAndPaths(int[] positions, int number, List<List<Point>> paths)
         {
             SetNumber = number;
             Mark = string.Empty;
-            Paths = tempPointLists;
-            Positions = rebarOrder;
+            Paths = paths;
+            Positions = positions;
             CurrentIndex = 0;
 
             string rebarMark = string.Empty;
