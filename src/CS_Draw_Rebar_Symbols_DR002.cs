@@ -220,8 +220,7 @@ class ReinforcementCache
            
             var ids = new List<Identifier>();
 
-            bool condition = reinforcement.GetType().Equals(typeof(ReinforcementSetGroup));
-            if (condition)
+            if (reinforcement.GetType().Equals(typeof(ReinforcementSetGroup)))
             {
                 ids = (reinforcement as ReinforcementSetGroup).GetModelIdentifiers();       
             }
