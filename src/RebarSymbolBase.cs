@@ -155,10 +155,10 @@ internal class RebarSymbolBase
         return destination;
     }
 
-    public int FindPairIndex(int positionNumber)
+    public int FindPairIndex(int rebarClass)
     {
         System.Predicate<PositionPair> by = delegate(PositionPair pair)
-        { return pair.PositionNumber == positionNumber; };
+        { return pair.RebarClass == rebarClass; };
 
         return PositionPairs.FindIndex(by);
     }
@@ -317,13 +317,13 @@ internal class RebarSymbolBase
 
     public class PositionPair
     {
-        private int positionNumber;
+        private int rebarClass;
         private int groupIndex;
 
-        public int PositionNumber
+        public int RebarClass
         {
-            get { return positionNumber; }
-            private set { positionNumber = value; }
+            get { return rebarClass; }
+            private set { rebarClass = value; }
         }
 
         public int GroupIndex
@@ -332,9 +332,9 @@ internal class RebarSymbolBase
             private set { groupIndex = value; }
         }
 
-        public PositionPair(int positionNumber, int groupIndex)
+        public PositionPair(int rebarClass, int groupIndex)
         {
-            this.PositionNumber = positionNumber;
+            this.RebarClass = rebarClass;
             this.GroupIndex = groupIndex;
         }
     }
