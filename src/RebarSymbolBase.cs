@@ -144,21 +144,21 @@ internal class RebarSymbolBase
                 return false;
             };
 
-            List<RebarSetInfo> pres = source.FindAll(pred);
+            List<RebarSetInfo> matches = source.FindAll(pred);
 
-            if (pres.Count > 0)
+            if (matches.Count > 0)
             {
-                destination.Add(pres[0]);
+                destination.Add(matches[0]);
             }
             source.RemoveAll(pred);
         }
         return destination;
     }
 
-    public int FindPairIndex(int positionNumber)
+    public int FindPairIndex(int rebarClass)
     {
-        System.Predicate<PositionPair> by = delegate(PositionPair bd)
-        { return bd.PositionNumber == positionNumber; };
+        System.Predicate<PositionPair> by = delegate(PositionPair pair)
+        { return pair.RebarClass == rebarClass; };
 
         return PositionPairs.FindIndex(by);
     }
@@ -168,7 +168,7 @@ internal class RebarSymbolBase
         return false;
     }
 
-    public void RegisterPointPath(List<Point> pointList, out bool start, out bool end)
+    public void RegisterPointPath(List<Point> pointList, out bool alreadyRegistered, out bool isClosed)
     {
         Point firstPoint = new Point(pointList[0]);
         Point lastPoint = new Point(pointList[pointList.Count - 1]);
@@ -178,14 +178,14 @@ internal class RebarSymbolBase
         Point max = lastPoint;
         max.Z = 0;
 
-        start = false;
+        alreadyRegistered = false;
 
         int startIndex = StartPoints.IndexOf(firstPoint);
         int endIndex = EndPoints.IndexOf(lastPoint);
 
         if (startIndex >= 0 && startIndex == endIndex)
         {
-            start = true;
+            alreadyRegistered = true;
         }
         else
         {
@@ -193,26 +193,26 @@ internal class RebarSymbolBase
             EndPoints.Add(lastPoint);
         }
 
-        end = (firstPoint == lastPoint);
+        isClosed = (firstPoint == lastPoint);
     }
 
-    private static bool ArePointListsEqual(List<List<Point>> pointLists, List<List<Point>> pointLists_1)
+    private static bool ArePointListsEqual(List<List<Point>> pointLists, List<List<Point>> otherPointLists)
     {
-        if (pointLists.Count != pointLists_1.Count)
+        if (pointLists.Count != otherPointLists.Count)
         {
             return false;
         }
 
         for (int i = 0; i < pointLists.Count; i++)
         {
-            if (pointLists[i].Count != pointLists_1[i].Count)
+            if (pointLists[i].Count != otherPointLists[i].Count)
             {
                 return false;
             }
 
             for (int j = 0; j < pointLists[i].Count; j++)
             {
-                if (!pelnovel.Geo.CompareTwoPoints3D(pointLists[i][j], pointLists_1[i][j]))
+                if (!pelnovel.Geo.CompareTwoPoints3D(pointLists[i][j], otherPointLists[i][j]))
                 {
                     return false;
                 }
@@ -271,24 +271,24 @@ internal class RebarSymbolBase
             private set { mark = value; }
         }
 
-        public RebarSetInfo(RebarSet rebarSet, int[] rebarOrder, int setNumber, List<List<Point>> tempPointLists)
+        public RebarSetInfo(RebarSet rebarSet, int[] positions, int setNumber, List<List<Point>> paths)
         {
             RebarObject = rebarSet;
-            AddRebarOrderAndPoints(rebarOrder, setNumber, tempPointLists);
+            AddPositionsAndPaths(positions, setNumber, paths);
         }
 
-        public RebarSetInfo(Reinforcement rebarSet, int[] rebarOrder, int setNumber, List<List<Point>> tempPointLists)
+        public RebarSetInfo(Reinforcement reinforcement, int[] positions, int setNumber, List<List<Point>> paths)
         {
-            RebarObject = rebarSet;
-            AddRebarOrderAndPoints(rebarOrder, setNumber, tempPointLists);
+            RebarObject = reinforcement;
+            AddPositionsAndPaths(positions, setNumber, paths);
         }
 
-        private void AddRebarOrderAndPoints(int[] rebarOrder, int number, List<List<Point>> tempPointLists)
+        private void AddPositionsAndPaths(int[] positions, int number, List<List<Point>> paths)
         {
             SetNumber = number;
             Mark = string.Empty;
-            Paths = tempPointLists;
-            Positions = rebarOrder;
+            Paths = paths;
+            Positions = positions;
             CurrentIndex = 0;
 
             string rebarMark = string.Empty;
@@ -317,13 +317,13 @@ internal class RebarSymbolBase
 
     public class PositionPair
     {
-        private int positionNumber;
+        private int rebarClass;
         private int groupIndex;
 
-        public int PositionNumber
+        public int RebarClass
         {
-            get { return positionNumber; }
-            private set { positionNumber = value; }
+            get { return rebarClass; }
+            private set { rebarClass = value; }
         }
 
         public int GroupIndex
@@ -332,9 +332,9 @@ internal class RebarSymbolBase
             private set { groupIndex = value; }
         }
 
-        public PositionPair(int positionNumber, int groupIndex)
+        public PositionPair(int rebarClass, int groupIndex)
         {
-            this.PositionNumber = positionNumber;
+            this.RebarClass = rebarClass;
             this.GroupIndex = groupIndex;
         }
     }

@@ -79,43 +79,43 @@ internal class RebarSymbolCreator : RebarSymbolBase
     public class LevelRange
     {
         #region Private fields
-        private double _minZ;
+        private double _topZ;
 
-        private double _maxZ;
+        private double _bottomZ;
 
         private int _index;
         #endregion
 
-        public LevelRange(double minZ, double maxZ, int index)
+        public LevelRange(double topZ, double bottomZ, int index)
         {
-            this.MinZ = minZ;
-            this.MaxZ = maxZ;
+            this.TopZ = topZ;
+            this.BottomZ = bottomZ;
             this.Index = index;
         }
 
-        public double MinZ
+        public double TopZ
         {
             get
             {
-                return _minZ;
+                return _topZ;
             }
 
             private set
             {
-                _minZ = value;
+                _topZ = value;
             }
         }
 
-        public double MaxZ
+        public double BottomZ
         {
             get
             {
-                return _maxZ;
+                return _bottomZ;
             }
 
             private set
             {
-                _maxZ = value;
+                _bottomZ = value;
             }
         }
 
@@ -283,11 +283,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     #region Constructors
 
-    public RebarSymbolCreator(CS_Draw_Rebar_Symbols_DR002.MainForm oMainForm, RebarSymbolsDrawer oDrawer)
-        : base(oMainForm, oDrawer)
+    public RebarSymbolCreator(CS_Draw_Rebar_Symbols_DR002.MainForm form, RebarSymbolsDrawer drawer)
+        : base(form, drawer)
     {
-        this.LayoutAttributes = new SegmentMarkPlacer(oMainForm, oDrawer);
-        this.RebarAttributes = new ViewSetupDialog(oMainForm, oDrawer);
+        this.LayoutAttributes = new SegmentMarkPlacer(form, drawer);
+        this.RebarAttributes = new ViewSetupDialog(form, drawer);
 
         this.SymbolSettings = new RebarSymbolCreator.SymbolSetting[ ]{
                                                             new RebarSymbolCreator.SymbolSetting(),
@@ -309,11 +309,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
         this.IncludeMeshes = false;
         this.IncludeStrands = false;
 
-        this.DimensionLines = new List<DimensionLineCreator>() { new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer),
-                                                             new DimensionLineCreator(oDrawer, this.Placer)};
+        this.DimensionLines = new List<DimensionLineCreator>() { new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer),
+                                                             new DimensionLineCreator(drawer, this.Placer)};
 
 
         this._backupState = BackupState.Off;
@@ -344,13 +344,13 @@ internal class RebarSymbolCreator : RebarSymbolBase
     /// <summary>
     /// Checks if a position pair uses the given symbol index.
     /// </summary>
-    public bool HasBufferId(int pos)
+    public bool HasBufferId(int symbolIndex)
     {
         bool result = false;
 
         for (int i = 0; i < this.PositionPairs.Count; i++)
         {
-            if (this.PositionPairs[i].GroupIndex == pos)
+            if (this.PositionPairs[i].GroupIndex == symbolIndex)
             {
                 result = true;
                 break;
@@ -387,7 +387,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         while (reinEnum.MoveNext())
         {
             //True if the single rebar belongs to a rebar set.
-            bool _rebarsetOrRebarstrand = false;
+            bool belongsToRebarSet = false;
 
             Reinforcement reinforcement = reinEnum.Current as Reinforcement;
             if (reinforcement != null)
@@ -403,7 +403,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 {
                     RebarSet rebarSet = (reinforcement as SingleRebar).GetRebarSet();
 
-                    _rebarsetOrRebarstrand = rebarSet != null;
+                    belongsToRebarSet = rebarSet != null;
 
                     if (rebarSet != null && !addedRebarSetsDictionary.ContainsKey(rebarSet.Identifier))
                     {
@@ -419,12 +419,12 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 //SHOULD THIS SYMBOL DEPENDS OF THE REBAR CLASS:
                 if (this.DependsOn == SymbolDependsOnEnum.Class)
                 {
-                    int rebarClass = FindPairIndex(reinforcement.Class);
+                    int pairIndex = FindPairIndex(reinforcement.Class);
 
-                    if (rebarClass >= 0)
+                    if (pairIndex >= 0)
                     {
-                        symbolPositionIndex[0] = this.PositionPairs[rebarClass].GroupIndex;
-                        symbolPositionIndex[1] = this.PositionPairs[rebarClass].GroupIndex;
+                        symbolPositionIndex[0] = this.PositionPairs[pairIndex].GroupIndex;
+                        symbolPositionIndex[1] = this.PositionPairs[pairIndex].GroupIndex;
                     }
                 }
 
@@ -460,7 +460,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                         //Fills all reinforcements
                         if (this.ApplyOptions != ApplyToObjectsOptions.MESHES_ONLY)
                         {
-                            if (reinEnum.Current is SingleRebar && !_rebarsetOrRebarstrand)
+                            if (reinEnum.Current is SingleRebar && !belongsToRebarSet)
                             {
                                 this.RebarSets.Add(new RebarSetInfo(reinEnum.Current as SingleRebar, symbolPositionIndex, rebarNumber, pointList));
                             }
@@ -497,13 +497,13 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 SingleRebar singleRebar = rebarSetEnum.Current as SingleRebar;
                 int rebarNumber = this.drawingContext.FindReinforcementIndex(singleRebar.Identifier.ID);
 
-                int rebarClass = 0;
+                int pairIndex = 0;
                 int[] symbolPositionIndex = new int[2];
 
                 if (this.DependsOn == SymbolDependsOnEnum.Class)
                 {
-                    rebarClass = FindPairIndex(singleRebar.Class);
-                    if (rebarClass >= 0) symbolPositionIndex[0] = symbolPositionIndex[1] = this.PositionPairs[rebarClass].GroupIndex;
+                    pairIndex = FindPairIndex(singleRebar.Class);
+                    if (pairIndex >= 0) symbolPositionIndex[0] = symbolPositionIndex[1] = this.PositionPairs[pairIndex].GroupIndex;
                 }
 
                 else if (this.DependsOn == SymbolDependsOnEnum.Layer)
@@ -513,7 +513,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
 
 
-                if (rebarClass >= 0)
+                if (pairIndex >= 0)
                 {
                     bool isSelectedRebarSame = true;
                     if (this.mainForm.ActualClickedButton == CS_Draw_Rebar_Symbols_DR002.MainForm.ButtonClickedOptions.SELECTED_REBARS && rebarNumber >= 0)
@@ -650,12 +650,12 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             else if (this._backupState == BackupState.BackedUp)
             {
-                FileInfo SymbolFile = new FileInfo(filePath + TEMP_BACKUP_SYMBOL_FILE);
+                FileInfo backupFile = new FileInfo(filePath + TEMP_BACKUP_SYMBOL_FILE);
 
-                if (SymbolFile.Exists)
+                if (backupFile.Exists)
                 {
-                    SymbolFile.CopyTo(filePath + SYMBOL_FILE, true);
-                    SymbolFile.Delete();
+                    backupFile.CopyTo(filePath + SYMBOL_FILE, true);
+                    backupFile.Delete();
                 }
             }
         }
@@ -669,7 +669,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #region Bool CreateBackup
     public bool CreateBackup()
     {
-        bool returnType = true;
+        bool succeeded = true;
 
 
         switch (this.CreateOptions)
@@ -677,7 +677,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             case (SymbolCreateOptionsEnum.NoSymbols_NoRealShape):
             case (SymbolCreateOptionsEnum.NoSymbols_OnlyRealShape):
                 this._backupState = BackupState.Off;
-                return returnType;    //return, nothing to do
+                return succeeded;    //return, nothing to do
         }
 
         StreamWriter symbolWriter = null;
@@ -685,14 +685,14 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         try
         {
-            FileInfo SymbolFileMod = new FileInfo(filePath + SYMBOL_FILE);
-            if (SymbolFileMod.Exists)
+            FileInfo symbolFile = new FileInfo(filePath + SYMBOL_FILE);
+            if (symbolFile.Exists)
             {
                 //backup the present std file
-                SymbolFileMod.CopyTo(filePath + TEMP_BACKUP_SYMBOL_FILE, true);
+                symbolFile.CopyTo(filePath + TEMP_BACKUP_SYMBOL_FILE, true);
 
 
-                symbolWriter = SymbolFileMod.CreateText();
+                symbolWriter = symbolFile.CreateText();
                 symbolWriter.WriteLine("$Description:1/24 inch rebar BOLD");
                 symbolWriter.WriteLine("$DefaultSize:1");
                 symbolWriter.WriteLine("0|:! old as symbol file, placing must be in lefttop");
@@ -701,7 +701,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             else
             {
-                symbolWriter = SymbolFileMod.CreateText();
+                symbolWriter = symbolFile.CreateText();
                 symbolWriter.WriteLine("$Description:1/24 inch rebar BOLD");
                 symbolWriter.WriteLine("$DefaultSize:1");
                 symbolWriter.WriteLine("0|:! old as symbol file, placing must be in lefttop");
@@ -714,7 +714,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         {
             this.mainForm.ShowMessageBox(this.mainForm.GetText("ERROR") + "\n" + exception.Message, MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-            returnType = false;
+            succeeded = false;
         }
 
         finally
@@ -726,7 +726,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        return returnType;
+        return succeeded;
     }
     #endregion
 
@@ -861,8 +861,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
         List<Point> pointList = dataRebarExtension.Paths[pointIndex];
 
         bool isRegistered = false;
-        bool isReversed = false;
-        this.RegisterPointPath(pointList, out isRegistered, out isReversed);
+        bool isClosed = false;
+        this.RegisterPointPath(pointList, out isRegistered, out isClosed);
 
         if (pointList.Count < 2 || isRegistered)
             return;
@@ -870,10 +870,10 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         int segmentIndex = this.drawingContext.FindLongestSegmentIndex(pointList);
 
-        double varlength = this.FillReinforcementsSymbolCalculateVariableLength(pointList, segmentIndex, view, dataRebarExtension.ActualPosition);
+        double angle = this.FillReinforcementsSymbolCalculateAngle(pointList, segmentIndex, view, dataRebarExtension.ActualPosition);
         Point point = this.FillReinforcementsSymbolCalculatePointLocation(pointList, segmentIndex, view, representation, rebarSize, dataRebarExtension.ActualPosition);
 
-        this.FillReinforcementsDrawSymbol(view, point, varlength, dataRebarExtension);
+        this.FillReinforcementsDrawSymbol(view, point, angle, dataRebarExtension);
     }
     #endregion
 
@@ -884,10 +884,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     /// </summary>
     private void FillReinforcementsSymbolsDrawObjectRebarGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
@@ -895,11 +892,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
             return;
 
 
-        RebarGroup rebar_Group = (RebarGroup)dataRebarExtension.RebarObject;
+        RebarGroup rebarGroup = (RebarGroup)dataRebarExtension.RebarObject;
 
 
         double rebarSizeDouble;
-        double.TryParse(rebar_Group.Size, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out rebarSizeDouble);
+        double.TryParse(rebarGroup.Size, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out rebarSizeDouble);
 
 
         ReinforcementGroup currentRebarReinforcement = (ReinforcementGroup)this.drawingContext.ReinforcementBases[dataRebarExtension.SetNumber];
@@ -955,7 +952,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.Customized
         if (reinfVisibility == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList3 = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, 0, dataRebarExtension.Paths.Count - 1, currentRebarReinforcement.ReinforcementCustomPosition, rebar_Group.StartPoint, rebar_Group.EndPoint, false);
+            List<Point> pointList3 = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, 0, dataRebarExtension.Paths.Count - 1, currentRebarReinforcement.ReinforcementCustomPosition, rebarGroup.StartPoint, rebarGroup.EndPoint, false);
             dataRebarExtension.Paths.Clear();
             dataRebarExtension.Paths.Add(pointList3);
 
@@ -968,10 +965,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarElement(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -1002,10 +996,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarSetGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
@@ -1095,34 +1086,31 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarMesh(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].OffsetY;
-        int index = dataRebarExtension.SetNumber;
-
-        this.ApplyMeshAttributes(symbolText, index);
+        this.ApplyMeshAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].OffsetY, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
             return;
 
 
-        RebarMesh rebar_Mesh = (RebarMesh)dataRebarExtension.RebarObject;
+        RebarMesh rebarMesh = (RebarMesh)dataRebarExtension.RebarObject;
 
 
-        double longitudinalRebars;
-        double.TryParse(rebar_Mesh.LongitudinalSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out longitudinalRebars);
+        double longitudinalSize;
+        double.TryParse(rebarMesh.LongitudinalSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out longitudinalSize);
 
 
-        double crossRebars;
-        double.TryParse(rebar_Mesh.CrossSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out crossRebars);
+        double crossSize;
+        double.TryParse(rebarMesh.CrossSize, NumberStyles.Float, new CultureInfo("en-US").NumberFormat, out crossSize);
 
 
         int startingPointLongitudinal = 0;
-        int num_L = 0;
-        this.drawingContext.FindMeshLongestEdges(rebar_Mesh, out startingPointLongitudinal, out num_L);
+        int longitudinalCount = 0;
+        this.drawingContext.FindMeshLongestEdges(rebarMesh, out startingPointLongitudinal, out longitudinalCount);
 
 
-        int startingPointCross = (startingPointLongitudinal == 0) ? num_L : 0;
-        int num_C = dataRebarExtension.Paths.Count - num_L;
+        int startingPointCross = (startingPointLongitudinal == 0) ? longitudinalCount : 0;
+        int crossCount = dataRebarExtension.Paths.Count - longitudinalCount;
 
         ReinforcementMesh currentRebarReinforcement = (ReinforcementMesh)this.drawingContext.ReinforcementBases[dataRebarExtension.SetNumber];
         currentRebarReinforcement.Select();
@@ -1148,9 +1136,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.All
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.All)
         {
-            for (int i = startingPointLongitudinal; i < startingPointLongitudinal + num_L; i++)
+            for (int i = startingPointLongitudinal; i < startingPointLongitudinal + longitudinalCount; i++)
             {
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, longitudinalRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, longitudinalSize, realShape);
             }
         }
         #endregion
@@ -1159,7 +1147,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.First ||
             reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal, longitudinalRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal, longitudinalSize, realShape);
         }
         #endregion
 
@@ -1167,7 +1155,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.Last ||
             reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + num_L - 1, longitudinalRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + longitudinalCount - 1, longitudinalSize, realShape);
         }
         #endregion
 
@@ -1175,22 +1163,22 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.OneInTheMiddle ||
             reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
         {
-            int rebarNum = this.drawingContext.GetLabelOffset(num_L);
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum, longitudinalRebars, realShape);
+            int rebarNum = this.drawingContext.GetLabelOffset(longitudinalCount);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum, longitudinalSize, realShape);
 
             if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum + 1, longitudinalRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointLongitudinal + rebarNum + 1, longitudinalSize, realShape);
         }
         #endregion
 
         #region ReinforcementsToDraw.Customized
         if (reinfVisibilityLongitudinal == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointLongitudinal, startingPointLongitudinal + num_L - 1, currentRebarReinforcement.ReinforcementCustomPositionLongitudinal, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, true);
+            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointLongitudinal, startingPointLongitudinal + longitudinalCount - 1, currentRebarReinforcement.ReinforcementCustomPositionLongitudinal, rebarMesh.StartPoint, rebarMesh.EndPoint, true);
 
             dataRebarExtension.Paths.Add(pointList);
 
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, longitudinalRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, longitudinalSize, realShape);
         }
         #endregion
         #endregion
@@ -1203,9 +1191,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
         #region ReinforcementsToDraw.All
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.All)
         {
-            for (int i = startingPointCross; i < startingPointCross + num_C; i++)
+            for (int i = startingPointCross; i < startingPointCross + crossCount; i++)
             {
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, crossRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, i, crossSize, realShape);
             }
         }
         #endregion
@@ -1214,7 +1202,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.First ||
             reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross, crossRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross, crossSize, realShape);
         }
         #endregion
 
@@ -1222,7 +1210,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.Last ||
             reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + num_C - 1, crossRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + crossCount - 1, crossSize, realShape);
         }
         #endregion
 
@@ -1230,22 +1218,22 @@ internal class RebarSymbolCreator : RebarSymbolBase
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.OneInTheMiddle ||
             reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
         {
-            int rebarNum = this.drawingContext.GetLabelOffset(num_C);
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum, crossRebars, realShape);
+            int rebarNum = this.drawingContext.GetLabelOffset(crossCount);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum, crossSize, realShape);
 
             if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
-                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum + 1, crossRebars, realShape);
+                this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, startingPointCross + rebarNum + 1, crossSize, realShape);
         }
         #endregion
 
         #region ReinforcementsToDraw.Customized
         if (reinfVisibilityCrossing == ReinforcementBase.ReinforcementVisibilityTypes.Customized)
         {
-            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointCross, startingPointCross + num_C - 1, currentRebarReinforcement.ReinforcementCustomPositionCrossing, rebar_Mesh.StartPoint, rebar_Mesh.EndPoint, false);
+            List<Point> pointList = this.drawingContext.BuildOffsetPoints(dataRebarExtension.Paths, startingPointCross, startingPointCross + crossCount - 1, currentRebarReinforcement.ReinforcementCustomPositionCrossing, rebarMesh.StartPoint, rebarMesh.EndPoint, false);
 
             dataRebarExtension.Paths.Add(pointList);
 
-            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, crossRebars, realShape);
+            this.FillReinforcementsSymbolDrawObjectRebarSetOrStrandOrGroupDrawLines(partGroup.View, dataRebarExtension, dataRebarExtension.Paths.Count - 1, crossSize, realShape);
         }
         #endregion
         #endregion CROSS
@@ -1254,10 +1242,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarStrand(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        string symbolText = this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText;
-        int index = dataRebarExtension.SetNumber;
-
-        this.LoadReinforcementAttributeNum(symbolText, index);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -1322,11 +1307,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #endregion
 
 
-    #region Variable length calculations
+    #region Angle calculations
     /// <summary>
     /// Calculates the symbol angle in degrees.
     /// </summary>
-    private double FillReinforcementsSymbolCalculateVariableLength(List<Point> _pointList, int _pointIndex, Tekla.Structures.Drawing.View _view, int posIndex)
+    private double FillReinforcementsSymbolCalculateAngle(List<Point> _pointList, int _pointIndex, Tekla.Structures.Drawing.View _view, int posIndex)
     {
         Point point1 = new Point(_pointList[_pointIndex]);
         Point point2 = new Point(_pointList[_pointIndex + 1]);
@@ -1344,8 +1329,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         Vector vector2 = new LineSegment(realMinPoint, realMaxPoint).GetDirectionVector();
 
-        double cosA2 = vector1.GetAngleBetween(vector2);
-        double radians = cosA2 * 180.0 / Math.PI;
+        double radians = vector1.GetAngleBetween(vector2);
+        double degrees = radians * 180.0 / Math.PI;
 
         Point ny1Pnt1 = point2 - point1;
         if (this.SymbolSettings[posIndex].Direction == SymbolDirectionOptions.SYM_DIR_UP_RIGHT)
@@ -1358,41 +1343,41 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
         }
@@ -1407,26 +1392,26 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
             else
@@ -1439,7 +1424,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else
                 {
-                    radians = 0;
+                    degrees = 0;
                 }
             }
         }
@@ -1450,17 +1435,17 @@ internal class RebarSymbolCreator : RebarSymbolBase
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
 
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
 
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
@@ -1470,11 +1455,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else
@@ -1487,7 +1472,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
         }
@@ -1498,16 +1483,16 @@ internal class RebarSymbolCreator : RebarSymbolBase
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 180 + radians;
+                    degrees = 180 + degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 180 - radians;
+                    degrees = 180 - degrees;
 
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else if (ny1Pnt1.X < -0.0001)
@@ -1517,32 +1502,32 @@ internal class RebarSymbolCreator : RebarSymbolBase
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
             else
             {
                 if (ny1Pnt1.Y > 0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else if (ny1Pnt1.Y < -0.0001)
                 {
-                    radians = 360 - radians;
+                    degrees = 360 - degrees;
                 }
                 else
                 {
-                    radians = 180;
+                    degrees = 180;
                 }
             }
         }
 
 
-        return radians + this.SymbolSettings[posIndex].OffsetX;
+        return degrees + this.SymbolSettings[posIndex].OffsetX;
     }
     #endregion
 
@@ -1747,8 +1732,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             foreach (LevelRange levelRange in levelRangeList)
             {
-                if (levelRange.MinZ - point1.Z >= -0.0001 && levelRange.MaxZ - point1.Z <= 0.0001 &&
-                    levelRange.MinZ - point2.Z >= -0.0001 && levelRange.MaxZ - point2.Z <= 0.0001)
+                if (levelRange.TopZ - point1.Z >= -0.0001 && levelRange.BottomZ - point1.Z <= 0.0001 &&
+                    levelRange.TopZ - point2.Z >= -0.0001 && levelRange.BottomZ - point2.Z <= 0.0001)
                 {
                     symbolPositionIndexes[0] = levelRange.Index;
                     break;
@@ -1762,8 +1747,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
             foreach (LevelRange levelRange in levelRangeList)
             {
-                if (levelRange.MinZ - point1.Z >= -0.0001 && levelRange.MaxZ - point1.Z <= 0.0001 &&
-                    levelRange.MinZ - point2.Z >= -0.0001 && levelRange.MaxZ - point2.Z <= 0.0001)
+                if (levelRange.TopZ - point1.Z >= -0.0001 && levelRange.BottomZ - point1.Z <= 0.0001 &&
+                    levelRange.TopZ - point2.Z >= -0.0001 && levelRange.BottomZ - point2.Z <= 0.0001)
                 {
                     symbolPositionIndexes[1] = levelRange.Index;
                     break;
@@ -1828,13 +1813,13 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
 
     #region Draw symbols
-    private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View View, Point symbolPosition, double variableLength, RebarSetInfo dataRebarExtension)
+    private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View view, Point symbolPosition, double angle, RebarSetInfo dataRebarExtension)
     {
         SymbolInfo symbolInfo = this.SymbolSettings[dataRebarExtension.ActualPosition].OverriddenValueStart;
 
         Symbol.SymbolAttributes symbolAttributes = new Symbol.SymbolAttributes();
 
-        symbolAttributes.Angle = variableLength;
+        symbolAttributes.Angle = angle;
         symbolAttributes.Color = this.SymbolSettings[dataRebarExtension.ActualPosition].Color;
         symbolAttributes.Frame.Type = FrameTypes.None;
         symbolAttributes.Height = this.SymbolSettings[dataRebarExtension.ActualPosition].Height;
@@ -1842,29 +1827,29 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
 
 
-        Symbol _symbolTemp = new Symbol(View, symbolPosition, symbolInfo, symbolAttributes);
-        _symbolTemp.Placing = new PointPlacing();
-        _symbolTemp.Insert();
+        Symbol symbol = new Symbol(view, symbolPosition, symbolInfo, symbolAttributes);
+        symbol.Placing = new PointPlacing();
+        symbol.Insert();
 
-        this.drawingContext.MarkWithRebarId(_symbolTemp, dataRebarExtension);
+        this.drawingContext.MarkWithRebarId(symbol, dataRebarExtension);
     }
     #endregion
 
 
     #region Load attributes from saved component
-    private void ApplyMeshAttributes(string symbolText, int index)
+    private void ApplyMeshAttributes(string attributesName, int index)
     {
-        if (string.IsNullOrEmpty(symbolText)) return;
+        if (string.IsNullOrEmpty(attributesName)) return;
 
         this.drawingContext.SelectSingleObject(this.drawingContext.ReinforcementBases[index]);
-        this.Placer.ModifyMesh(symbolText);
+        this.Placer.ModifyMesh(attributesName);
         this.drawingContext.ClearSelection();
     }
 
 
-    private void LoadReinforcementAttributeNum(string symbolText, int index)
+    private void LoadRebarAttributes(string attributesName, int index)
     {
-        if (string.IsNullOrEmpty(symbolText)) return;
+        if (string.IsNullOrEmpty(attributesName)) return;
 
         if (!(this.drawingContext.ReinforcementBases[index] is ReinforcementSingle) &&
             !(this.drawingContext.ReinforcementBases[index] is ReinforcementGroup) &&
@@ -1875,7 +1860,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         ReinforcementBase.ReinforcementSingleAttributes savedAtributes = new ReinforcementBase.ReinforcementSingleAttributes();
 
-        if (!savedAtributes.LoadAttributes(symbolText))
+        if (!savedAtributes.LoadAttributes(attributesName))
             return;
 
 
