@@ -88,7 +88,7 @@ namespace pelnovel
             GetOriginalGeometry(geometryWithoutHooks, ref realPoints, out tempPoints, out tempRebarGeo, out tempBendingLine, out haveStirrupInto1Line, out cirlceGroupAngleTolerance);
 
             CalculateAngles(realPoints);
-            CalculateBendingAngles(Geometry, dia);
+            CorrectLengthsByBends(Geometry, dia);
             UpdatePositions(realPoints);
 
             if (lengthsType == SummaryType.RealTeklaLength)
@@ -176,7 +176,7 @@ namespace pelnovel
         /// <summary>
         /// Lengths of the straight parts corrected by the bends on both of their ends.
         /// </summary>
-        private static IList<double> GetBendingInRadians(RebarGeometry geometry)
+        private static IList<double> GetDevelopedLengths(RebarGeometry geometry)
         {
             List<double> lengths = new List<double>();
             Vector previous = null;
@@ -768,10 +768,10 @@ namespace pelnovel
         /// </summary>
         /// <param name="geometry">geometry of the rebar</param>
         /// <param name="nominalDiameter">nominal diameter of the rebar</param>
-        private void CalculateBendingAngles(RebarGeometry geometry, double nominalDiameter)
+        private void CorrectLengthsByBends(RebarGeometry geometry, double nominalDiameter)
         {
-            List<double> geometryBendingAngles = (List<double>)GetBendingInRadians(geometry);
-            List<double> theoricBendingAngles = new List<double>();
+            List<double> developedLengths = (List<double>)GetDevelopedLengths(geometry);
+            List<double> theoreticalLengths = new List<double>();
 
             var local = geometry.Shape.Points.Cast<TSG.Point>().ToList();
 
@@ -872,11 +872,11 @@ namespace pelnovel
 
                 if (geometry.BendingRadiuses != null && geometry.BendingRadiuses.Count > i - 1)
                 {
-                    theoricBendingAngles.Add(realLength);
+                    theoreticalLengths.Add(realLength);
                 }
                 else
                 {
-                    theoricBendingAngles.Add(Math.Round(realLength, 2));
+                    theoreticalLengths.Add(Math.Round(realLength, 2));
                 }
             }
 
@@ -885,7 +885,7 @@ namespace pelnovel
             for (int i = 0; i < this.Count; i++)
             {
                 // add the difference between developed length and theoretical length.
-                this[i] += geometryBendingAngles[i] - theoricBendingAngles[i];
+                this[i] += developedLengths[i] - theoreticalLengths[i];
             }
         }
 
@@ -1476,14 +1476,14 @@ namespace pelnovel
                 return new Segment(segment1.Length + segment2.Length, segment1.ToArray());
             }
 
-            public static Segment operator +(Segment segment1, double segment2)
+            public static Segment operator +(Segment segment1, double length)
             {
                 if (segment1 == null)
                 {
                     throw new ArgumentNullException();
                 }
 
-                return new Segment(segment1.Length + segment2, segment1.ToArray());
+                return new Segment(segment1.Length + length, segment1.ToArray());
             }
 
             public static bool operator <(Segment segment1, Segment segment2)
