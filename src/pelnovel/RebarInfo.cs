@@ -66,9 +66,9 @@ namespace pelnovel
             var realPoints = Geometry.Shape.Points.Cast<TSG.Point>().ToList();
             List<TSG.Point> tempPoints = null;
             TSM.RebarGeometry tempRebarGeo = null;
-            LineSegment tempBendingLine = null;
+            LineSegment axisLine = null;
             bool haveStirrupInto1Line = false;
-            double cirlceGroupAngleTolerance = 0;
+            double axisSlopeAngle = 0;
 
             double dia=0.0;
             try
@@ -85,7 +85,7 @@ namespace pelnovel
                 }
             }
 
-            GetOriginalGeometry(geometryWithoutHooks, ref realPoints, out tempPoints, out tempRebarGeo, out tempBendingLine, out haveStirrupInto1Line, out cirlceGroupAngleTolerance);
+            GetOriginalGeometry(geometryWithoutHooks, ref realPoints, out tempPoints, out tempRebarGeo, out axisLine, out haveStirrupInto1Line, out axisSlopeAngle);
 
             CalculateAngles(realPoints);
             CorrectLengthsByBends(Geometry, dia);
@@ -98,7 +98,7 @@ namespace pelnovel
                 this.Last().Length -= dia / 2;
             }
             ForEach(a => a.Round(1));
-            FixCircleRebarGroupGeometry(tempPoints, tempRebarGeo, tempBendingLine, haveStirrupInto1Line, cirlceGroupAngleTolerance);
+            FixCircleRebarGroupGeometry(tempPoints, tempRebarGeo, axisLine, haveStirrupInto1Line, axisSlopeAngle);
             UpdateLongestSegments();
         }
 
@@ -554,13 +554,13 @@ namespace pelnovel
         /// Replaces the geometry of a circle rebar group without hooks by the line of its axis.
         /// </summary>
         private void GetOriginalGeometry(TSM.RebarGeometry geometryWithoutHooks, ref List<TSG.Point> realPoints, out List<TSG.Point> tempPoints,
-            out TSM.RebarGeometry tempRebarGeo, out LineSegment tempBendingLine, out bool haveStirrupInto1Line, out double cirlceGroupAngleTolerance)
+            out TSM.RebarGeometry tempRebarGeo, out LineSegment axisLine, out bool haveStirrupInto1Line, out double axisSlopeAngle)
         {
             tempPoints = null;
             tempRebarGeo = null;
-            tempBendingLine = null;
+            axisLine = null;
             haveStirrupInto1Line = false;
-            cirlceGroupAngleTolerance = 0;
+            axisSlopeAngle = 0;
 
             if (!(Parent is TSM.CircleRebarGroup) || Geometry.BendingRadiuses.Count <= 0)
             {
@@ -589,12 +589,12 @@ namespace pelnovel
 
             Tuple<TSG.Point, Vector, Vector, double> axis = GetCircleAxis(tempPoints);
             Vector up = axis.Item3;
-            tempBendingLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
+            axisLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
 
-            if (Compare.LT(Geo.GetDistanceBeetveenTwoPoints3D(origin, tempBendingLine.Point2), Geo.GetDistanceBeetveenTwoPoints3D(origin, tempBendingLine.Point1)))
+            if (Compare.LT(Geo.GetDistanceBeetveenTwoPoints3D(origin, axisLine.Point2), Geo.GetDistanceBeetveenTwoPoints3D(origin, axisLine.Point1)))
             {
-                axis = new Tuple<TSG.Point, Vector, Vector, double>(tempBendingLine.Point2, axis.Item2 * -1d, axis.Item3, axis.Item4);
-                tempBendingLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
+                axis = new Tuple<TSG.Point, Vector, Vector, double>(axisLine.Point2, axis.Item2 * -1d, axis.Item3, axis.Item4);
+                axisLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
             }
 
             if (Compare.NE(axis.Item2.Z, 0))
@@ -605,16 +605,16 @@ namespace pelnovel
 
                 if (Geo.CompareTwoPoints3D(flatDirection, origin))
                 {
-                    cirlceGroupAngleTolerance = 90;
+                    axisSlopeAngle = 90;
                 }
                 else
                 {
-                    cirlceGroupAngleTolerance = Geo.GetAngle3D(origin, direction, flatDirection) * (180d / Math.PI);
+                    axisSlopeAngle = Geo.GetAngle3D(origin, direction, flatDirection) * (180d / Math.PI);
                 }
 
                 if (Compare.LT(flatDirection.Z, direction.Z))
                 {
-                    cirlceGroupAngleTolerance = cirlceGroupAngleTolerance * -1;
+                    axisSlopeAngle = axisSlopeAngle * -1;
                 }
             }
 
@@ -632,7 +632,7 @@ namespace pelnovel
             }
             else
             {
-                cirlceGroupAngleTolerance = cirlceGroupAngleTolerance * -1;
+                axisSlopeAngle = axisSlopeAngle * -1;
             }
 
             realPoints = new List<TSG.Point> { startPoint, endPoint };
@@ -1152,7 +1152,7 @@ namespace pelnovel
         /// <summary>
         /// Replaces the segments of a circle rebar group by one circular segment
         /// </summary>
-        private void FixCircleRebarGroupGeometry(List<TSG.Point> tempPoints, TSM.RebarGeometry tempRebarGeo, LineSegment tempBendingLine, bool haveStirrupInto1Line, double cirlceGroupAngleTolerance)
+        private void FixCircleRebarGroupGeometry(List<TSG.Point> tempPoints, TSM.RebarGeometry tempRebarGeo, LineSegment axisLine, bool haveStirrupInto1Line, double axisSlopeAngle)
         {
             if (tempPoints == null || tempRebarGeo == null)
             {
@@ -1168,13 +1168,13 @@ namespace pelnovel
             TSG.Point startPoint = new TSG.Point(circleRadius, 0, 0);
             double angle_variation_z = 0;
             double angle_variation_y = 0;
-            double circunference = Math.PI * 2 * circleRadius;
-            double real_angle_variation_z = 0;
+            double circumference = Math.PI * 2 * circleRadius;
+            double arcLength = 0;
 
             if (groupParent.StirrupType == TSM.CircleRebarGroup.CircleRebarGroupStirrupTypeEnum.STIRRUP_TYPE_POLYGONAL)
             {
-                real_angle_variation_z = circunference - groupParent.StartPointOffsetValue - groupParent.EndPointOffsetValue;
-                angle_variation_z = 360 * (real_angle_variation_z / circunference);
+                arcLength = circumference - groupParent.StartPointOffsetValue - groupParent.EndPointOffsetValue;
+                angle_variation_z = 360 * (arcLength / circumference);
                 if (Compare.GE(angle_variation_z, 360))
                 {
                     var endPoint = new TSG.Point(circleRadius, tempRebarGeo.Diameter, 0);
@@ -1184,9 +1184,9 @@ namespace pelnovel
             else
             {
                 double spacing = (double)groupParent.Spacings[0];
-                double realNumberOfCircles = Geo.GetDistanceBeetveenTwoPoints3D(tempBendingLine.Point1, tempBendingLine.Point2) / spacing;
+                double realNumberOfCircles = Geo.GetDistanceBeetveenTwoPoints3D(axisLine.Point1, axisLine.Point2) / spacing;
 
-                real_angle_variation_z = circunference * realNumberOfCircles;
+                arcLength = circumference * realNumberOfCircles;
 
                 double angle_between_radius_and_line_betweencircle = spacing / circleRadius;
 
@@ -1195,23 +1195,23 @@ namespace pelnovel
                 if (Double.IsNaN(angle_variation_y))
                 {
                     angle_variation_y = 90;
-                    if (Compare.GT(spacing, circleRadius)) real_angle_variation_z *= angle_between_radius_and_line_betweencircle;
+                    if (Compare.GT(spacing, circleRadius)) arcLength *= angle_between_radius_and_line_betweencircle;
                 }
 
-                angle_variation_z = 360 * (real_angle_variation_z / circunference);
+                angle_variation_z = 360 * (arcLength / circumference);
             }
 
             if (!haveStirrupInto1Line)
             {
                 angle_variation_y *= -1;
             }
-            RotationXAngles[0] = cirlceGroupAngleTolerance;
+            RotationXAngles[0] = axisSlopeAngle;
             RotationXAngles.Add(angle_variation_y);
             BendingYAngles.Add(angle_variation_z);
 
             if (lengthsType == SummaryType.RealTeklaLength)
             {
-                Add(new Segment(real_angle_variation_z, Geometry.ToArray()));
+                Add(new Segment(arcLength, Geometry.ToArray()));
                 RemoveAt(0);
             }
             else
