@@ -56,8 +56,7 @@ namespace pelnovel
             this.lengthsType = lengthsType;
             Parent = reinforcement;
             Geometry = new RebarGeometry(Parent, geometryWithHooks, geometryWithoutHooks);
-            var tempDiameterRebarInfo = Geometry.RebarSize;
-            NominalDiameter = tempDiameterRebarInfo;
+            NominalDiameter = Geometry.RebarSize;
             MandrelSize = Geometry.MandrelSize;
             RotationXAngles = new List<double>();
             BendingYAngles = new List<double>();
