@@ -405,7 +405,7 @@ namespace pelnovel
                 result += 180;
             }
 
-            return result * (inRadians ? Math.PI / 180 : 1);
+            return result * (inRadians ? Constants.DEG_TO_RAD : 1);
         }
 
         private static TSG.Point GetProportionalPoint(TSG.Point point, double distance, double length, double dx, double dy)
@@ -608,7 +608,7 @@ namespace pelnovel
                 }
                 else
                 {
-                    axisSlopeAngle = Geo.GetAngle3D(origin, direction, flatDirection) * (180d / Math.PI);
+                    axisSlopeAngle = Geo.GetAngle3D(origin, direction, flatDirection) * Constants.RAD_TO_DEG;
                 }
 
                 if (Compare.LT(flatDirection.Z, direction.Z))
@@ -1177,7 +1177,7 @@ namespace pelnovel
                 if (Compare.GE(angle_variation_z, 360))
                 {
                     var endPoint = new TSG.Point(circleRadius, tempRebarGeo.Diameter, 0);
-                    angle_variation_y = Geo.GetAngle3D(centerPoint, startPoint, endPoint) * (180d / Math.PI);
+                    angle_variation_y = Geo.GetAngle3D(centerPoint, startPoint, endPoint) * Constants.RAD_TO_DEG;
                 }
             }
             else
@@ -1189,7 +1189,7 @@ namespace pelnovel
 
                 double angle_between_radius_and_line_betweencircle = spacing / circleRadius;
 
-                angle_variation_y = Math.Asin(angle_between_radius_and_line_betweencircle) * (180d / Math.PI);
+                angle_variation_y = Math.Asin(angle_between_radius_and_line_betweencircle) * Constants.RAD_TO_DEG;
 
                 if (Double.IsNaN(angle_variation_y))
                 {
