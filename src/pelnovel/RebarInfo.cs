@@ -660,7 +660,7 @@ namespace pelnovel
 
             if (Compare.NE(Math.Abs(Geometry.EndHook.Angle), 180d))
             {
-                List<TSG.Point> tempPoints1 = new List<TSG.Point> { realPoints[realPoints.Count - 3], realPoints[realPoints.Count - 2], realPoints[realPoints.Count - 1] };
+                List<TSG.Point> originalPoints = new List<TSG.Point> { realPoints[realPoints.Count - 3], realPoints[realPoints.Count - 2], realPoints[realPoints.Count - 1] };
                 TSG.Point p3 = realPoints[realPoints.Count - 1];
                 TSG.Point p4 = realPoints[realPoints.Count - 4];
                 if (realPoints.Count - 5 >= 0 && Compare.LT(Geo.GetAngle3D(p4, realPoints[realPoints.Count - 5], realPoints[realPoints.Count - 3]), Constants.PI / 2))
@@ -687,8 +687,8 @@ namespace pelnovel
                 GetHookPoint(p3, l3.Point1, p4, Geometry, Geometry.BendingRadiuses.Count - 1);
                 if (Compare.GT(Math.Abs(Geometry.EndHook.Angle), 90d))
                 {
-                    double diameterOfHook4 = Geometry.EndHook.Radius + ((Geometry.Diameter / 2));
-                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, diameterOfHook4);
+                    double hookFilletRadius = Geometry.EndHook.Radius + ((Geometry.Diameter / 2));
+                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, hookFilletRadius);
                     TSG.Point p5 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p3, true);
                     TSG.Point p6 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[2], l3.Point1, p3, true);
                     TSG.Point p7 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p4, true);
@@ -697,20 +697,20 @@ namespace pelnovel
                     Segment part1, part2;
                     if (Compare.GT(Geo.GetDistanceBeetveenTwoPoints3D(p5, hookCirclePoints4[1]), Geo.GetDistanceBeetveenTwoPoints3D(p6, hookCirclePoints4[2])))
                     {
-                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p5), tempPoints1.ToArray());
+                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p5), originalPoints.ToArray());
                     }
                     else
                     {
-                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p6), tempPoints1.ToArray());
+                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p6), originalPoints.ToArray());
                     }
 
                     if (Compare.GT(Geo.GetDistanceBeetveenTwoPoints3D(p7, hookCirclePoints4[1]), Geo.GetDistanceBeetveenTwoPoints3D(p10, hookCirclePoints4[2])))
                     {
-                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p7), tempPoints1.ToArray());
+                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p7), originalPoints.ToArray());
                     }
                     else
                     {
-                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p10), tempPoints1.ToArray());
+                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p10), originalPoints.ToArray());
                     }
 
                     this[Count - 1] = part1;
@@ -718,8 +718,8 @@ namespace pelnovel
                 }
                 else
                 {
-                    this[Count - 1] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, l3.Point1), tempPoints1.ToArray());
-                    this[Count - 2] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, l3.Point1), tempPoints1.ToArray());
+                    this[Count - 1] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, l3.Point1), originalPoints.ToArray());
+                    this[Count - 2] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, l3.Point1), originalPoints.ToArray());
                 }
 
                 result = new TSG.Point(GetHookPoint(p4, l3.Point1, p3, Geometry, Geometry.BendingRadiuses.Count - 1));
@@ -792,8 +792,8 @@ namespace pelnovel
                 if (i + 1 < local.Count && Compare.GT(Math.Abs(hookBendingAngle), 90d))
                 {
                     var t3 = new TSG.Point(local[i + 1]);
-                    double diameterAngle = (double)geometry.BendingRadiuses[i - 1] + (geometry.Diameter / 2);
-                    var points1 = GetAnglePoints(t2, t1, t3, diameterAngle);
+                    double filletRadius = (double)geometry.BendingRadiuses[i - 1] + (geometry.Diameter / 2);
+                    var points1 = GetAnglePoints(t2, t1, t3, filletRadius);
                     var tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t1, t2, true);
                     var tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t1, t2, true);
 
@@ -829,9 +829,9 @@ namespace pelnovel
 
                 if (i > 1 && Compare.GT(Math.Abs(prevhookBendingAngle), 90d))
                 {
-                    var firstTempPoint1 = new TSG.Point(local[i - 2]);
-                    var diameterAngle = (double)geometry.BendingRadiuses[i - 2] + (geometry.Diameter / 2);
-                    var points1 = GetAnglePoints(t1, t2, firstTempPoint1, diameterAngle);
+                    var t0 = new TSG.Point(local[i - 2]);
+                    var filletRadius = (double)geometry.BendingRadiuses[i - 2] + (geometry.Diameter / 2);
+                    var points1 = GetAnglePoints(t1, t2, t0, filletRadius);
                     var tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t2, t1, true);
                     var tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t2, t1, true);
 
@@ -847,8 +847,8 @@ namespace pelnovel
 
                 if (i > 1 && Compare.LT(Math.Abs(prevhookBendingAngle), 90d) && Compare.GT(Math.Abs(prevhookBendingAngle), 0d))
                 {
-                    var firstTempPoint2 = new TSG.Point(local[i - 2]);
-                    var normal1 = new Vector(firstTempPoint2 - t1);
+                    var t0 = new TSG.Point(local[i - 2]);
+                    var normal1 = new Vector(t0 - t1);
                     normal1.Normalize();
                     var normal2 = new Vector(t2 - t1);
                     normal2.Normalize();
@@ -933,8 +933,8 @@ namespace pelnovel
                 GetHookPoint(p3, l3.Point1, p4, Geometry, 0);
                 if (Compare.GT(Math.Abs(Geometry.StartHook.Angle), 90d))
                 {
-                    double diameterOfHook4 = Geometry.StartHook.Radius + ((Geometry.Diameter / 2));
-                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, diameterOfHook4);
+                    double hookFilletRadius = Geometry.StartHook.Radius + ((Geometry.Diameter / 2));
+                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, hookFilletRadius);
                     TSG.Point p5 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p3, true);
                     TSG.Point p6 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[2], l3.Point1, p3, true);
                     TSG.Point p7 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p4, true);
@@ -1062,8 +1062,8 @@ namespace pelnovel
                 if (i + 1 < realPoints.Count && Compare.GT(Math.Abs(BendingYAngles[i]), 90d))
                 {
                     TSG.Point t3 = new TSG.Point(realPoints[i + 1]);
-                    double diameterAngle = (double)Geometry.BendingRadiuses[i - 1] + Geometry.Diameter / 2;
-                    List<TSG.Point> points1 = GetAnglePoints(t2, t1, t3, diameterAngle);
+                    double filletRadius = (double)Geometry.BendingRadiuses[i - 1] + Geometry.Diameter / 2;
+                    List<TSG.Point> points1 = GetAnglePoints(t2, t1, t3, filletRadius);
                     TSG.Point tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t1, t2, true);
                     TSG.Point tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t1, t2, true);
 
@@ -1080,8 +1080,8 @@ namespace pelnovel
                 if (i > 1 && Compare.GT(Math.Abs(BendingYAngles[i - 1]), 90d))
                 {
                     TSG.Point t0 = new TSG.Point(realPoints[i - 2]);
-                    double diameterAngle = (double)Geometry.BendingRadiuses[i - 2] + Geometry.Diameter / 2;
-                    List<TSG.Point> points1 = GetAnglePoints(t1, t2, t0, diameterAngle);
+                    double filletRadius = (double)Geometry.BendingRadiuses[i - 2] + Geometry.Diameter / 2;
+                    List<TSG.Point> points1 = GetAnglePoints(t1, t2, t0, filletRadius);
                     TSG.Point tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t2, t1, true);
                     TSG.Point tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t2, t1, true);
 
@@ -1129,14 +1129,14 @@ namespace pelnovel
         private void UpdateLongestSegments()
         {
             double higherLength2D = double.MinValue;
-            double longestSegment = double.MinValue;
+            double longestLength = double.MinValue;
             for (int i = 0; i < this.Count; i++)
             {
                 double distance2D = Geo.GetDistanceBeetveenTwoPoints2D(this[i].MainPoint1, this[i].MainPoint2);
 
-                if (Compare.GT(this[i].Length, longestSegment))
+                if (Compare.GT(this[i].Length, longestLength))
                 {
-                    longestSegment = this[i].Length;
+                    longestLength = this[i].Length;
                     IndexOfLongestSegment3D = i;
                 }
 
