@@ -23,25 +23,25 @@ namespace pelnovel
         {
             _ContentFileTexts = new List<string>();
 
-            String mp = String.Empty;
-            Boolean b = TeklaStructuresSettings.GetAdvancedOption("XS_MACRO_DIRECTORY", ref mp);
-            mp += @"\\ContentAttributes\\";
+            String macroDirectory = String.Empty;
+            TeklaStructuresSettings.GetAdvancedOption("XS_MACRO_DIRECTORY", ref macroDirectory);
+            macroDirectory += @"\\ContentAttributes\\";
             //////////////////////////////////////////
             // Treat reinforcing bar
             //////////////////////////////////////////
-            String BulkRebar = ContentFile(mp, "beam_1_0_rebar.cs");
+            String BulkRebar = ContentFile(macroDirectory, "beam_1_0_rebar.cs");
             _ContentFileTexts.Add(RemoveGroupLine(BulkRebar, true));
-            String RebarGroup = ContentFile(mp, "rebar_group_1.1_0_rebar.cs");
+            String RebarGroup = ContentFile(macroDirectory, "rebar_group_1.1_0_rebar.cs");
             _ContentFileTexts.Add(RemoveLastLine(RemoveGroupLine(RebarGroup, true)));
-            String RebarPosition = ContentFile(mp, "rebar_group_2_0_position_of_rebar.cs");
+            String RebarPosition = ContentFile(macroDirectory, "rebar_group_2_0_position_of_rebar.cs");
             _ContentFileTexts.Add(RemoveGroupLine(RebarPosition, true));
-            String UserPathRebar = ContentFile(mp, "UserPathReinforcements.cs");
+            String UserPathRebar = ContentFile(macroDirectory, "UserPathReinforcements.cs");
             _ContentFileTexts.Add(RemoveGroupLine(UserPathRebar, true));
-            String UserPathsRebarGroup = ContentFile(mp, "UserPathsRebarGroup.cs");
+            String UserPathsRebarGroup = ContentFile(macroDirectory, "UserPathsRebarGroup.cs");
             _ContentFileTexts.Add(RemoveGroupLine(UserPathsRebarGroup, true));
-            String UserPathsPositionOfRebars = ContentFile(mp, "UserPathsGroupsPositioningOfRebars.cs");
+            String UserPathsPositionOfRebars = ContentFile(macroDirectory, "UserPathsGroupsPositioningOfRebars.cs");
             _ContentFileTexts.Add(RemoveGroupLine(UserPathsPositionOfRebars, true));
-            String UserPathsRebarSet = ContentFile(mp, "UserPathRebarSet.cs");
+            String UserPathsRebarSet = ContentFile(macroDirectory, "UserPathRebarSet.cs");
             _ContentFileTexts.Add(RemoveGroupLine(UserPathsRebarSet, true));
         }
 
@@ -211,10 +211,10 @@ namespace pelnovel
             return attFile.ToString();
         }
 
-        private static String RemoveGroupLine(String texts, Boolean line2 = false)
+        private static String RemoveGroupLine(String texts, Boolean removeEmptyLines = false)
         {
             String retText = _EMPTYWORD;
-            retText = Regex.Replace(texts, _RECOMMINENTSTART + @".*?" + StringTable.GetString(76500) + @".*?" + StringTable.GetString(76505) + @".*?" + StringTable.GetString(76471), m =>
+            retText = Regex.Replace(texts, _COMMENTSTART + @".*?" + StringTable.GetString(76500) + @".*?" + StringTable.GetString(76505) + @".*?" + StringTable.GetString(76471), m =>
             {
                 if (m.Value.StartsWith("/*/*"))
                 {
@@ -226,7 +226,7 @@ namespace pelnovel
                 }
                 return m.Value;
             }, RegexOptions.Singleline);
-            if (line2)
+            if (removeEmptyLines)
             {
                 retText = Regex.Replace(retText, @"^\s*$\n", String.Empty, RegexOptions.Multiline);
             }
@@ -235,20 +235,20 @@ namespace pelnovel
 
         private static bool GetRangeText(String content, String name)
         {
-            bool isGruop = false;
-            String[] str = new String[2] { _SEPARATOR, _ATTRIBUTEEND };
+            bool afterFunctionStart = false;
+            String[] separators = new String[2] { _SEPARATOR, _ATTRIBUTEEND };
             String[] lines = content.Split(new String[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             foreach (String s in lines)
             {
                 if (s.Contains(_FUNCTIONSTART))
                 {
-                    isGruop = true;
+                    afterFunctionStart = true;
                 }
-                if (isGruop)
+                if (afterFunctionStart)
                 {
                     if (!s.Contains(_IGNORECOMMENT))
                     {
-                        String[] words = s.Split(str, StringSplitOptions.RemoveEmptyEntries);
+                        String[] words = s.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                         if (3 <= words.Length)
                         {
                             if (words[2].Equals(name))
@@ -302,7 +302,7 @@ namespace pelnovel
         private static String _IGNORECOMMENT = "//";
         private static String _FUNCTIONSTART = @"\";
         private static String _HASH = "#";
-        private static String _RECOMMINENTSTART = @"/\*";
+        private static String _COMMENTSTART = @"/\*";
         private const String _EMPTYWORD = "";
         private const String _STRING = "Tekla.Structures.String";
         private const String _INT = "Tekla.Structures.Integer";
