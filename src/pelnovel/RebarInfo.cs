@@ -63,8 +63,8 @@ namespace pelnovel
             IndexOfLongestSegment2D = 0;
             IndexOfLongestSegment3D = 0;
             var realPoints = Geometry.Shape.Points.Cast<TSG.Point>().ToList();
-            List<TSG.Point> tempPoints = null;
-            TSM.RebarGeometry tempRebarGeo = null;
+            List<TSG.Point> circleGroupPoints = null;
+            TSM.RebarGeometry circleGroupGeometry = null;
             LineSegment axisLine = null;
             bool haveStirrupInto1Line = false;
             double axisSlopeAngle = 0;
@@ -84,7 +84,7 @@ namespace pelnovel
                 }
             }
 
-            GetOriginalGeometry(geometryWithoutHooks, ref realPoints, out tempPoints, out tempRebarGeo, out axisLine, out haveStirrupInto1Line, out axisSlopeAngle);
+            GetOriginalGeometry(geometryWithoutHooks, ref realPoints, out circleGroupPoints, out circleGroupGeometry, out axisLine, out haveStirrupInto1Line, out axisSlopeAngle);
 
             CalculateAngles(realPoints);
             CorrectLengthsByBends(Geometry, dia);
@@ -97,7 +97,7 @@ namespace pelnovel
                 this.Last().Length -= dia / 2;
             }
             ForEach(a => a.Round(1));
-            FixCircleRebarGroupGeometry(tempPoints, tempRebarGeo, axisLine, haveStirrupInto1Line, axisSlopeAngle);
+            FixCircleRebarGroupGeometry(circleGroupPoints, circleGroupGeometry, axisLine, haveStirrupInto1Line, axisSlopeAngle);
             UpdateLongestSegments();
         }
 
@@ -552,11 +552,11 @@ namespace pelnovel
         /// <summary>
         /// Replaces the geometry of a circle rebar group without hooks by the line of its axis.
         /// </summary>
-        private void GetOriginalGeometry(TSM.RebarGeometry geometryWithoutHooks, ref List<TSG.Point> realPoints, out List<TSG.Point> tempPoints,
-            out TSM.RebarGeometry tempRebarGeo, out LineSegment axisLine, out bool haveStirrupInto1Line, out double axisSlopeAngle)
+        private void GetOriginalGeometry(TSM.RebarGeometry geometryWithoutHooks, ref List<TSG.Point> realPoints, out List<TSG.Point> circleGroupPoints,
+            out TSM.RebarGeometry circleGroupGeometry, out LineSegment axisLine, out bool haveStirrupInto1Line, out double axisSlopeAngle)
         {
-            tempPoints = null;
-            tempRebarGeo = null;
+            circleGroupPoints = null;
+            circleGroupGeometry = null;
             axisLine = null;
             haveStirrupInto1Line = false;
             axisSlopeAngle = 0;
@@ -582,11 +582,11 @@ namespace pelnovel
             }
 
             TSG.Point origin = new TSG.Point(0, 0, 0);
-            tempRebarGeo = geometryWithoutHooks;
-            tempPoints = Geo.ConvertPolygon(tempRebarGeo);
-            Geometry = new RebarGeometry(Parent, tempRebarGeo, tempRebarGeo);
+            circleGroupGeometry = geometryWithoutHooks;
+            circleGroupPoints = Geo.ConvertPolygon(circleGroupGeometry);
+            Geometry = new RebarGeometry(Parent, circleGroupGeometry, circleGroupGeometry);
 
-            Tuple<TSG.Point, Vector, Vector, double> axis = GetCircleAxis(tempPoints);
+            Tuple<TSG.Point, Vector, Vector, double> axis = GetCircleAxis(circleGroupPoints);
             Vector up = axis.Item3;
             axisLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
 
@@ -1151,9 +1151,9 @@ namespace pelnovel
         /// <summary>
         /// Replaces the segments of a circle rebar group by one circular segment
         /// </summary>
-        private void FixCircleRebarGroupGeometry(List<TSG.Point> tempPoints, TSM.RebarGeometry tempRebarGeo, LineSegment axisLine, bool haveStirrupInto1Line, double axisSlopeAngle)
+        private void FixCircleRebarGroupGeometry(List<TSG.Point> circleGroupPoints, TSM.RebarGeometry circleGroupGeometry, LineSegment axisLine, bool haveStirrupInto1Line, double axisSlopeAngle)
         {
-            if (tempPoints == null || tempRebarGeo == null)
+            if (circleGroupPoints == null || circleGroupGeometry == null)
             {
                 return;
             }
@@ -1176,7 +1176,7 @@ namespace pelnovel
                 angle_variation_z = 360 * (arcLength / circumference);
                 if (Compare.GE(angle_variation_z, 360))
                 {
-                    var endPoint = new TSG.Point(circleRadius, tempRebarGeo.Diameter, 0);
+                    var endPoint = new TSG.Point(circleRadius, circleGroupGeometry.Diameter, 0);
                     angle_variation_y = Geo.GetAngle3D(centerPoint, startPoint, endPoint) * Constants.RAD_TO_DEG;
                 }
             }
