@@ -56,19 +56,18 @@ namespace pelnovel
             this.lengthsType = lengthsType;
             Parent = reinforcement;
             Geometry = new RebarGeometry(Parent, geometryWithHooks, geometryWithoutHooks);
-            var tempDiameterRebarInfo = Geometry.RebarSize;
-            NominalDiameter = tempDiameterRebarInfo;
+            NominalDiameter = Geometry.RebarSize;
             MandrelSize = Geometry.MandrelSize;
             RotationXAngles = new List<double>();
             BendingYAngles = new List<double>();
             IndexOfLongestSegment2D = 0;
             IndexOfLongestSegment3D = 0;
             var realPoints = Geometry.Shape.Points.Cast<TSG.Point>().ToList();
-            List<TSG.Point> tempPoints = null;
-            TSM.RebarGeometry tempRebarGeo = null;
-            LineSegment tempBendingLine = null;
+            List<TSG.Point> circleGroupPoints = null;
+            TSM.RebarGeometry circleGroupGeometry = null;
+            LineSegment axisLine = null;
             bool haveStirrupInto1Line = false;
-            double cirlceGroupAngleTolerance = 0;
+            double axisSlopeAngle = 0;
 
             double dia=0.0;
             try
@@ -85,10 +84,10 @@ namespace pelnovel
                 }
             }
 
-            GetOriginalGeometry(geometryWithoutHooks, ref realPoints, out tempPoints, out tempRebarGeo, out tempBendingLine, out haveStirrupInto1Line, out cirlceGroupAngleTolerance);
+            GetOriginalGeometry(geometryWithoutHooks, ref realPoints, out circleGroupPoints, out circleGroupGeometry, out axisLine, out haveStirrupInto1Line, out axisSlopeAngle);
 
             CalculateAngles(realPoints);
-            CalculateBendingAngles(Geometry, dia);
+            CorrectLengthsByBends(Geometry, dia);
             UpdatePositions(realPoints);
 
             if (lengthsType == SummaryType.RealTeklaLength)
@@ -98,7 +97,7 @@ namespace pelnovel
                 this.Last().Length -= dia / 2;
             }
             ForEach(a => a.Round(1));
-            FixCircleRebarGroupGeometry(tempPoints, tempRebarGeo, tempBendingLine, haveStirrupInto1Line, cirlceGroupAngleTolerance);
+            FixCircleRebarGroupGeometry(circleGroupPoints, circleGroupGeometry, axisLine, haveStirrupInto1Line, axisSlopeAngle);
             UpdateLongestSegments();
         }
 
@@ -176,7 +175,7 @@ namespace pelnovel
         /// <summary>
         /// Lengths of the straight parts corrected by the bends on both of their ends.
         /// </summary>
-        private static IList<double> GetBendingInRadians(RebarGeometry geometry)
+        private static IList<double> GetDevelopedLengths(RebarGeometry geometry)
         {
             List<double> lengths = new List<double>();
             Vector previous = null;
@@ -406,7 +405,7 @@ namespace pelnovel
                 result += 180;
             }
 
-            return result * (inRadians ? Math.PI / 180 : 1);
+            return result * (inRadians ? Constants.DEG_TO_RAD : 1);
         }
 
         private static TSG.Point GetProportionalPoint(TSG.Point point, double distance, double length, double dx, double dy)
@@ -553,14 +552,14 @@ namespace pelnovel
         /// <summary>
         /// Replaces the geometry of a circle rebar group without hooks by the line of its axis.
         /// </summary>
-        private void GetOriginalGeometry(TSM.RebarGeometry geometryWithoutHooks, ref List<TSG.Point> realPoints, out List<TSG.Point> tempPoints,
-            out TSM.RebarGeometry tempRebarGeo, out LineSegment tempBendingLine, out bool haveStirrupInto1Line, out double cirlceGroupAngleTolerance)
+        private void GetOriginalGeometry(TSM.RebarGeometry geometryWithoutHooks, ref List<TSG.Point> realPoints, out List<TSG.Point> circleGroupPoints,
+            out TSM.RebarGeometry circleGroupGeometry, out LineSegment axisLine, out bool haveStirrupInto1Line, out double axisSlopeAngle)
         {
-            tempPoints = null;
-            tempRebarGeo = null;
-            tempBendingLine = null;
+            circleGroupPoints = null;
+            circleGroupGeometry = null;
+            axisLine = null;
             haveStirrupInto1Line = false;
-            cirlceGroupAngleTolerance = 0;
+            axisSlopeAngle = 0;
 
             if (!(Parent is TSM.CircleRebarGroup) || Geometry.BendingRadiuses.Count <= 0)
             {
@@ -583,18 +582,18 @@ namespace pelnovel
             }
 
             TSG.Point origin = new TSG.Point(0, 0, 0);
-            tempRebarGeo = geometryWithoutHooks;
-            tempPoints = Geo.ConvertPolygon(tempRebarGeo);
-            Geometry = new RebarGeometry(Parent, tempRebarGeo, tempRebarGeo);
+            circleGroupGeometry = geometryWithoutHooks;
+            circleGroupPoints = Geo.ConvertPolygon(circleGroupGeometry);
+            Geometry = new RebarGeometry(Parent, circleGroupGeometry, circleGroupGeometry);
 
-            Tuple<TSG.Point, Vector, Vector, double> axis = GetCircleAxis(tempPoints);
+            Tuple<TSG.Point, Vector, Vector, double> axis = GetCircleAxis(circleGroupPoints);
             Vector up = axis.Item3;
-            tempBendingLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
+            axisLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
 
-            if (Compare.LT(Geo.GetDistanceBeetveenTwoPoints3D(origin, tempBendingLine.Point2), Geo.GetDistanceBeetveenTwoPoints3D(origin, tempBendingLine.Point1)))
+            if (Compare.LT(Geo.GetDistanceBeetveenTwoPoints3D(origin, axisLine.Point2), Geo.GetDistanceBeetveenTwoPoints3D(origin, axisLine.Point1)))
             {
-                axis = new Tuple<TSG.Point, Vector, Vector, double>(tempBendingLine.Point2, axis.Item2 * -1d, axis.Item3, axis.Item4);
-                tempBendingLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
+                axis = new Tuple<TSG.Point, Vector, Vector, double>(axisLine.Point2, axis.Item2 * -1d, axis.Item3, axis.Item4);
+                axisLine = new LineSegment(axis.Item1, axis.Item1 + axis.Item2 * axis.Item4);
             }
 
             if (Compare.NE(axis.Item2.Z, 0))
@@ -605,16 +604,16 @@ namespace pelnovel
 
                 if (Geo.CompareTwoPoints3D(flatDirection, origin))
                 {
-                    cirlceGroupAngleTolerance = 90;
+                    axisSlopeAngle = 90;
                 }
                 else
                 {
-                    cirlceGroupAngleTolerance = Geo.GetAngle3D(origin, direction, flatDirection) * (180d / Math.PI);
+                    axisSlopeAngle = Geo.GetAngle3D(origin, direction, flatDirection) * Constants.RAD_TO_DEG;
                 }
 
                 if (Compare.LT(flatDirection.Z, direction.Z))
                 {
-                    cirlceGroupAngleTolerance = cirlceGroupAngleTolerance * -1;
+                    axisSlopeAngle = axisSlopeAngle * -1;
                 }
             }
 
@@ -632,7 +631,7 @@ namespace pelnovel
             }
             else
             {
-                cirlceGroupAngleTolerance = cirlceGroupAngleTolerance * -1;
+                axisSlopeAngle = axisSlopeAngle * -1;
             }
 
             realPoints = new List<TSG.Point> { startPoint, endPoint };
@@ -661,7 +660,7 @@ namespace pelnovel
 
             if (Compare.NE(Math.Abs(Geometry.EndHook.Angle), 180d))
             {
-                List<TSG.Point> tempPoints1 = new List<TSG.Point> { realPoints[realPoints.Count - 3], realPoints[realPoints.Count - 2], realPoints[realPoints.Count - 1] };
+                List<TSG.Point> originalPoints = new List<TSG.Point> { realPoints[realPoints.Count - 3], realPoints[realPoints.Count - 2], realPoints[realPoints.Count - 1] };
                 TSG.Point p3 = realPoints[realPoints.Count - 1];
                 TSG.Point p4 = realPoints[realPoints.Count - 4];
                 if (realPoints.Count - 5 >= 0 && Compare.LT(Geo.GetAngle3D(p4, realPoints[realPoints.Count - 5], realPoints[realPoints.Count - 3]), Constants.PI / 2))
@@ -688,8 +687,8 @@ namespace pelnovel
                 GetHookPoint(p3, l3.Point1, p4, Geometry, Geometry.BendingRadiuses.Count - 1);
                 if (Compare.GT(Math.Abs(Geometry.EndHook.Angle), 90d))
                 {
-                    double diameterOfHook4 = Geometry.EndHook.Radius + ((Geometry.Diameter / 2));
-                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, diameterOfHook4);
+                    double hookFilletRadius = Geometry.EndHook.Radius + ((Geometry.Diameter / 2));
+                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, hookFilletRadius);
                     TSG.Point p5 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p3, true);
                     TSG.Point p6 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[2], l3.Point1, p3, true);
                     TSG.Point p7 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p4, true);
@@ -698,20 +697,20 @@ namespace pelnovel
                     Segment part1, part2;
                     if (Compare.GT(Geo.GetDistanceBeetveenTwoPoints3D(p5, hookCirclePoints4[1]), Geo.GetDistanceBeetveenTwoPoints3D(p6, hookCirclePoints4[2])))
                     {
-                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p5), tempPoints1.ToArray());
+                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p5), originalPoints.ToArray());
                     }
                     else
                     {
-                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p6), tempPoints1.ToArray());
+                        part1 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, p6), originalPoints.ToArray());
                     }
 
                     if (Compare.GT(Geo.GetDistanceBeetveenTwoPoints3D(p7, hookCirclePoints4[1]), Geo.GetDistanceBeetveenTwoPoints3D(p10, hookCirclePoints4[2])))
                     {
-                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p7), tempPoints1.ToArray());
+                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p7), originalPoints.ToArray());
                     }
                     else
                     {
-                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p10), tempPoints1.ToArray());
+                        part2 = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, p10), originalPoints.ToArray());
                     }
 
                     this[Count - 1] = part1;
@@ -719,8 +718,8 @@ namespace pelnovel
                 }
                 else
                 {
-                    this[Count - 1] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, l3.Point1), tempPoints1.ToArray());
-                    this[Count - 2] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, l3.Point1), tempPoints1.ToArray());
+                    this[Count - 1] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p3, l3.Point1), originalPoints.ToArray());
+                    this[Count - 2] = new Segment(Geo.GetDistanceBeetveenTwoPoints3D(p4, l3.Point1), originalPoints.ToArray());
                 }
 
                 result = new TSG.Point(GetHookPoint(p4, l3.Point1, p3, Geometry, Geometry.BendingRadiuses.Count - 1));
@@ -768,10 +767,10 @@ namespace pelnovel
         /// </summary>
         /// <param name="geometry">geometry of the rebar</param>
         /// <param name="nominalDiameter">nominal diameter of the rebar</param>
-        private void CalculateBendingAngles(RebarGeometry geometry, double nominalDiameter)
+        private void CorrectLengthsByBends(RebarGeometry geometry, double nominalDiameter)
         {
-            List<double> geometryBendingAngles = (List<double>)GetBendingInRadians(geometry);
-            List<double> theoricBendingAngles = new List<double>();
+            List<double> developedLengths = (List<double>)GetDevelopedLengths(geometry);
+            List<double> theoreticalLengths = new List<double>();
 
             var local = geometry.Shape.Points.Cast<TSG.Point>().ToList();
 
@@ -793,8 +792,8 @@ namespace pelnovel
                 if (i + 1 < local.Count && Compare.GT(Math.Abs(hookBendingAngle), 90d))
                 {
                     var t3 = new TSG.Point(local[i + 1]);
-                    double diameterAngle = (double)geometry.BendingRadiuses[i - 1] + (geometry.Diameter / 2);
-                    var points1 = GetAnglePoints(t2, t1, t3, diameterAngle);
+                    double filletRadius = (double)geometry.BendingRadiuses[i - 1] + (geometry.Diameter / 2);
+                    var points1 = GetAnglePoints(t2, t1, t3, filletRadius);
                     var tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t1, t2, true);
                     var tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t1, t2, true);
 
@@ -830,9 +829,9 @@ namespace pelnovel
 
                 if (i > 1 && Compare.GT(Math.Abs(prevhookBendingAngle), 90d))
                 {
-                    var firstTempPoint1 = new TSG.Point(local[i - 2]);
-                    var diameterAngle = (double)geometry.BendingRadiuses[i - 2] + (geometry.Diameter / 2);
-                    var points1 = GetAnglePoints(t1, t2, firstTempPoint1, diameterAngle);
+                    var t0 = new TSG.Point(local[i - 2]);
+                    var filletRadius = (double)geometry.BendingRadiuses[i - 2] + (geometry.Diameter / 2);
+                    var points1 = GetAnglePoints(t1, t2, t0, filletRadius);
                     var tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t2, t1, true);
                     var tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t2, t1, true);
 
@@ -848,8 +847,8 @@ namespace pelnovel
 
                 if (i > 1 && Compare.LT(Math.Abs(prevhookBendingAngle), 90d) && Compare.GT(Math.Abs(prevhookBendingAngle), 0d))
                 {
-                    var firstTempPoint2 = new TSG.Point(local[i - 2]);
-                    var normal1 = new Vector(firstTempPoint2 - t1);
+                    var t0 = new TSG.Point(local[i - 2]);
+                    var normal1 = new Vector(t0 - t1);
                     normal1.Normalize();
                     var normal2 = new Vector(t2 - t1);
                     normal2.Normalize();
@@ -872,11 +871,11 @@ namespace pelnovel
 
                 if (geometry.BendingRadiuses != null && geometry.BendingRadiuses.Count > i - 1)
                 {
-                    theoricBendingAngles.Add(realLength);
+                    theoreticalLengths.Add(realLength);
                 }
                 else
                 {
-                    theoricBendingAngles.Add(Math.Round(realLength, 2));
+                    theoreticalLengths.Add(Math.Round(realLength, 2));
                 }
             }
 
@@ -885,7 +884,7 @@ namespace pelnovel
             for (int i = 0; i < this.Count; i++)
             {
                 // add the difference between developed length and theoretical length.
-                this[i] += geometryBendingAngles[i] - theoricBendingAngles[i];
+                this[i] += developedLengths[i] - theoreticalLengths[i];
             }
         }
 
@@ -934,8 +933,8 @@ namespace pelnovel
                 GetHookPoint(p3, l3.Point1, p4, Geometry, 0);
                 if (Compare.GT(Math.Abs(Geometry.StartHook.Angle), 90d))
                 {
-                    double diameterOfHook4 = Geometry.StartHook.Radius + ((Geometry.Diameter / 2));
-                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, diameterOfHook4);
+                    double hookFilletRadius = Geometry.StartHook.Radius + ((Geometry.Diameter / 2));
+                    List<TSG.Point> hookCirclePoints4 = GetAnglePoints(l3.Point1, p3, p4, hookFilletRadius);
                     TSG.Point p5 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p3, true);
                     TSG.Point p6 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[2], l3.Point1, p3, true);
                     TSG.Point p7 = Geo.GetClosestPointBetweenPointAndLineSegment3D(hookCirclePoints4[1], l3.Point1, p4, true);
@@ -1063,8 +1062,8 @@ namespace pelnovel
                 if (i + 1 < realPoints.Count && Compare.GT(Math.Abs(BendingYAngles[i]), 90d))
                 {
                     TSG.Point t3 = new TSG.Point(realPoints[i + 1]);
-                    double diameterAngle = (double)Geometry.BendingRadiuses[i - 1] + Geometry.Diameter / 2;
-                    List<TSG.Point> points1 = GetAnglePoints(t2, t1, t3, diameterAngle);
+                    double filletRadius = (double)Geometry.BendingRadiuses[i - 1] + Geometry.Diameter / 2;
+                    List<TSG.Point> points1 = GetAnglePoints(t2, t1, t3, filletRadius);
                     TSG.Point tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t1, t2, true);
                     TSG.Point tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t1, t2, true);
 
@@ -1081,8 +1080,8 @@ namespace pelnovel
                 if (i > 1 && Compare.GT(Math.Abs(BendingYAngles[i - 1]), 90d))
                 {
                     TSG.Point t0 = new TSG.Point(realPoints[i - 2]);
-                    double diameterAngle = (double)Geometry.BendingRadiuses[i - 2] + Geometry.Diameter / 2;
-                    List<TSG.Point> points1 = GetAnglePoints(t1, t2, t0, diameterAngle);
+                    double filletRadius = (double)Geometry.BendingRadiuses[i - 2] + Geometry.Diameter / 2;
+                    List<TSG.Point> points1 = GetAnglePoints(t1, t2, t0, filletRadius);
                     TSG.Point tempPoint1 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[1], t2, t1, true);
                     TSG.Point tempPoint2 = Geo.GetClosestPointBetweenPointAndLineSegment3D(points1[2], t2, t1, true);
 
@@ -1130,14 +1129,14 @@ namespace pelnovel
         private void UpdateLongestSegments()
         {
             double higherLength2D = double.MinValue;
-            double longestSegment = double.MinValue;
+            double longestLength = double.MinValue;
             for (int i = 0; i < this.Count; i++)
             {
                 double distance2D = Geo.GetDistanceBeetveenTwoPoints2D(this[i].MainPoint1, this[i].MainPoint2);
 
-                if (Compare.GT(this[i].Length, longestSegment))
+                if (Compare.GT(this[i].Length, longestLength))
                 {
-                    longestSegment = this[i].Length;
+                    longestLength = this[i].Length;
                     IndexOfLongestSegment3D = i;
                 }
 
@@ -1152,9 +1151,9 @@ namespace pelnovel
         /// <summary>
         /// Replaces the segments of a circle rebar group by one circular segment
         /// </summary>
-        private void FixCircleRebarGroupGeometry(List<TSG.Point> tempPoints, TSM.RebarGeometry tempRebarGeo, LineSegment tempBendingLine, bool haveStirrupInto1Line, double cirlceGroupAngleTolerance)
+        private void FixCircleRebarGroupGeometry(List<TSG.Point> circleGroupPoints, TSM.RebarGeometry circleGroupGeometry, LineSegment axisLine, bool haveStirrupInto1Line, double axisSlopeAngle)
         {
-            if (tempPoints == null || tempRebarGeo == null)
+            if (circleGroupPoints == null || circleGroupGeometry == null)
             {
                 return;
             }
@@ -1168,50 +1167,50 @@ namespace pelnovel
             TSG.Point startPoint = new TSG.Point(circleRadius, 0, 0);
             double angle_variation_z = 0;
             double angle_variation_y = 0;
-            double circunference = Math.PI * 2 * circleRadius;
-            double real_angle_variation_z = 0;
+            double circumference = Math.PI * 2 * circleRadius;
+            double arcLength = 0;
 
             if (groupParent.StirrupType == TSM.CircleRebarGroup.CircleRebarGroupStirrupTypeEnum.STIRRUP_TYPE_POLYGONAL)
             {
-                real_angle_variation_z = circunference - groupParent.StartPointOffsetValue - groupParent.EndPointOffsetValue;
-                angle_variation_z = 360 * (real_angle_variation_z / circunference);
+                arcLength = circumference - groupParent.StartPointOffsetValue - groupParent.EndPointOffsetValue;
+                angle_variation_z = 360 * (arcLength / circumference);
                 if (Compare.GE(angle_variation_z, 360))
                 {
-                    var endPoint = new TSG.Point(circleRadius, tempRebarGeo.Diameter, 0);
-                    angle_variation_y = Geo.GetAngle3D(centerPoint, startPoint, endPoint) * (180d / Math.PI);
+                    var endPoint = new TSG.Point(circleRadius, circleGroupGeometry.Diameter, 0);
+                    angle_variation_y = Geo.GetAngle3D(centerPoint, startPoint, endPoint) * Constants.RAD_TO_DEG;
                 }
             }
             else
             {
                 double spacing = (double)groupParent.Spacings[0];
-                double realNumberOfCircles = Geo.GetDistanceBeetveenTwoPoints3D(tempBendingLine.Point1, tempBendingLine.Point2) / spacing;
+                double realNumberOfCircles = Geo.GetDistanceBeetveenTwoPoints3D(axisLine.Point1, axisLine.Point2) / spacing;
 
-                real_angle_variation_z = circunference * realNumberOfCircles;
+                arcLength = circumference * realNumberOfCircles;
 
                 double angle_between_radius_and_line_betweencircle = spacing / circleRadius;
 
-                angle_variation_y = Math.Asin(angle_between_radius_and_line_betweencircle) * (180d / Math.PI);
+                angle_variation_y = Math.Asin(angle_between_radius_and_line_betweencircle) * Constants.RAD_TO_DEG;
 
                 if (Double.IsNaN(angle_variation_y))
                 {
                     angle_variation_y = 90;
-                    if (Compare.GT(spacing, circleRadius)) real_angle_variation_z *= angle_between_radius_and_line_betweencircle;
+                    if (Compare.GT(spacing, circleRadius)) arcLength *= angle_between_radius_and_line_betweencircle;
                 }
 
-                angle_variation_z = 360 * (real_angle_variation_z / circunference);
+                angle_variation_z = 360 * (arcLength / circumference);
             }
 
             if (!haveStirrupInto1Line)
             {
                 angle_variation_y *= -1;
             }
-            RotationXAngles[0] = cirlceGroupAngleTolerance;
+            RotationXAngles[0] = axisSlopeAngle;
             RotationXAngles.Add(angle_variation_y);
             BendingYAngles.Add(angle_variation_z);
 
             if (lengthsType == SummaryType.RealTeklaLength)
             {
-                Add(new Segment(real_angle_variation_z, Geometry.ToArray()));
+                Add(new Segment(arcLength, Geometry.ToArray()));
                 RemoveAt(0);
             }
             else
@@ -1476,14 +1475,14 @@ namespace pelnovel
                 return new Segment(segment1.Length + segment2.Length, segment1.ToArray());
             }
 
-            public static Segment operator +(Segment segment1, double segment2)
+            public static Segment operator +(Segment segment1, double length)
             {
                 if (segment1 == null)
                 {
                     throw new ArgumentNullException();
                 }
 
-                return new Segment(segment1.Length + segment2, segment1.ToArray());
+                return new Segment(segment1.Length + length, segment1.ToArray());
             }
 
             public static bool operator <(Segment segment1, Segment segment2)
