@@ -132,7 +132,7 @@ namespace DoubleListBoxUserControl
             {
                 if (this.lb_Mark_elements.SelectedItems.Count > 0)
                 {
-                    MoveItemUp(this.lb_Mark_elements);
+                    MoveItemDown(this.lb_Mark_elements);
                 }
             }
         }
@@ -160,7 +160,7 @@ namespace DoubleListBoxUserControl
             {
                 if (this.lb_Mark_elements.SelectedItems.Count > 0)
                 {
-                    MoveItemDown(this.lb_Mark_elements);
+                    MoveItemUp(this.lb_Mark_elements);
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace DoubleListBoxUserControl
             }
         }
 
-        private void MoveItemUp(ListBox listBox)
+        private void MoveItemDown(ListBox listBox)
         {
             if (listBox.SelectedIndex < listBox.Items.Count - 1)
             {
@@ -384,7 +384,7 @@ namespace DoubleListBoxUserControl
             }
         }
 
-        private void MoveItemDown(ListBox listBox)
+        private void MoveItemUp(ListBox listBox)
         {
             if (listBox.SelectedIndex > 0)
             {
