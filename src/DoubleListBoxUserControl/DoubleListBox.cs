@@ -145,10 +145,10 @@ namespace DoubleListBoxUserControl
             {
                 if (this.lb_Mark_elements.SelectedItems.Count > 0)
                 {
-                    SortListBox(this.lb_Mark_elements.SelectedIndex);
+                    RemoveStoredItem(this.lb_Mark_elements.SelectedIndex);
 
                     this.lb_Mark_elements.Items.RemoveAt(this.lb_Mark_elements.SelectedIndex);
-                    this.TestIfControlsHaveToShow(false, 0);
+                    this.ShowFormatControls(false, 0);
                 }
             }
         }
@@ -220,15 +220,15 @@ namespace DoubleListBoxUserControl
 
         private void CopyItemRight(ListBox target, DrawingMark.AttributeTypes atType)
         {
-            int convert = Drawings.GetCodeValue(atType);
+            int code = Drawings.GetCodeValue(atType);
 
-            if ((convert >= 14 && convert <= 17)
+            if ((code >= 14 && code <= 17)
                 || atType == DrawingMark.AttributeTypes.PulloutPicture
                 || atType == DrawingMark.AttributeTypes.Template)
             {
                 DialogResult dlgresult;
                 string txt = string.Empty;
-                if (convert == 17)
+                if (code == 17)
                 {
                     SymbolDialog symboldlg = new SymbolDialog(this.csLocalization);
                     dlgresult = symboldlg.ShowDialog(this);
@@ -246,15 +246,15 @@ namespace DoubleListBoxUserControl
                 if (dlgresult == DialogResult.OK && txt != string.Empty)
                 {
                     target.Items.Add(txt);
-                    AddItems(convert.ToString() + "." + txt);
+                    AddItems(code.ToString() + "." + txt);
                 }
                 return;
             }
 
             target.Items.Add(this.csLocalization.GetText(Drawings.GetTranslationValue(atType)));
-            string EntryRemove = convert == 4 || convert > 17 && convert < 20 ? ".0.0.0.0" : string.Empty;
-            EntryRemove = convert > 8 && convert < 14 ? ".0.0.0" : EntryRemove;
-            AddItems(convert.ToString() + EntryRemove);
+            string defaultOptions = code == 4 || code > 17 && code < 20 ? ".0.0.0.0" : string.Empty;
+            defaultOptions = code > 8 && code < 14 ? ".0.0.0" : defaultOptions;
+            AddItems(code.ToString() + defaultOptions);
         }
 
         /// <summary>
@@ -318,35 +318,35 @@ namespace DoubleListBoxUserControl
 
 
 
-        private void TestIfControlsHaveToShow(bool t1, int t3)
+        private void ShowFormatControls(bool visible, int elementType)
         {
-            this.lbl_1_4_5_9_10_11_12_13_180304.Visible = t1;
-            this.cb_decimal_2.Visible = this.cb_decimal_1.Visible = this.lbl_decimal_u.Visible = this.lbl_decimal.Visible = t1;
-            this.cb_cc_1.Visible = t1;
-            this.cb_cc_2.Visible = t1 && t3 == 4;
-            this.cb_datum_2.Visible = t1 && (t3 == 18 || t3 == 19);
+            this.lbl_1_4_5_9_10_11_12_13_180304.Visible = visible;
+            this.cb_decimal_2.Visible = this.cb_decimal_1.Visible = this.lbl_decimal_u.Visible = this.lbl_decimal.Visible = visible;
+            this.cb_cc_1.Visible = visible;
+            this.cb_cc_2.Visible = visible && elementType == 4;
+            this.cb_datum_2.Visible = visible && (elementType == 18 || elementType == 19);
         }
 
-        private void EditSelectedItem(int listbox, int itemset, int elementnumber)
+        private void EditSelectedItem(int itemIndex, int value, int fieldIndex)
         {
             if (Items != string.Empty)
             {
                 string[] elements = Items.Split(new string[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
-                if (listbox > -1 && listbox < elements.Length)
+                if (itemIndex > -1 && itemIndex < elements.Length)
                 {
                     int type = 0;
-                    string[] elementDetails = elements[listbox].Split('.');
-                    int arrayPos = elementnumber;
-                    List<int> differents = new List<int> { 1, 4, 5, 9, 10, 11, 12, 13, 18, 19 };
-                    if (int.TryParse(elementDetails[0], out type) && differents.Contains(type))
+                    string[] elementDetails = elements[itemIndex].Split('.');
+                    int arrayPos = fieldIndex;
+                    List<int> typesWithOptions = new List<int> { 1, 4, 5, 9, 10, 11, 12, 13, 18, 19 };
+                    if (int.TryParse(elementDetails[0], out type) && typesWithOptions.Contains(type))
                     {
                         bool AddIfEntryIsAvailable = false;
                         if(elementDetails.Length >= 4)
                         {
                             if(arrayPos == 4 && elementDetails.Length <= arrayPos)
                             {
-                                elements[listbox] += ".0";
-                                elementDetails = elements[listbox].Split('.');
+                                elements[itemIndex] += ".0";
+                                elementDetails = elements[itemIndex].Split('.');
                             }
                             AddIfEntryIsAvailable = true;
                         }
@@ -354,16 +354,16 @@ namespace DoubleListBoxUserControl
                         {
                             if(elementDetails.Length == 1 && arrayPos == 4)
                             {
-                                elements[listbox] += ".0";
-                                elementDetails = elements[listbox].Split('.');
+                                elements[itemIndex] += ".0";
+                                elementDetails = elements[itemIndex].Split('.');
                             }
                             arrayPos = 1;
                             AddIfEntryIsAvailable = true;
                         }
                         if (AddIfEntryIsAvailable)
                         {
-                            elementDetails[arrayPos] = itemset.ToString();
-                            elements[listbox] = string.Join("."  , elementDetails);
+                            elementDetails[arrayPos] = value.ToString();
+                            elements[itemIndex] = string.Join("."  , elementDetails);
                             Items = string.Join("#", elements);
                         }
                     }
@@ -376,7 +376,7 @@ namespace DoubleListBoxUserControl
             if (listBox.SelectedIndex < listBox.Items.Count - 1)
             {
                 int value = listBox.SelectedIndex;
-                SortListBox(value, value + 1);
+                SwapStoredItems(value, value + 1);
                 object swapValue = listBox.Items[listBox.SelectedIndex];
                 listBox.Items[listBox.SelectedIndex] = listBox.Items[listBox.SelectedIndex + 1];
                 listBox.Items[listBox.SelectedIndex + 1] = swapValue;
@@ -389,7 +389,7 @@ namespace DoubleListBoxUserControl
             if (listBox.SelectedIndex > 0)
             {
                 int value = listBox.SelectedIndex;
-                SortListBox(value, value - 1);
+                SwapStoredItems(value, value - 1);
                 object swapValue = listBox.Items[listBox.SelectedIndex];
                 listBox.Items[listBox.SelectedIndex] = listBox.Items[listBox.SelectedIndex - 1];
                 listBox.Items[listBox.SelectedIndex - 1] = swapValue;
@@ -397,7 +397,7 @@ namespace DoubleListBoxUserControl
             }
         }
 
-        private void SortListBox(int itemNr)
+        private void RemoveStoredItem(int itemNr)
         {
             if (Items != string.Empty)
             {
@@ -421,7 +421,7 @@ namespace DoubleListBoxUserControl
             }
         }
 
-        private void SortListBox(int itemNr, int itemNr2)
+        private void SwapStoredItems(int itemNr, int itemNr2)
         {
             if (Items != string.Empty)
             {
@@ -447,7 +447,7 @@ namespace DoubleListBoxUserControl
 
         private void lb_Mark_elements_SelectedIndexChanged()
         {
-            bool lbl_1_4_5_9_10_11_12_13_180304 = false;
+            bool hasFormatOptions = false;
 
             int element = 0;
             int group1 = 0;
@@ -499,7 +499,7 @@ namespace DoubleListBoxUserControl
                             else if (element == 19 || element == 18)
                                 this.cb_datum_2.SelectedIndex = group4;
                         }
-                        lbl_1_4_5_9_10_11_12_13_180304 = true;
+                        hasFormatOptions = true;
                         break;
                     case 5:
                         if (details.Length == 2)
@@ -512,7 +512,7 @@ namespace DoubleListBoxUserControl
                 }
             }
 
-            this.TestIfControlsHaveToShow(lbl_1_4_5_9_10_11_12_13_180304, element);
+            this.ShowFormatControls(hasFormatOptions, element);
         }
         #endregion // private functions
 
