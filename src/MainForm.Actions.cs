@@ -51,10 +51,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         }
         private void OnDisplayModeChanged(object sender, EventArgs e)
         {
-            int index_location = ComboBox2.SelectedIndex;
-            int panel_index = 1;
-
-            if (index_location == panel_index)
+            if (ComboBox2.SelectedIndex == (int)RebarSymbolCreator.SymbolDependsOnEnum.Layer)
             {
                 Panel1.Hide();
                 TabControl2.Show();
@@ -133,8 +130,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             ComboBox79.Enabled = enable;
             ComboBox80.Enabled = enable;
             ComboBox81.Enabled = enable;
-            ((Control)ImageListComboBox49).Enabled = enable;
-            ((Control)ImageListComboBox48).Enabled = enable;
+            ImageListComboBox49.Enabled = enable;
+            ImageListComboBox48.Enabled = enable;
             TextBox32.Enabled = enable;
             TextBox33.Enabled = enable;
             TextBox31.Enabled = enable;
@@ -148,8 +145,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             ComboBox76.Enabled = enable;
             ComboBox78.Enabled = enable;
             ComboBox77.Enabled = enable;
-            ((Control)ImageListComboBox47).Enabled = enable;
-            ((Control)ImageListComboBox46).Enabled = enable;
+            ImageListComboBox47.Enabled = enable;
+            ImageListComboBox46.Enabled = enable;
             TextBox30.Enabled = enable;
             TextBox34.Enabled = enable;
             TextBox29.Enabled = enable;
@@ -173,7 +170,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         {
             bool enable = (ComboBox88.SelectedIndex == 1) ? false : true;
 
-            ((Control)ImageListComboBox50).Enabled = enable;
+            ImageListComboBox50.Enabled = enable;
             ComboBox90.Enabled = enable;
             ComboBox91.Enabled = enable;
             TextBox36.Enabled = enable;

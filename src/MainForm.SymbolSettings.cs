@@ -346,8 +346,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 		// --------------------------------------------------------------------------------------------------------
 		private bool ReadFormSettings()
 		{
-			bool _configurationEnumsValid = Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)(GetAttributeValue<int>(ComboBox1) + 1));
-			if (_configurationEnumsValid)
+			if (Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)(GetAttributeValue<int>(ComboBox1) + 1)))
 			{
 				configuration.ApplyOptions = (RebarSymbolBase.ApplyToObjectsOptions)(GetAttributeValue<int>(ComboBox1) + 1);
 			}
@@ -356,8 +355,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 				configuration.ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.REBARS_ONLY;
 			}
 
-			_configurationEnumsValid = Enum.IsDefined(typeof(RebarSymbolCreator.SymbolCreateOptionsEnum), (RebarSymbolCreator.SymbolCreateOptionsEnum)GetAttributeValue<int>(ImageListComboBox1));
-			if (_configurationEnumsValid)
+			if (Enum.IsDefined(typeof(RebarSymbolCreator.SymbolCreateOptionsEnum), (RebarSymbolCreator.SymbolCreateOptionsEnum)GetAttributeValue<int>(ImageListComboBox1)))
 			{
 				configuration.CreateOptions = (RebarSymbolCreator.SymbolCreateOptionsEnum)GetAttributeValue<int>(ImageListComboBox1);
 			}
@@ -611,8 +609,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 		// --------------------------------------------------------------------------------------------------------
 		private void OnApplyToObjectsChanged(object sender, EventArgs e)
 		{
-			bool _configEnumOK = Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex);
-			if (_configEnumOK)
+			if (Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex))
 			{
 				RebarSymbolBase.ApplyToObjectsOptions enumSelected = (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex;
 				SetTextBoxesEnabled(enumSelected != 0);
@@ -623,14 +620,10 @@ namespace CS_Draw_Rebar_Symbols_DR002
 		private void OnRebarMeshOptionChanged(object sender, EventArgs e)
 		{
 			// Get the selected value of the dialog
-			bool _configEnumOK = Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)(ComboBox1.SelectedIndex + 1));
-			if (!_configEnumOK)
+			if (!Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)(ComboBox1.SelectedIndex + 1)))
 				return;
 
-			int _selectedIndex = ComboBox1.SelectedIndex + 1;
-			RebarSymbolBase.ApplyToObjectsOptions _Option = (RebarSymbolBase.ApplyToObjectsOptions)_selectedIndex;
-
-			switch (_Option)
+			switch ((RebarSymbolBase.ApplyToObjectsOptions)(ComboBox1.SelectedIndex + 1))
 			{
 				case RebarSymbolBase.ApplyToObjectsOptions.REBARS_ONLY:
 					SetUpperPartEnabled(true);
