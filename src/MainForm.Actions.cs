@@ -97,21 +97,21 @@ namespace CS_Draw_Rebar_Symbols_DR002
             modelEvents.Register();
 
             // Select every tab page once
-            for (int for_i = this.mainTabs.TabPages.Count - 2; for_i >= 0; for_i--)
+            for (int i = this.mainTabs.TabPages.Count - 2; i >= 0; i--)
             {
-                this.mainTabs.SelectedIndex = for_i;
-                if (for_i == 0)
+                this.mainTabs.SelectedIndex = i;
+                if (i == 0)
                 {
-                    for (int clause_i_2 = this.TabControl2.TabPages.Count - 1; clause_i_2 >= 0; clause_i_2--)
+                    for (int ii = this.TabControl2.TabPages.Count - 1; ii >= 0; ii--)
                     {
-                        this.TabControl2.SelectedIndex = clause_i_2;
+                        this.TabControl2.SelectedIndex = ii;
                     }
                 }
-                else if (for_i == 1)
+                else if (i == 1)
                 {
-                    for (int clause_i_3 = this.TabControl3.TabPages.Count - 1; clause_i_3 >= 0; clause_i_3--)
+                    for (int ii = this.TabControl3.TabPages.Count - 1; ii >= 0; ii--)
                     {
-                        this.TabControl3.SelectedIndex = clause_i_3;
+                        this.TabControl3.SelectedIndex = ii;
                     }
                 }
             }
