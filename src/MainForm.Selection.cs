@@ -18,47 +18,45 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
         private void SelectReinforcedParts()
         {
-            List<Part> aiiwaPartSelec = null;
-            rebarCatalog.GetSheetObjects<Part>(out aiiwaPartSelec);
+            List<Part> sheetParts = null;
+            rebarCatalog.GetSheetObjects<Part>(out sheetParts);
 
-            int maiiwaCount = aiiwaPartSelec.Count;
-
-            if (maiiwaCount > 0)
+            if (sheetParts.Count > 0)
             {
                 rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
-                foreach (Part partItem in aiiwaPartSelec)
+                foreach (Part partItem in sheetParts)
                 {
                     rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(partItem));
                 }
 
-                List<ReinforcementBase> modelMarkAsReinforcement = null;
-                rebarCatalog.GetSelectedObjects<ReinforcementBase>(out modelMarkAsReinforcement);
-                rebarCatalog.SelectedReinforcements = modelMarkAsReinforcement;
+                List<ReinforcementBase> selectedReinforcements = null;
+                rebarCatalog.GetSelectedObjects<ReinforcementBase>(out selectedReinforcements);
+                rebarCatalog.SelectedReinforcements = selectedReinforcements;
 
                 Tekla.Structures.Model.Reinforcement modelRebar = null;
-                List<int> RainforcementObjectID = new List<int>();
+                List<int> reinforcedPartIds = new List<int>();
 
-                for (int i = 0; i < modelMarkAsReinforcement.Count; i++)
+                for (int i = 0; i < selectedReinforcements.Count; i++)
                 {
-                    ReinforcementBase bkpModlMark = modelMarkAsReinforcement[i];
+                    ReinforcementBase reinforcement = selectedReinforcements[i];
                     modelRebar = null;
-                    if (bkpModlMark != null)
+                    if (reinforcement != null)
                     {
-                        ReinforcementCache.GetInstance().Register(bkpModlMark);
-                        modelRebar = ReinforcementCache.GetInstance().GetReinforcements(bkpModlMark).FirstOrDefault();
-                        if ((modelRebar != null) && (!RainforcementObjectID.Contains(modelRebar.Father.Identifier.ID)))
+                        ReinforcementCache.GetInstance().Register(reinforcement);
+                        modelRebar = ReinforcementCache.GetInstance().GetReinforcements(reinforcement).FirstOrDefault();
+                        if ((modelRebar != null) && (!reinforcedPartIds.Contains(modelRebar.Father.Identifier.ID)))
                         {
-                            RainforcementObjectID.Add(modelRebar.Father.Identifier.ID);
+                            reinforcedPartIds.Add(modelRebar.Father.Identifier.ID);
                         }
                     }
                 }
 
-                for (int j = aiiwaPartSelec.Count - 1; j >= 0; j--)
+                for (int j = sheetParts.Count - 1; j >= 0; j--)
                 {
-                    if (!RainforcementObjectID.Contains(aiiwaPartSelec[j].ModelIdentifier.ID))
+                    if (!reinforcedPartIds.Contains(sheetParts[j].ModelIdentifier.ID))
                     {
-                        aiiwaPartSelec.RemoveAt(j);
+                        sheetParts.RemoveAt(j);
                     }
                 }
 
@@ -91,11 +89,11 @@ namespace CS_Draw_Rebar_Symbols_DR002
             rebarCatalog.Views = newViews;
             rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
-            for (int astaIx = 0; astaIx < rebarCatalog.Views.Count; astaIx++)
+            for (int i = 0; i < rebarCatalog.Views.Count; i++)
             {
-                foreach (Part asitem in rebarCatalog.GetViewObjects<Part>(rebarCatalog.Views[astaIx]))
+                foreach (Part part in rebarCatalog.GetViewObjects<Part>(rebarCatalog.Views[i]))
                 {
-                    rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(asitem));
+                    rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                 }
             }
 
