@@ -16,69 +16,69 @@ namespace CS_Draw_Rebar_Symbols_DR002
         #region Methods
         private void PopulateSortedLists()
         {
-            List<string> ch = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33372));
-            ch.Sort();
+            List<string> dimensionFiles = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33372));
+            dimensionFiles.Sort();
 
             for (; ; )//Move the default item to the top
             {
-                if (ch.Remove(StringTable.GetString(33147)))
+                if (dimensionFiles.Remove(StringTable.GetString(33147)))
                 {
-                    ch.Insert(0, StringTable.GetString(33147));
+                    dimensionFiles.Insert(0, StringTable.GetString(33147));
                     break;
                 }
-                if (ch.Count == 0) { ch.Add(String.Empty); }
+                if (dimensionFiles.Count == 0) { dimensionFiles.Add(String.Empty); }
                 break;
             }
 
-            string[] chs = ch.ToArray();
-            ComboBox97.Items.AddRange(chs); ComboBox96.Items.AddRange(chs); ComboBox103.Items.AddRange(chs);
-            ComboBox102.Items.AddRange(chs); ComboBox108.Items.AddRange(chs); ComboBox107.Items.AddRange(chs);
-            ComboBox113.Items.AddRange(chs); ComboBox112.Items.AddRange(chs);
-            ComboBox118.Items.AddRange(chs); ComboBox117.Items.AddRange(chs);
+            string[] dimensionFileArray = dimensionFiles.ToArray();
+            ComboBox97.Items.AddRange(dimensionFileArray); ComboBox96.Items.AddRange(dimensionFileArray); ComboBox103.Items.AddRange(dimensionFileArray);
+            ComboBox102.Items.AddRange(dimensionFileArray); ComboBox108.Items.AddRange(dimensionFileArray); ComboBox107.Items.AddRange(dimensionFileArray);
+            ComboBox113.Items.AddRange(dimensionFileArray); ComboBox112.Items.AddRange(dimensionFileArray);
+            ComboBox118.Items.AddRange(dimensionFileArray); ComboBox117.Items.AddRange(dimensionFileArray);
 
-            string[] pns = BuildItemList(StringTable.GetString(33369), StringTable.GetString(33326));
-            ComboBox98.Items.Clear(); ComboBox98.Items.AddRange(pns);
-            ComboBox104.Items.Clear(); ComboBox104.Items.AddRange(pns);
-            ComboBox109.Items.Clear(); ComboBox109.Items.AddRange(pns);
-            ComboBox114.Items.Clear(); ComboBox114.Items.AddRange(pns);
-            ComboBox119.Items.Clear(); ComboBox119.Items.AddRange(pns);
+            string[] markingFileArray = BuildItemList(StringTable.GetString(33369), StringTable.GetString(33326));
+            ComboBox98.Items.Clear(); ComboBox98.Items.AddRange(markingFileArray);
+            ComboBox104.Items.Clear(); ComboBox104.Items.AddRange(markingFileArray);
+            ComboBox109.Items.Clear(); ComboBox109.Items.AddRange(markingFileArray);
+            ComboBox114.Items.Clear(); ComboBox114.Items.AddRange(markingFileArray);
+            ComboBox119.Items.Clear(); ComboBox119.Items.AddRange(markingFileArray);
 
-            string[] nrs = BuildItemList(StringTable.GetString(33783), StringTable.GetString(33716));
-            ComboBox100.Items.Clear(); ComboBox100.Items.AddRange(nrs);
-            ComboBox101.Items.Clear(); ComboBox101.Items.AddRange(nrs);
-            ComboBox106.Items.Clear(); ComboBox106.Items.AddRange(nrs);
-            ComboBox111.Items.Clear(); ComboBox111.Items.AddRange(nrs);
-            ComboBox116.Items.Clear(); ComboBox116.Items.AddRange(nrs);
+            string[] dimensionPluginFileArray = BuildItemList(StringTable.GetString(33783), StringTable.GetString(33716));
+            ComboBox100.Items.Clear(); ComboBox100.Items.AddRange(dimensionPluginFileArray);
+            ComboBox101.Items.Clear(); ComboBox101.Items.AddRange(dimensionPluginFileArray);
+            ComboBox106.Items.Clear(); ComboBox106.Items.AddRange(dimensionPluginFileArray);
+            ComboBox111.Items.Clear(); ComboBox111.Items.AddRange(dimensionPluginFileArray);
+            ComboBox116.Items.Clear(); ComboBox116.Items.AddRange(dimensionPluginFileArray);
         }//PopulateSortedLists()
 
         private void PopulateLists()
         {
-            List<string> pn = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33677));
-            List<string> ch = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33675));
-            pn.Sort();
-            ch.Sort();
+            List<string> barFiles = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33677));
+            List<string> meshFiles = RebarSymbolsDrawer.FindFilesByExtension(StringTable.GetString(33675));
+            barFiles.Sort();
+            meshFiles.Sort();
 
-            if (pn.Remove(StringTable.GetString(33147)))//Move the default item to the top
+            if (barFiles.Remove(StringTable.GetString(33147)))//Move the default item to the top
             {
-                pn.Insert(0, StringTable.GetString(33147));
+                barFiles.Insert(0, StringTable.GetString(33147));
             }
-            if (ch.Remove(StringTable.GetString(33147)))
+            if (meshFiles.Remove(StringTable.GetString(33147)))
             {
-                ch.Insert(0, StringTable.GetString(33147));
+                meshFiles.Insert(0, StringTable.GetString(33147));
             }
-            pn.Insert(0, string.Empty);
-            ch.Insert(0, string.Empty);
+            barFiles.Insert(0, string.Empty);
+            meshFiles.Insert(0, string.Empty);
 
-            string[] pns = pn.ToArray();
-            string[] chs = ch.ToArray();
+            string[] barFileArray = barFiles.ToArray();
+            string[] meshFileArray = meshFiles.ToArray();
 
-            ComboBox6.Items.AddRange(pns); ComboBox19.Items.AddRange(pns); ComboBox14.Items.AddRange(pns); ComboBox9.Items.AddRange(pns);
-            ComboBox57.Items.AddRange(pns); ComboBox52.Items.AddRange(pns); ComboBox47.Items.AddRange(pns); ComboBox42.Items.AddRange(pns);
-            ComboBox37.Items.AddRange(pns); ComboBox32.Items.AddRange(pns); ComboBox27.Items.AddRange(pns); ComboBox22.Items.AddRange(pns);
+            ComboBox6.Items.AddRange(barFileArray); ComboBox19.Items.AddRange(barFileArray); ComboBox14.Items.AddRange(barFileArray); ComboBox9.Items.AddRange(barFileArray);
+            ComboBox57.Items.AddRange(barFileArray); ComboBox52.Items.AddRange(barFileArray); ComboBox47.Items.AddRange(barFileArray); ComboBox42.Items.AddRange(barFileArray);
+            ComboBox37.Items.AddRange(barFileArray); ComboBox32.Items.AddRange(barFileArray); ComboBox27.Items.AddRange(barFileArray); ComboBox22.Items.AddRange(barFileArray);
 
-            ComboBox5.Items.AddRange(chs); ComboBox18.Items.AddRange(chs); ComboBox13.Items.AddRange(chs); ComboBox8.Items.AddRange(chs);
-            ComboBox56.Items.AddRange(chs); ComboBox51.Items.AddRange(chs); ComboBox46.Items.AddRange(chs); ComboBox41.Items.AddRange(chs);
-            ComboBox36.Items.AddRange(chs); ComboBox31.Items.AddRange(chs); ComboBox26.Items.AddRange(chs); ComboBox21.Items.AddRange(chs);
+            ComboBox5.Items.AddRange(meshFileArray); ComboBox18.Items.AddRange(meshFileArray); ComboBox13.Items.AddRange(meshFileArray); ComboBox8.Items.AddRange(meshFileArray);
+            ComboBox56.Items.AddRange(meshFileArray); ComboBox51.Items.AddRange(meshFileArray); ComboBox46.Items.AddRange(meshFileArray); ComboBox41.Items.AddRange(meshFileArray);
+            ComboBox36.Items.AddRange(meshFileArray); ComboBox31.Items.AddRange(meshFileArray); ComboBox26.Items.AddRange(meshFileArray); ComboBox21.Items.AddRange(meshFileArray);
         }//PopulateLists()
 
         private bool LoadComboItems()
@@ -90,22 +90,22 @@ namespace CS_Draw_Rebar_Symbols_DR002
             ComboBox59.Items.AddRange(items); ComboBox54.Items.AddRange(items); ComboBox49.Items.AddRange(items); ComboBox44.Items.AddRange(items);
             ComboBox39.Items.AddRange(items); ComboBox34.Items.AddRange(items); ComboBox29.Items.AddRange(items); ComboBox24.Items.AddRange(items);
 
-            string[] ro = new string[] { angles[0].ToString() + StringTable.GetString(33650), angles[1].ToString() + StringTable.GetString(33650), angles[2].ToString() + StringTable.GetString(33650), angles[3].ToString() + StringTable.GetString(33650) };
-            ComboBox7.Items.AddRange(ro); ComboBox20.Items.AddRange(ro); ComboBox15.Items.AddRange(ro); ComboBox10.Items.AddRange(ro);
-            ComboBox58.Items.AddRange(ro); ComboBox53.Items.AddRange(ro); ComboBox48.Items.AddRange(ro); ComboBox43.Items.AddRange(ro);
-            ComboBox38.Items.AddRange(ro); ComboBox33.Items.AddRange(ro); ComboBox28.Items.AddRange(ro); ComboBox23.Items.AddRange(ro);
+            string[] rotations = new string[] { angles[0].ToString() + StringTable.GetString(33650), angles[1].ToString() + StringTable.GetString(33650), angles[2].ToString() + StringTable.GetString(33650), angles[3].ToString() + StringTable.GetString(33650) };
+            ComboBox7.Items.AddRange(rotations); ComboBox20.Items.AddRange(rotations); ComboBox15.Items.AddRange(rotations); ComboBox10.Items.AddRange(rotations);
+            ComboBox58.Items.AddRange(rotations); ComboBox53.Items.AddRange(rotations); ComboBox48.Items.AddRange(rotations); ComboBox43.Items.AddRange(rotations);
+            ComboBox38.Items.AddRange(rotations); ComboBox33.Items.AddRange(rotations); ComboBox28.Items.AddRange(rotations); ComboBox23.Items.AddRange(rotations);
 
-            StringList slb = SymbolLibrary.GetSymbolLibraries(true);
-            if (slb == null || slb.Count < 1)
+            StringList symbolLibraries = SymbolLibrary.GetSymbolLibraries(true);
+            if (symbolLibraries == null || symbolLibraries.Count < 1)
             {
                 ShowMessageBox(GetText(StringTable.GetString(33661)), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
 
-            string[] rs = slb.ToArray();
-            ComboBox3.Items.AddRange(rs); ComboBox75.Items.AddRange(rs); ComboBox17.Items.AddRange(rs); ComboBox12.Items.AddRange(rs);
-            ComboBox60.Items.AddRange(rs); ComboBox55.Items.AddRange(rs); ComboBox50.Items.AddRange(rs); ComboBox45.Items.AddRange(rs);
-            ComboBox40.Items.AddRange(rs); ComboBox35.Items.AddRange(rs); ComboBox30.Items.AddRange(rs); ComboBox25.Items.AddRange(rs);
+            string[] libraryNames = symbolLibraries.ToArray();
+            ComboBox3.Items.AddRange(libraryNames); ComboBox75.Items.AddRange(libraryNames); ComboBox17.Items.AddRange(libraryNames); ComboBox12.Items.AddRange(libraryNames);
+            ComboBox60.Items.AddRange(libraryNames); ComboBox55.Items.AddRange(libraryNames); ComboBox50.Items.AddRange(libraryNames); ComboBox45.Items.AddRange(libraryNames);
+            ComboBox40.Items.AddRange(libraryNames); ComboBox35.Items.AddRange(libraryNames); ComboBox30.Items.AddRange(libraryNames); ComboBox25.Items.AddRange(libraryNames);
 
             PopulateLists();
             PopulateSortedLists();
