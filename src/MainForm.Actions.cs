@@ -458,7 +458,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
             try
             {
                 configuration = new RebarSymbolCreator(this, rebarCatalog);
-                modelContext = new RebarNoteDrawer(this, rebarCatalog);
+                noteDrawer = new RebarNoteDrawer(this, rebarCatalog);
 
                 Button4.Enabled = false;
                 Button5.Enabled = false;
@@ -513,7 +513,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             setStructureCoordSystem.End();
         }
-        private void ApplyObjectFilters()
+        private void DeleteOldObjectsAndDraw()
         {
             ConfigureTracing();
 
@@ -535,7 +535,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 rebarCatalog.ApplyButtonAction<Tsd.Plugin>();
             }
 
-            if (modelContext.IsActive)
+            if (noteDrawer.IsActive)
                 rebarCatalog.ApplyButtonAction<Tsd.Mark>();
 
             if (configuration.IncludeStrands)
@@ -547,7 +547,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         private void ProcessDrawingObjects()
         {
             configuration.RefreshHasChanges();
-            modelContext.UpdateHasNotes();
+            noteDrawer.UpdateHasNotes();
 
             if (configuration.HasChanges)
             {
@@ -563,7 +563,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             if ((configuration.CreateOptions == 0 && !createDimensions) || !configuration.HasChanges)
             {
-                if (modelContext.ApplyOptions == 0 || !modelContext.HasNotes)
+                if (noteDrawer.ApplyOptions == 0 || !noteDrawer.HasNotes)
                     return;
             }
 
@@ -575,8 +575,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
                 configuration.PlaneHandler = rebarCatalog.Model.GetWorkPlaneHandler();
                 configuration.LocalPlane = configuration.PlaneHandler.GetCurrentTransformationPlane();
-                modelContext.PlaneHandler = configuration.PlaneHandler;
-                modelContext.LocalPlane = configuration.LocalPlane;
+                noteDrawer.PlaneHandler = configuration.PlaneHandler;
+                noteDrawer.LocalPlane = configuration.LocalPlane;
 
                 List<Tsd.View> views = new List<Tsd.View>();
                 List<List<Tsd.ReinforcementBase>> viewReinforcements = new List<List<Tsd.ReinforcementBase>>();
@@ -622,8 +622,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
                             if (configuration.HasChanges | createDimensions)
                                 configuration.ProcessRebars(group);
 
-                            if (modelContext.HasNotes)
-                                modelContext.ProcessReinforcements(group.ModelPart, group.View);
+                            if (noteDrawer.HasNotes)
+                                noteDrawer.ProcessReinforcements(group.ModelPart, group.View);
 
                             configuration.PlaneHandler.SetCurrentTransformationPlane(configuration.LocalPlane);
                         }
@@ -697,7 +697,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                         rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                     }
 
-                    ApplyObjectFilters();
+                    DeleteOldObjectsAndDraw();
                 }
             }
 
@@ -724,7 +724,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                     rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                 }
 
-                ApplyObjectFilters();
+                DeleteOldObjectsAndDraw();
                 return;
             }
 

@@ -165,20 +165,19 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
         private bool SaveNoteSettings()
         {
-            RebarNoteDrawer a = modelContext;
-            a.IsActive = GetAttributeValue<int>(ComboBox64) == 0;
+            noteDrawer.IsActive = GetAttributeValue<int>(ComboBox64) == 0;
 
             if (Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex))
-            { modelContext.ApplyOptions = (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex; }
-            else { modelContext.ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING; }
+            { noteDrawer.ApplyOptions = (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex; }
+            else { noteDrawer.ApplyOptions = RebarSymbolBase.ApplyToObjectsOptions.NOTHING; }
 
-            if (modelContext.ApplyOptions == RebarSymbolBase.ApplyToObjectsOptions.NOTHING) { return true; }
+            if (noteDrawer.ApplyOptions == RebarSymbolBase.ApplyToObjectsOptions.NOTHING) { return true; }
 
             if (false
-                | !ParseAndAddIndexes(TextBox27.Text, 0, modelContext.PositionPairs)
-                | !ParseAndAddIndexes(TextBox26.Text, 1, modelContext.PositionPairs)
-                | !ParseAndAddIndexes(TextBox25.Text, 2, modelContext.PositionPairs)
-                | !ParseAndAddIndexes(TextBox24.Text, 3, modelContext.PositionPairs))
+                | !ParseAndAddIndexes(TextBox27.Text, 0, noteDrawer.PositionPairs)
+                | !ParseAndAddIndexes(TextBox26.Text, 1, noteDrawer.PositionPairs)
+                | !ParseAndAddIndexes(TextBox25.Text, 2, noteDrawer.PositionPairs)
+                | !ParseAndAddIndexes(TextBox24.Text, 3, noteDrawer.PositionPairs))
             {
                 ShowMessageBox(GetText(StringTable.GetString(33572)), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
@@ -193,8 +192,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             for (int i = 0; i < tmp.Length; i++)
             {
                 if (Enum.IsDefined(typeof(RebarNoteDrawer.NotePosition), (RebarNoteDrawer.NotePosition)tmp[i]))
-                { modelContext.NoteSlots[i].FirstPosition = (RebarNoteDrawer.NotePosition)tmp[i]; }
-                else { modelContext.NoteSlots[i].FirstPosition = RebarNoteDrawer.NotePosition.NOTHING; }
+                { noteDrawer.NoteSlots[i].FirstPosition = (RebarNoteDrawer.NotePosition)tmp[i]; }
+                else { noteDrawer.NoteSlots[i].FirstPosition = RebarNoteDrawer.NotePosition.NOTHING; }
             }
             tmp = new int[4] {
                 ImageListComboBox43.SelectedIndex, 
@@ -205,19 +204,19 @@ namespace CS_Draw_Rebar_Symbols_DR002
             for (int i = 0; i < tmp.Length; i++)
             {
                 if (Enum.IsDefined(typeof(RebarNoteDrawer.NotePosition), (RebarNoteDrawer.NotePosition)tmp[i]))
-                { modelContext.NoteSlots[i].SecondPosition = (RebarNoteDrawer.NotePosition)tmp[i]; }
-                else { modelContext.NoteSlots[i].SecondPosition = RebarNoteDrawer.NotePosition.NOTHING; }
+                { noteDrawer.NoteSlots[i].SecondPosition = (RebarNoteDrawer.NotePosition)tmp[i]; }
+                else { noteDrawer.NoteSlots[i].SecondPosition = RebarNoteDrawer.NotePosition.NOTHING; }
             }
 
-            modelContext.NoteSlots[0].FirstText = ComboBox72.Text;
-            modelContext.NoteSlots[1].FirstText = ComboBox70.Text;
-            modelContext.NoteSlots[2].FirstText = ComboBox68.Text;
-            modelContext.NoteSlots[3].FirstText = ComboBox66.Text;
+            noteDrawer.NoteSlots[0].FirstText = ComboBox72.Text;
+            noteDrawer.NoteSlots[1].FirstText = ComboBox70.Text;
+            noteDrawer.NoteSlots[2].FirstText = ComboBox68.Text;
+            noteDrawer.NoteSlots[3].FirstText = ComboBox66.Text;
 
-            modelContext.NoteSlots[0].SecondText = ComboBox71.Text;
-            modelContext.NoteSlots[1].SecondText = ComboBox69.Text;
-            modelContext.NoteSlots[2].SecondText = ComboBox67.Text;
-            modelContext.NoteSlots[3].SecondText = ComboBox65.Text;
+            noteDrawer.NoteSlots[0].SecondText = ComboBox71.Text;
+            noteDrawer.NoteSlots[1].SecondText = ComboBox69.Text;
+            noteDrawer.NoteSlots[2].SecondText = ComboBox67.Text;
+            noteDrawer.NoteSlots[3].SecondText = ComboBox65.Text;
 
             return true;
         }//SaveNoteSettings()

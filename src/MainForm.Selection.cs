@@ -64,7 +64,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 {
                     if (rebarCatalog.SelectedReinforcements.Count > 0)
                     {
-                        ApplyObjectFilters();
+                        DeleteOldObjectsAndDraw();
                         return;
                     }
 
@@ -99,7 +99,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             if (rebarCatalog.PartGroups.Count > 0)
             {
-                ApplyObjectFilters();
+                DeleteOldObjectsAndDraw();
                 return;
             }
 

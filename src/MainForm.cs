@@ -22,9 +22,9 @@ namespace CS_Draw_Rebar_Symbols_DR002
         #region Private Member Fields
 
         private double[] angles = new double[] { 0.0, 90.0, 180.0, 270.0 };
-        private string[] buttonLabels = new string[] { "English", "Finnish", "Norwegian", "Swedish", "Danish", "German", "Russian", "French", "Portuguese", "Irish", "Polish", "Italian", "Spanish", "Turkish" };
+        private string[] languageNames = new string[] { "English", "Finnish", "Norwegian", "Swedish", "Danish", "German", "Russian", "French", "Portuguese", "Irish", "Polish", "Italian", "Spanish", "Turkish" };
 
-        private RebarNoteDrawer modelContext;
+        private RebarNoteDrawer noteDrawer;
         private CSLocalization localization;
         private RebarSymbolCreator configuration;
         private Events modelEvents;
