@@ -445,20 +445,20 @@ namespace CS_Draw_Rebar_Symbols_DR002
         // Called when the user have pressed the button
         private void RunClickedAction(ButtonClickedOptions optionButton)
         {
-            bool connected = rebarCatalog.TryConnect();
+            bool connected = symbolsDrawer.TryConnect();
             if (connected == false)
             {
                 ShowMessageBox(GetText(StringTable.GetString(33495)), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            SetPlane setStructureCoordSystem = new SetPlane(rebarCatalog.Model);
+            SetPlane setStructureCoordSystem = new SetPlane(symbolsDrawer.Model);
             setStructureCoordSystem.Begin();
 
             try
             {
-                configuration = new RebarSymbolCreator(this, rebarCatalog);
-                noteDrawer = new RebarNoteDrawer(this, rebarCatalog);
+                configuration = new RebarSymbolCreator(this, symbolsDrawer);
+                noteDrawer = new RebarNoteDrawer(this, symbolsDrawer);
 
                 Button4.Enabled = false;
                 Button5.Enabled = false;
@@ -469,11 +469,11 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 
                 ActualClickedButton = optionButton;
-                rebarCatalog.SelectedReinforcements = new List<Tsd.ReinforcementBase>();
+                symbolsDrawer.SelectedReinforcements = new List<Tsd.ReinforcementBase>();
 
                 if (ReadFormSettings() && SaveNoteSettings() && ReadSecondPageSettings() && ReadFirstPageSettings())
                 {
-                    ReinforcementCache.GetInstance().SetModel(rebarCatalog.Model);
+                    ReinforcementCache.GetInstance().SetModel(symbolsDrawer.Model);
 
                     switch (optionButton)
                     {
@@ -518,28 +518,28 @@ namespace CS_Draw_Rebar_Symbols_DR002
             ConfigureTracing();
 
             if (configuration.IncludeSets)
-                rebarCatalog.ApplyButtonAction<Tsd.Symbol>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Symbol>();
 
             if (configuration.AllowSymbolOverride)
             {
-                rebarCatalog.ApplyButtonAction<Tsd.StraightDimension>();
-                rebarCatalog.ApplyButtonAction<Tsd.Plugin>();
+                symbolsDrawer.ApplyButtonAction<Tsd.StraightDimension>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
             }
 
             if (configuration.ClearExistingSymbols)
-                rebarCatalog.ApplyButtonAction<Tsd.Line>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Line>();
 
             if (configuration.IncludeMeshes)
             {
-                rebarCatalog.ApplyButtonAction<Tsd.Text>();
-                rebarCatalog.ApplyButtonAction<Tsd.Plugin>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Text>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
             }
 
             if (noteDrawer.IsActive)
-                rebarCatalog.ApplyButtonAction<Tsd.Mark>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Mark>();
 
             if (configuration.IncludeStrands)
-                rebarCatalog.DeleteMarks();
+                symbolsDrawer.DeleteMarks();
 
             ProcessDrawingObjects();
             FlushTrace();
@@ -571,9 +571,9 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             try
             {
-                rebarCatalog.GetSelectedObjects<Tsd.DrawingObject>(out selectedObjects);
+                symbolsDrawer.GetSelectedObjects<Tsd.DrawingObject>(out selectedObjects);
 
-                configuration.PlaneHandler = rebarCatalog.Model.GetWorkPlaneHandler();
+                configuration.PlaneHandler = symbolsDrawer.Model.GetWorkPlaneHandler();
                 configuration.LocalPlane = configuration.PlaneHandler.GetCurrentTransformationPlane();
                 noteDrawer.PlaneHandler = configuration.PlaneHandler;
                 noteDrawer.LocalPlane = configuration.LocalPlane;
@@ -581,7 +581,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 List<Tsd.View> views = new List<Tsd.View>();
                 List<List<Tsd.ReinforcementBase>> viewReinforcements = new List<List<Tsd.ReinforcementBase>>();
 
-                foreach (RebarSymbolsDrawer.PartGroup group in rebarCatalog.PartGroups)
+                foreach (RebarSymbolsDrawer.PartGroup group in symbolsDrawer.PartGroups)
                 {
                     int viewIndex = -1;
                     for (int i = 0; i < views.Count; i++)
@@ -600,21 +600,21 @@ namespace CS_Draw_Rebar_Symbols_DR002
                     else
                     {
                         views.Add(group.View);
-                        rebarCatalog.LoadReinforcements(group.View);
-                        viewReinforcements.Add(rebarCatalog.ReinforcementBases);
-                        group.Rebars = rebarCatalog.ReinforcementBases;
+                        symbolsDrawer.LoadReinforcements(group.View);
+                        viewReinforcements.Add(symbolsDrawer.ReinforcementBases);
+                        group.Rebars = symbolsDrawer.ReinforcementBases;
                     }
                 }
 
-                foreach (RebarSymbolsDrawer.PartGroup group in rebarCatalog.PartGroups)
+                foreach (RebarSymbolsDrawer.PartGroup group in symbolsDrawer.PartGroups)
                 {
-                    group.ModelPart = rebarCatalog.Model.SelectModelObject(group.DrawingPart.ModelIdentifier) as Tsm.Part;
+                    group.ModelPart = symbolsDrawer.Model.SelectModelObject(group.DrawingPart.ModelIdentifier) as Tsm.Part;
 
                     if (group.ModelPart != null)
                     {
-                        rebarCatalog.ReinforcementBases = group.Rebars;
+                        symbolsDrawer.ReinforcementBases = group.Rebars;
 
-                        if (rebarCatalog.ReinforcementBases.Count > 0)
+                        if (symbolsDrawer.ReinforcementBases.Count > 0)
                         {
                             Tsm.TransformationPlane viewPlane = new Tsm.TransformationPlane(group.View.DisplayCoordinateSystem);
                             configuration.PlaneHandler.SetCurrentTransformationPlane(viewPlane);
@@ -636,7 +636,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
             }
             finally
             {
-                rebarCatalog.DrawingHandler.GetActiveDrawing().CommitChanges();
+                symbolsDrawer.DrawingHandler.GetActiveDrawing().CommitChanges();
 
                 if (configuration.PlaneHandler != null && configuration.LocalPlane != null)
                     configuration.PlaneHandler.SetCurrentTransformationPlane(configuration.LocalPlane);
@@ -651,7 +651,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 {
                     ArrayList picked = new ArrayList();
                     picked.AddRange(selectedObjects);
-                    rebarCatalog.SelectObjects(picked);
+                    symbolsDrawer.SelectObjects(picked);
                 }
             }
             catch
@@ -660,68 +660,68 @@ namespace CS_Draw_Rebar_Symbols_DR002
         }
         private void ProcessSelectedDrawings()
         {
-            rebarCatalog.LoadSelectedDrawings();
+            symbolsDrawer.LoadSelectedDrawings();
 
             //Checks if there are no Drawings selected
-            if (rebarCatalog.Drawings.Count < 1)
+            if (symbolsDrawer.Drawings.Count < 1)
             {
                 ShowMessageBox(GetText(StringTable.GetString(40429)), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            Tsd.Drawing activeDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
+            Tsd.Drawing activeDrawing = symbolsDrawer.DrawingHandler.GetActiveDrawing();
 
-            for (int j = 0; j < rebarCatalog.Drawings.Count; j++)
+            for (int j = 0; j < symbolsDrawer.Drawings.Count; j++)
             {
-                Tsd.Drawing nDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
-                if (nDrawing != null && nDrawing.IsSameDatabaseObject(rebarCatalog.Drawings[j]) == false)
+                Tsd.Drawing nDrawing = symbolsDrawer.DrawingHandler.GetActiveDrawing();
+                if (nDrawing != null && nDrawing.IsSameDatabaseObject(symbolsDrawer.Drawings[j]) == false)
                 {
-                    rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
-                    rebarCatalog.DrawingHandler.SetActiveDrawing(rebarCatalog.Drawings[j], true);
+                    symbolsDrawer.DrawingHandler.CloseActiveDrawing(true);
+                    symbolsDrawer.DrawingHandler.SetActiveDrawing(symbolsDrawer.Drawings[j], true);
                 }
                 else if (nDrawing == null)
                 {
-                    rebarCatalog.DrawingHandler.SetActiveDrawing(rebarCatalog.Drawings[j], true);
+                    symbolsDrawer.DrawingHandler.SetActiveDrawing(symbolsDrawer.Drawings[j], true);
                 }
 
                 List<Tsd.Part> drawingParts = null;
-                rebarCatalog.GetSheetObjects<Tsd.Part>(out drawingParts);
+                symbolsDrawer.GetSheetObjects<Tsd.Part>(out drawingParts);
 
                 if (drawingParts.Count > 0)
                 {
-                    rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+                    symbolsDrawer.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
                     //Add the parts of the active drawing
                     foreach (Tsd.Part part in drawingParts)
                     {
-                        rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
+                        symbolsDrawer.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                     }
 
                     DeleteOldObjectsAndDraw();
                 }
             }
 
-            Tsd.Drawing endDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
+            Tsd.Drawing endDrawing = symbolsDrawer.DrawingHandler.GetActiveDrawing();
             if (activeDrawing == null && endDrawing != null)
-                rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
+                symbolsDrawer.DrawingHandler.CloseActiveDrawing(true);
             else if (activeDrawing != null && endDrawing != null && activeDrawing.IsSameDatabaseObject(endDrawing) == false)
             {
-                rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
-                rebarCatalog.DrawingHandler.SetActiveDrawing(activeDrawing, true);
+                symbolsDrawer.DrawingHandler.CloseActiveDrawing(true);
+                symbolsDrawer.DrawingHandler.SetActiveDrawing(activeDrawing, true);
             }
         }
         private void ProcessSelectedParts()
         {
             List<Tsd.Part> selectedParts = null;
-            rebarCatalog.GetSelectedObjects<Tsd.Part>(out selectedParts);
+            symbolsDrawer.GetSelectedObjects<Tsd.Part>(out selectedParts);
 
             if (selectedParts.Count > 0)
             {
-                rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+                symbolsDrawer.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
                 foreach (Tsd.Part part in selectedParts)
                 {
-                    rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
+                    symbolsDrawer.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                 }
 
                 DeleteOldObjectsAndDraw();

@@ -19,20 +19,20 @@ namespace CS_Draw_Rebar_Symbols_DR002
         private void SelectReinforcedParts()
         {
             List<Part> sheetParts = null;
-            rebarCatalog.GetSheetObjects<Part>(out sheetParts);
+            symbolsDrawer.GetSheetObjects<Part>(out sheetParts);
 
             if (sheetParts.Count > 0)
             {
-                rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+                symbolsDrawer.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
                 foreach (Part partItem in sheetParts)
                 {
-                    rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(partItem));
+                    symbolsDrawer.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(partItem));
                 }
 
                 List<ReinforcementBase> selectedReinforcements = null;
-                rebarCatalog.GetSelectedObjects<ReinforcementBase>(out selectedReinforcements);
-                rebarCatalog.SelectedReinforcements = selectedReinforcements;
+                symbolsDrawer.GetSelectedObjects<ReinforcementBase>(out selectedReinforcements);
+                symbolsDrawer.SelectedReinforcements = selectedReinforcements;
 
                 Tekla.Structures.Model.Reinforcement modelRebar = null;
                 List<int> reinforcedPartIds = new List<int>();
@@ -60,9 +60,9 @@ namespace CS_Draw_Rebar_Symbols_DR002
                     }
                 }
 
-                if (rebarCatalog.PartGroups.Count > 0)
+                if (symbolsDrawer.PartGroups.Count > 0)
                 {
-                    if (rebarCatalog.SelectedReinforcements.Count > 0)
+                    if (symbolsDrawer.SelectedReinforcements.Count > 0)
                     {
                         DeleteOldObjectsAndDraw();
                         return;
@@ -77,7 +77,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         private void SelectViewParts()
         {
             List<View> newViews = null;
-            rebarCatalog.GetSelectedObjects<View>(out newViews);
+            symbolsDrawer.GetSelectedObjects<View>(out newViews);
 
             if (newViews.Count == 0)
             {
@@ -86,18 +86,18 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 return;
             }
 
-            rebarCatalog.Views = newViews;
-            rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+            symbolsDrawer.Views = newViews;
+            symbolsDrawer.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
-            for (int i = 0; i < rebarCatalog.Views.Count; i++)
+            for (int i = 0; i < symbolsDrawer.Views.Count; i++)
             {
-                foreach (Part part in rebarCatalog.GetViewObjects<Part>(rebarCatalog.Views[i]))
+                foreach (Part part in symbolsDrawer.GetViewObjects<Part>(symbolsDrawer.Views[i]))
                 {
-                    rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
+                    symbolsDrawer.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                 }
             }
 
-            if (rebarCatalog.PartGroups.Count > 0)
+            if (symbolsDrawer.PartGroups.Count > 0)
             {
                 DeleteOldObjectsAndDraw();
                 return;

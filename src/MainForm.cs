@@ -29,7 +29,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         private RebarSymbolCreator configuration;
         private Events modelEvents;
         private object syncRoot = new object();
-        private RebarSymbolsDrawer rebarCatalog;
+        private RebarSymbolsDrawer symbolsDrawer;
         private ButtonClickedOptions clickedButton;
 
         #endregion Private Member Fields
@@ -481,7 +481,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
             DoubleListBox1.csLocalization = localization;
             DoubleListBox2.csLocalization = localization;
 
-            rebarCatalog = new RebarSymbolsDrawer(this);
+            symbolsDrawer = new RebarSymbolsDrawer(this);
             if (!ValidateStartup())
             {
                 Environment.Exit(1); // exiting, since the startup checks failed
@@ -657,7 +657,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
         private bool ValidateStartup()
         {
-            if (!rebarCatalog.TryConnect())
+            if (!symbolsDrawer.TryConnect())
             {
                 string message = GetText(StringTable.GetString(33495)) + $"{Environment.NewLine}" + GetText(StringTable.GetString(33443));
                 ShowMessageBox(message, MessageBoxButtons.OK, MessageBoxIcon.Error);
