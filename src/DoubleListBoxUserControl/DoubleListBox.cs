@@ -294,21 +294,21 @@ namespace DoubleListBoxUserControl
                 string[] elements = Items.Split(new string[] { "#" }, StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < elements.Length; i++)
                 {
-                    int elconvert = 0;
-                    if (int.TryParse(elements[i], out elconvert))
+                    int code = 0;
+                    if (int.TryParse(elements[i], out code))
                     {
-                        this.lb_Mark_elements.Items.Add(this.csLocalization.GetText(Drawings.GetTranslationValue((DrawingMark.AttributeTypes)elconvert)));
+                        this.lb_Mark_elements.Items.Add(this.csLocalization.GetText(Drawings.GetTranslationValue((DrawingMark.AttributeTypes)code)));
                         continue;
                     }
 
                     string[] subelements = elements[i].Split('.');
                     if (elements[i].Length > 3)
                         modifier = elements[i].Substring(3);
-                    if (int.TryParse(subelements[0], out elconvert))
+                    if (int.TryParse(subelements[0], out code))
                     {
-                        if (nums.Contains(elconvert))
+                        if (nums.Contains(code))
                         {
-                            modifier = this.csLocalization.GetText(Drawings.GetTranslationValue((DrawingMark.AttributeTypes)elconvert));
+                            modifier = this.csLocalization.GetText(Drawings.GetTranslationValue((DrawingMark.AttributeTypes)code));
                         }
                         this.lb_Mark_elements.Items.Add(modifier);
                     }
