@@ -51,10 +51,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         }
         private void OnDisplayModeChanged(object sender, EventArgs e)
         {
-            int index_location = ComboBox2.SelectedIndex;
-            int panel_index = 1;
-
-            if (index_location == panel_index)
+            if (ComboBox2.SelectedIndex == (int)RebarSymbolCreator.SymbolDependsOnEnum.Layer)
             {
                 Panel1.Hide();
                 TabControl2.Show();
@@ -100,21 +97,21 @@ namespace CS_Draw_Rebar_Symbols_DR002
             modelEvents.Register();
 
             // Select every tab page once
-            for (int for_i = this.mainTabs.TabPages.Count - 2; for_i >= 0; for_i--)
+            for (int i = this.mainTabs.TabPages.Count - 2; i >= 0; i--)
             {
-                this.mainTabs.SelectedIndex = for_i;
-                if (for_i == 0)
+                this.mainTabs.SelectedIndex = i;
+                if (i == 0)
                 {
-                    for (int clause_i_2 = this.TabControl2.TabPages.Count - 1; clause_i_2 >= 0; clause_i_2--)
+                    for (int ii = this.TabControl2.TabPages.Count - 1; ii >= 0; ii--)
                     {
-                        this.TabControl2.SelectedIndex = clause_i_2;
+                        this.TabControl2.SelectedIndex = ii;
                     }
                 }
-                else if (for_i == 1)
+                else if (i == 1)
                 {
-                    for (int clause_i_3 = this.TabControl3.TabPages.Count - 1; clause_i_3 >= 0; clause_i_3--)
+                    for (int ii = this.TabControl3.TabPages.Count - 1; ii >= 0; ii--)
                     {
-                        this.TabControl3.SelectedIndex = clause_i_3;
+                        this.TabControl3.SelectedIndex = ii;
                     }
                 }
             }
@@ -133,8 +130,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             ComboBox79.Enabled = enable;
             ComboBox80.Enabled = enable;
             ComboBox81.Enabled = enable;
-            ((Control)ImageListComboBox49).Enabled = enable;
-            ((Control)ImageListComboBox48).Enabled = enable;
+            ImageListComboBox49.Enabled = enable;
+            ImageListComboBox48.Enabled = enable;
             TextBox32.Enabled = enable;
             TextBox33.Enabled = enable;
             TextBox31.Enabled = enable;
@@ -148,8 +145,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             ComboBox76.Enabled = enable;
             ComboBox78.Enabled = enable;
             ComboBox77.Enabled = enable;
-            ((Control)ImageListComboBox47).Enabled = enable;
-            ((Control)ImageListComboBox46).Enabled = enable;
+            ImageListComboBox47.Enabled = enable;
+            ImageListComboBox46.Enabled = enable;
             TextBox30.Enabled = enable;
             TextBox34.Enabled = enable;
             TextBox29.Enabled = enable;
@@ -173,7 +170,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         {
             bool enable = (ComboBox88.SelectedIndex == 1) ? false : true;
 
-            ((Control)ImageListComboBox50).Enabled = enable;
+            ImageListComboBox50.Enabled = enable;
             ComboBox90.Enabled = enable;
             ComboBox91.Enabled = enable;
             TextBox36.Enabled = enable;
@@ -448,20 +445,20 @@ namespace CS_Draw_Rebar_Symbols_DR002
         // Called when the user have pressed the button
         private void RunClickedAction(ButtonClickedOptions optionButton)
         {
-            bool connected = rebarCatalog.TryConnect();
+            bool connected = symbolsDrawer.TryConnect();
             if (connected == false)
             {
                 ShowMessageBox(GetText(StringTable.GetString(33495)), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            SetPlane setStructureCoordSystem = new SetPlane(rebarCatalog.Model);
+            SetPlane setStructureCoordSystem = new SetPlane(symbolsDrawer.Model);
             setStructureCoordSystem.Begin();
 
             try
             {
-                configuration = new RebarSymbolCreator(this, rebarCatalog);
-                modelContext = new RebarNoteDrawer(this, rebarCatalog);
+                configuration = new RebarSymbolCreator(this, symbolsDrawer);
+                noteDrawer = new RebarNoteDrawer(this, symbolsDrawer);
 
                 Button4.Enabled = false;
                 Button5.Enabled = false;
@@ -472,11 +469,11 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 
                 ActualClickedButton = optionButton;
-                rebarCatalog.SelectedReinforcements = new List<Tsd.ReinforcementBase>();
+                symbolsDrawer.SelectedReinforcements = new List<Tsd.ReinforcementBase>();
 
                 if (ReadFormSettings() && SaveNoteSettings() && ReadSecondPageSettings() && ReadFirstPageSettings())
                 {
-                    ReinforcementCache.GetInstance().SetModel(rebarCatalog.Model);
+                    ReinforcementCache.GetInstance().SetModel(symbolsDrawer.Model);
 
                     switch (optionButton)
                     {
@@ -516,33 +513,33 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             setStructureCoordSystem.End();
         }
-        private void ApplyObjectFilters()
+        private void DeleteOldObjectsAndDraw()
         {
             ConfigureTracing();
 
             if (configuration.IncludeSets)
-                rebarCatalog.ApplyButtonAction<Tsd.Symbol>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Symbol>();
 
             if (configuration.AllowSymbolOverride)
             {
-                rebarCatalog.ApplyButtonAction<Tsd.StraightDimension>();
-                rebarCatalog.ApplyButtonAction<Tsd.Plugin>();
+                symbolsDrawer.ApplyButtonAction<Tsd.StraightDimension>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
             }
 
             if (configuration.ClearExistingSymbols)
-                rebarCatalog.ApplyButtonAction<Tsd.Line>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Line>();
 
             if (configuration.IncludeMeshes)
             {
-                rebarCatalog.ApplyButtonAction<Tsd.Text>();
-                rebarCatalog.ApplyButtonAction<Tsd.Plugin>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Text>();
+                symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
             }
 
-            if (modelContext.IsActive)
-                rebarCatalog.ApplyButtonAction<Tsd.Mark>();
+            if (noteDrawer.IsActive)
+                symbolsDrawer.ApplyButtonAction<Tsd.Mark>();
 
             if (configuration.IncludeStrands)
-                rebarCatalog.DeleteMarks();
+                symbolsDrawer.DeleteMarks();
 
             ProcessDrawingObjects();
             FlushTrace();
@@ -550,7 +547,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         private void ProcessDrawingObjects()
         {
             configuration.RefreshHasChanges();
-            modelContext.UpdateHasNotes();
+            noteDrawer.UpdateHasNotes();
 
             if (configuration.HasChanges)
             {
@@ -566,7 +563,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             if ((configuration.CreateOptions == 0 && !createDimensions) || !configuration.HasChanges)
             {
-                if (modelContext.ApplyOptions == 0 || !modelContext.HasNotes)
+                if (noteDrawer.ApplyOptions == 0 || !noteDrawer.HasNotes)
                     return;
             }
 
@@ -574,17 +571,17 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
             try
             {
-                rebarCatalog.GetSelectedObjects<Tsd.DrawingObject>(out selectedObjects);
+                symbolsDrawer.GetSelectedObjects<Tsd.DrawingObject>(out selectedObjects);
 
-                configuration.PlaneHandler = rebarCatalog.Model.GetWorkPlaneHandler();
+                configuration.PlaneHandler = symbolsDrawer.Model.GetWorkPlaneHandler();
                 configuration.LocalPlane = configuration.PlaneHandler.GetCurrentTransformationPlane();
-                modelContext.PlaneHandler = configuration.PlaneHandler;
-                modelContext.LocalPlane = configuration.LocalPlane;
+                noteDrawer.PlaneHandler = configuration.PlaneHandler;
+                noteDrawer.LocalPlane = configuration.LocalPlane;
 
                 List<Tsd.View> views = new List<Tsd.View>();
                 List<List<Tsd.ReinforcementBase>> viewReinforcements = new List<List<Tsd.ReinforcementBase>>();
 
-                foreach (RebarSymbolsDrawer.PartGroup group in rebarCatalog.PartGroups)
+                foreach (RebarSymbolsDrawer.PartGroup group in symbolsDrawer.PartGroups)
                 {
                     int viewIndex = -1;
                     for (int i = 0; i < views.Count; i++)
@@ -603,21 +600,21 @@ namespace CS_Draw_Rebar_Symbols_DR002
                     else
                     {
                         views.Add(group.View);
-                        rebarCatalog.LoadReinforcements(group.View);
-                        viewReinforcements.Add(rebarCatalog.ReinforcementBases);
-                        group.Rebars = rebarCatalog.ReinforcementBases;
+                        symbolsDrawer.LoadReinforcements(group.View);
+                        viewReinforcements.Add(symbolsDrawer.ReinforcementBases);
+                        group.Rebars = symbolsDrawer.ReinforcementBases;
                     }
                 }
 
-                foreach (RebarSymbolsDrawer.PartGroup group in rebarCatalog.PartGroups)
+                foreach (RebarSymbolsDrawer.PartGroup group in symbolsDrawer.PartGroups)
                 {
-                    group.ModelPart = rebarCatalog.Model.SelectModelObject(group.DrawingPart.ModelIdentifier) as Tsm.Part;
+                    group.ModelPart = symbolsDrawer.Model.SelectModelObject(group.DrawingPart.ModelIdentifier) as Tsm.Part;
 
                     if (group.ModelPart != null)
                     {
-                        rebarCatalog.ReinforcementBases = group.Rebars;
+                        symbolsDrawer.ReinforcementBases = group.Rebars;
 
-                        if (rebarCatalog.ReinforcementBases.Count > 0)
+                        if (symbolsDrawer.ReinforcementBases.Count > 0)
                         {
                             Tsm.TransformationPlane viewPlane = new Tsm.TransformationPlane(group.View.DisplayCoordinateSystem);
                             configuration.PlaneHandler.SetCurrentTransformationPlane(viewPlane);
@@ -625,8 +622,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
                             if (configuration.HasChanges | createDimensions)
                                 configuration.ProcessRebars(group);
 
-                            if (modelContext.HasNotes)
-                                modelContext.ProcessReinforcements(group.ModelPart, group.View);
+                            if (noteDrawer.HasNotes)
+                                noteDrawer.ProcessReinforcements(group.ModelPart, group.View);
 
                             configuration.PlaneHandler.SetCurrentTransformationPlane(configuration.LocalPlane);
                         }
@@ -639,7 +636,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
             }
             finally
             {
-                rebarCatalog.DrawingHandler.GetActiveDrawing().CommitChanges();
+                symbolsDrawer.DrawingHandler.GetActiveDrawing().CommitChanges();
 
                 if (configuration.PlaneHandler != null && configuration.LocalPlane != null)
                     configuration.PlaneHandler.SetCurrentTransformationPlane(configuration.LocalPlane);
@@ -654,7 +651,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 {
                     ArrayList picked = new ArrayList();
                     picked.AddRange(selectedObjects);
-                    rebarCatalog.SelectObjects(picked);
+                    symbolsDrawer.SelectObjects(picked);
                 }
             }
             catch
@@ -663,71 +660,71 @@ namespace CS_Draw_Rebar_Symbols_DR002
         }
         private void ProcessSelectedDrawings()
         {
-            rebarCatalog.LoadSelectedDrawings();
+            symbolsDrawer.LoadSelectedDrawings();
 
             //Checks if there are no Drawings selected
-            if (rebarCatalog.Drawings.Count < 1)
+            if (symbolsDrawer.Drawings.Count < 1)
             {
                 ShowMessageBox(GetText(StringTable.GetString(40429)), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
-            Tsd.Drawing activeDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
+            Tsd.Drawing activeDrawing = symbolsDrawer.DrawingHandler.GetActiveDrawing();
 
-            for (int j = 0; j < rebarCatalog.Drawings.Count; j++)
+            for (int j = 0; j < symbolsDrawer.Drawings.Count; j++)
             {
-                Tsd.Drawing nDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
-                if (nDrawing != null && nDrawing.IsSameDatabaseObject(rebarCatalog.Drawings[j]) == false)
+                Tsd.Drawing nDrawing = symbolsDrawer.DrawingHandler.GetActiveDrawing();
+                if (nDrawing != null && nDrawing.IsSameDatabaseObject(symbolsDrawer.Drawings[j]) == false)
                 {
-                    rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
-                    rebarCatalog.DrawingHandler.SetActiveDrawing(rebarCatalog.Drawings[j], true);
+                    symbolsDrawer.DrawingHandler.CloseActiveDrawing(true);
+                    symbolsDrawer.DrawingHandler.SetActiveDrawing(symbolsDrawer.Drawings[j], true);
                 }
                 else if (nDrawing == null)
                 {
-                    rebarCatalog.DrawingHandler.SetActiveDrawing(rebarCatalog.Drawings[j], true);
+                    symbolsDrawer.DrawingHandler.SetActiveDrawing(symbolsDrawer.Drawings[j], true);
                 }
 
                 List<Tsd.Part> drawingParts = null;
-                rebarCatalog.GetSheetObjects<Tsd.Part>(out drawingParts);
+                symbolsDrawer.GetSheetObjects<Tsd.Part>(out drawingParts);
 
                 if (drawingParts.Count > 0)
                 {
-                    rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+                    symbolsDrawer.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
                     //Add the parts of the active drawing
                     foreach (Tsd.Part part in drawingParts)
                     {
-                        rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
+                        symbolsDrawer.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                     }
 
-                    ApplyObjectFilters();
+                    DeleteOldObjectsAndDraw();
                 }
             }
 
-            Tsd.Drawing endDrawing = rebarCatalog.DrawingHandler.GetActiveDrawing();
+            Tsd.Drawing endDrawing = symbolsDrawer.DrawingHandler.GetActiveDrawing();
             if (activeDrawing == null && endDrawing != null)
-                rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
+                symbolsDrawer.DrawingHandler.CloseActiveDrawing(true);
             else if (activeDrawing != null && endDrawing != null && activeDrawing.IsSameDatabaseObject(endDrawing) == false)
             {
-                rebarCatalog.DrawingHandler.CloseActiveDrawing(true);
-                rebarCatalog.DrawingHandler.SetActiveDrawing(activeDrawing, true);
+                symbolsDrawer.DrawingHandler.CloseActiveDrawing(true);
+                symbolsDrawer.DrawingHandler.SetActiveDrawing(activeDrawing, true);
             }
         }
         private void ProcessSelectedParts()
         {
             List<Tsd.Part> selectedParts = null;
-            rebarCatalog.GetSelectedObjects<Tsd.Part>(out selectedParts);
+            symbolsDrawer.GetSelectedObjects<Tsd.Part>(out selectedParts);
 
             if (selectedParts.Count > 0)
             {
-                rebarCatalog.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
+                symbolsDrawer.PartGroups = new List<RebarSymbolsDrawer.PartGroup>();
 
                 foreach (Tsd.Part part in selectedParts)
                 {
-                    rebarCatalog.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
+                    symbolsDrawer.PartGroups.Add(new RebarSymbolsDrawer.PartGroup(part));
                 }
 
-                ApplyObjectFilters();
+                DeleteOldObjectsAndDraw();
                 return;
             }
 
