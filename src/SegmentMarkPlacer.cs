@@ -148,8 +148,8 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		}
 	}
 
-	public SegmentMarkPlacer(MainForm maForm, RebarSymbolsDrawer pgiPodEdDimensiyo)
-		: base(maForm, pgiPodEdDimensiyo)
+	public SegmentMarkPlacer(MainForm form, RebarSymbolsDrawer drawer)
+		: base(form, drawer)
 	{
 		IsActive = false;
 		PlacementType = 0;
@@ -345,38 +345,38 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		drawingContext.MarkWithRebarId(drawingObject, rebarSet);
 	}
 
-	public AABB ComputeBoundingBox(List<Point> pgiamPointList)
+	public AABB ComputeBoundingBox(List<Point> points)
 	{
-		Point from = new Point(double.MinValue, double.MinValue, double.MinValue);
-		Point to = new Point(double.MaxValue, double.MaxValue, double.MaxValue);
-		foreach (Point pgiam_Point in pgiamPointList)
+		Point maxPoint = new Point(double.MinValue, double.MinValue, double.MinValue);
+		Point minPoint = new Point(double.MaxValue, double.MaxValue, double.MaxValue);
+		foreach (Point point in points)
 		{
-			if (Compare.GT(pgiam_Point.X, from.X))
+			if (Compare.GT(point.X, maxPoint.X))
 			{
-				from.X = pgiam_Point.X;
+				maxPoint.X = point.X;
 			}
-			if (Compare.GT(to.X, pgiam_Point.X))
+			if (Compare.GT(minPoint.X, point.X))
 			{
-				to.X = pgiam_Point.X;
+				minPoint.X = point.X;
 			}
-			if (Compare.GT(pgiam_Point.Y, from.Y))
+			if (Compare.GT(point.Y, maxPoint.Y))
 			{
-				from.Y = pgiam_Point.Y;
+				maxPoint.Y = point.Y;
 			}
-			if (Compare.GT(to.Y, pgiam_Point.Y))
+			if (Compare.GT(minPoint.Y, point.Y))
 			{
-				to.Y = pgiam_Point.Y;
+				minPoint.Y = point.Y;
 			}
-			if (Compare.GT(pgiam_Point.Z, from.Z))
+			if (Compare.GT(point.Z, maxPoint.Z))
 			{
-				from.Z = pgiam_Point.Z;
+				maxPoint.Z = point.Z;
 			}
-			if (Compare.GT(to.Z, pgiam_Point.Z))
+			if (Compare.GT(minPoint.Z, point.Z))
 			{
-				to.Z = pgiam_Point.Z;
+				minPoint.Z = point.Z;
 			}
 		}
-		return new AABB(to, from);
+		return new AABB(minPoint, maxPoint);
 	}
 
 	public override bool ShouldSkipSymbol()
@@ -393,56 +393,56 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		return result;
 	}
 
-	private void GetLineAngle(Tekla.Structures.Geometry3d.Vector pgiamVctor, out double sngaAngle)
+	private void GetLineAngle(Tekla.Structures.Geometry3d.Vector vector, out double angle)
 	{
-		sngaAngle = 0.0;
-		if (!(pgiamVctor == null))
+		angle = 0.0;
+		if (!(vector == null))
 		{
 			Tekla.Structures.Geometry3d.Vector xAxis = new Tekla.Structures.Geometry3d.Vector(1.0, 0.0, 0.0);
 			Tekla.Structures.Geometry3d.Vector yAxis = new Tekla.Structures.Geometry3d.Vector(0.0, 1.0, 0.0);
-			double angleOfVector = GetAngleOfVector(xAxis, pgiamVctor);
-			double angleOfVector2 = GetAngleOfVector(yAxis, pgiamVctor);
-			sngaAngle = angleOfVector;
-			if (Compare.EQ(angleOfVector, 0.0) && Compare.EQ(angleOfVector, 90.0))
+			double angleToXAxis = GetAngleOfVector(xAxis, vector);
+			double angleToYAxis = GetAngleOfVector(yAxis, vector);
+			angle = angleToXAxis;
+			if (Compare.EQ(angleToXAxis, 0.0) && Compare.EQ(angleToXAxis, 90.0))
 			{
-				sngaAngle = 0.0;
+				angle = 0.0;
 			}
-			else if (Compare.EQ(angleOfVector, 90.0) && Compare.EQ(angleOfVector2, 180.0))
+			else if (Compare.EQ(angleToXAxis, 90.0) && Compare.EQ(angleToYAxis, 180.0))
 			{
-				sngaAngle = 90.0;
+				angle = 90.0;
 			}
-			else if (Compare.EQ(angleOfVector, 180.0) && Compare.EQ(angleOfVector2, 90.0))
+			else if (Compare.EQ(angleToXAxis, 180.0) && Compare.EQ(angleToYAxis, 90.0))
 			{
-				sngaAngle = 0.0;
+				angle = 0.0;
 			}
-			else if (Compare.EQ(angleOfVector, 90.0) && Compare.EQ(angleOfVector2, 0.0))
+			else if (Compare.EQ(angleToXAxis, 90.0) && Compare.EQ(angleToYAxis, 0.0))
 			{
-				sngaAngle = 90.0;
+				angle = 90.0;
 			}
-			else if (Compare.LT(angleOfVector, 90.0) && Compare.LT(angleOfVector2, 90.0))
+			else if (Compare.LT(angleToXAxis, 90.0) && Compare.LT(angleToYAxis, 90.0))
 			{
-				sngaAngle = angleOfVector;
+				angle = angleToXAxis;
 			}
-			else if (Compare.GT(angleOfVector, 90.0) && Compare.LT(angleOfVector2, 90.0))
+			else if (Compare.GT(angleToXAxis, 90.0) && Compare.LT(angleToYAxis, 90.0))
 			{
-				sngaAngle = (180.0 - angleOfVector) * -1.0;
+				angle = (180.0 - angleToXAxis) * -1.0;
 			}
-			else if (Compare.LT(angleOfVector, 90.0) && Compare.GT(angleOfVector2, 90.0))
+			else if (Compare.LT(angleToXAxis, 90.0) && Compare.GT(angleToYAxis, 90.0))
 			{
-				sngaAngle = angleOfVector * -1.0;
+				angle = angleToXAxis * -1.0;
 			}
-			else if (Compare.GT(angleOfVector, 90.0) && Compare.GT(angleOfVector2, 90.0))
+			else if (Compare.GT(angleToXAxis, 90.0) && Compare.GT(angleToYAxis, 90.0))
 			{
-				sngaAngle = 180.0 - angleOfVector;
+				angle = 180.0 - angleToXAxis;
 			}
 		}
 	}
 
-	private double GetAngleOfVector(Tekla.Structures.Geometry3d.Vector agiVctor, Tekla.Structures.Geometry3d.Vector agiVctor2)
+	private double GetAngleOfVector(Tekla.Structures.Geometry3d.Vector axis, Tekla.Structures.Geometry3d.Vector vector)
 	{
-		double angleBetween = agiVctor.GetAngleBetween(agiVctor2);
+		double angleBetween = axis.GetAngleBetween(vector);
 		angleBetween *= pelnovel.Constants.RAD_TO_DEG;
-		if (Compare.GT(agiVctor.GetNormal().Cross(agiVctor2.GetNormal()).GetNormal()
+		if (Compare.GT(axis.GetNormal().Cross(vector.GetNormal()).GetNormal()
 			.Y, 0.0))
 		{
 			angleBetween = 360.0 - angleBetween;
@@ -450,12 +450,12 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		return angleBetween;
 	}
 
-	private void RotateVector(ref Tekla.Structures.Geometry3d.Vector agiVctor, double sngaAngle)
+	private void RotateVector(ref Tekla.Structures.Geometry3d.Vector vector, double angle)
 	{
-		double x = agiVctor.X;
-		double y = agiVctor.Y;
-		double radians = sngaAngle * Math.PI / 180.0;
-		agiVctor.X = x * Math.Cos(radians) - y * Math.Sin(radians);
-		agiVctor.Y = x * Math.Sin(radians) + y * Math.Cos(radians);
+		double x = vector.X;
+		double y = vector.Y;
+		double radians = angle * Math.PI / 180.0;
+		vector.X = x * Math.Cos(radians) - y * Math.Sin(radians);
+		vector.Y = x * Math.Sin(radians) + y * Math.Cos(radians);
 	}
 }
