@@ -240,11 +240,11 @@ internal class RebarSymbolsDrawer
                     myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
                     if (p == CreatedByTag)
                     {
-                        int point = -1;
-                        myObject.GetUserProperty(ID_SESSION_BASED_PART_ID, ref point);
+                        int partId = -1;
+                        myObject.GetUserProperty(ID_SESSION_BASED_PART_ID, ref partId);
                         foreach (PartGroup partGroup in m_PartGroups)
                         {
-                            if (point == partGroup.DrawingPart.ModelIdentifier.ID)
+                            if (partId == partGroup.DrawingPart.ModelIdentifier.ID)
                             {
                                 myObject.Delete();
                             }
@@ -282,11 +282,11 @@ internal class RebarSymbolsDrawer
                 string p = String.Empty;
                 myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
                 if (p != CreatedByTag) continue;
-                int point = -1;
-                myObject.GetUserProperty(ID_SESSION_BASED_REBAR_ID, ref point);
+                int rebarId = -1;
+                myObject.GetUserProperty(ID_SESSION_BASED_REBAR_ID, ref rebarId);
                 foreach (ReinforcementBase rb in m_SelectedReinforcements)
                 {
-                    if (point == rb.ModelIdentifier.ID)
+                    if (rebarId == rb.ModelIdentifier.ID)
                     {
                         myObject.Delete();
                         break;
@@ -509,24 +509,24 @@ internal class RebarSymbolsDrawer
         return theLineMesh;
     }
 
-    public void FindMeshLongestEdges(RebarMesh myRebarMesh, out int index, out int length)
+    public void FindMeshLongestEdges(RebarMesh myRebarMesh, out int index, out int count)
 
     {
         ArrayList rebarGeom = new ArrayList(myRebarMesh.GetRebarGeometries(false));
 
         //Make comparaison if main rebars
         index = 0;
-        length = 0;
+        count = 0;
 
         for (int i = 0; i < rebarGeom.Count; i++)
         {
-            ArrayList pinsThePoints = ((RebarGeometry)rebarGeom[i]).Shape.Points;
-            var theRebar1 = new Tekla.Structures.Geometry3d.Line(myRebarMesh.StartPoint, myRebarMesh.EndPoint);
-            var theMeshLine1 = new Tekla.Structures.Geometry3d.Line((Point)pinsThePoints[0], (Point)pinsThePoints[pinsThePoints.Count - 1]);
-            if (Parallel.LineToLine(theRebar1, theMeshLine1))
+            ArrayList barPoints = ((RebarGeometry)rebarGeom[i]).Shape.Points;
+            var meshLine = new Tekla.Structures.Geometry3d.Line(myRebarMesh.StartPoint, myRebarMesh.EndPoint);
+            var barLine = new Tekla.Structures.Geometry3d.Line((Point)barPoints[0], (Point)barPoints[barPoints.Count - 1]);
+            if (Parallel.LineToLine(meshLine, barLine))
             {
-                length = length + 1;
-                if (length == 1)
+                count = count + 1;
+                if (count == 1)
                 {
                     index = i;
                 }
@@ -770,43 +770,43 @@ internal class RebarSymbolsDrawer
     {
         string measure = string.Empty;
         bool isNegativeValue = false;
-        StraightDimension _DimSet = null;
+        StraightDimension dimension = null;
 
-        var rule = default(DimensionSetBaseAttributes.DimensionValueFormats);
+        var valueFormat = default(DimensionSetBaseAttributes.DimensionValueFormats);
         if (formatIndex >= 1 && formatIndex <= 7)
         {
-            rule = (DimensionSetBaseAttributes.DimensionValueFormats)formatIndex;
+            valueFormat = (DimensionSetBaseAttributes.DimensionValueFormats)formatIndex;
         }
 
-        var valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerOne;
+        var precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerOne;
         switch (precisionIndex)
         {
             case 1:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTwo;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTwo;
                 break;
             case 2:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThree;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThree;
                 break;
             case 3:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerFour;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerFour;
                 break;
             case 4:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerEight;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerEight;
                 break;
             case 5:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerSixteen;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerSixteen;
                 break;
             case 6:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThirtyTwo;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThirtyTwo;
                 break;
             case 7:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTen;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTen;
                 break;
             case 8:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerHundred;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerHundred;
                 break;
             case 9:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThousand;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThousand;
                 break;
             default:
                 break;
@@ -836,7 +836,7 @@ internal class RebarSymbolsDrawer
 
         var attributes = new StraightDimensionSet.StraightDimensionSetAttributes((Tekla.Structures.Drawing.ModelObject)null)
         {
-            Format = new DimensionSetBaseAttributes.DimensionFormatAttributes(valueFormat, rule, units)
+            Format = new DimensionSetBaseAttributes.DimensionFormatAttributes(precision, valueFormat, units)
         };
 
         StraightDimensionSetHandler straightDimensionSetHandler = new StraightDimensionSetHandler();
@@ -853,12 +853,12 @@ internal class RebarSymbolsDrawer
         {
             if (objs.Current is StraightDimension)
             {
-                _DimSet = (StraightDimension)objs.Current;
+                dimension = (StraightDimension)objs.Current;
                 notFound = false;
             }
         }
 
-        measure = _DimSet != null ? _DimSet.Value.GetUnformattedString() : string.Empty;
+        measure = dimension != null ? dimension.Value.GetUnformattedString() : string.Empty;
 
         if (measure.Length > 4)
         {
@@ -887,8 +887,8 @@ internal class RebarSymbolsDrawer
 
         if (straightDimensionSet != null)
             straightDimensionSet.Delete();
-        if (_DimSet != null)
-            _DimSet.Delete();
+        if (dimension != null)
+            dimension.Delete();
 
         return measure;
     }
@@ -925,9 +925,9 @@ internal class RebarSymbolsDrawer
                 }
                 //Splitt the right number of the fraction
                 string[] theFractionOfTheNumber = result.Split(',');
-                int denominator;
-                if (Int32.TryParse(theFractionOfTheNumber[0], out denominator))
-                    footNumberConverted += denominator;
+                int inches;
+                if (Int32.TryParse(theFractionOfTheNumber[0], out inches))
+                    footNumberConverted += inches;
 
                 if (theFractionOfTheNumber.Length > 1)
                     result = footNumberConverted.ToString() + "," + theFractionOfTheNumber[1];
