@@ -142,12 +142,12 @@ internal class RebarSymbolsDrawer
         if (oReinforcementBase != null)
         {
             oReinforcementBase.Select();
-            DrawingObjectEnumerator myEnum2 = oReinforcementBase.GetRelatedObjects();
-            while (myEnum2.MoveNext())
+            DrawingObjectEnumerator relatedObjects = oReinforcementBase.GetRelatedObjects();
+            while (relatedObjects.MoveNext())
             {
-                if (myEnum2.Current.GetType().Equals(typeof(T)))
+                if (relatedObjects.Current.GetType().Equals(typeof(T)))
                 {
-                    objectList.Add(myEnum2.Current as T);
+                    objectList.Add(relatedObjects.Current as T);
                 }
             }
         }
@@ -200,9 +200,9 @@ internal class RebarSymbolsDrawer
             var myObject = objectList[i] as DrawingObject;
             if (myObject != null)
             {
-                string p = string.Empty;
-                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                if (p == CreatedByTag)
+                string createdBy = string.Empty;
+                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                if (createdBy == CreatedByTag)
                 {
                     myObject.Delete();
                 }
@@ -236,9 +236,9 @@ internal class RebarSymbolsDrawer
                 var myObject = objectList[i] as DrawingObject;
                 if (myObject != null)
                 {
-                    string p = string.Empty;
-                    myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                    if (p == CreatedByTag)
+                    string createdBy = string.Empty;
+                    myObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                    if (createdBy == CreatedByTag)
                     {
                         int partId = -1;
                         myObject.GetUserProperty(ID_SESSION_BASED_PART_ID, ref partId);
@@ -279,9 +279,9 @@ internal class RebarSymbolsDrawer
             {
                 var myObject = t as DrawingObject;
                 if (myObject == null) continue;
-                string p = String.Empty;
-                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                if (p != CreatedByTag) continue;
+                string createdBy = String.Empty;
+                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                if (createdBy != CreatedByTag) continue;
                 int rebarId = -1;
                 myObject.GetUserProperty(ID_SESSION_BASED_REBAR_ID, ref rebarId);
                 foreach (ReinforcementBase rb in m_SelectedReinforcements)
@@ -305,14 +305,14 @@ internal class RebarSymbolsDrawer
             for (var j = 0; j < objectList.Count; j++)
             {
                 //Si l'objet le du type DrawingObject on verifie la proprièté cs_dr002 (on sait que c'est nous qui on créé cet objet)
-                var drawingObjectx = objectList[j] as DrawingObject;
-                if (drawingObjectx == null)
+                var drawingObject = objectList[j] as DrawingObject;
+                if (drawingObject == null)
                     continue;
-                string p = String.Empty;
-                drawingObjectx.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                if (p == CreatedByTag)
+                string createdBy = String.Empty;
+                drawingObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                if (createdBy == CreatedByTag)
                 {
-                    drawingObjectx.Delete();
+                    drawingObject.Delete();
                 }
             }
         }
@@ -566,11 +566,11 @@ internal class RebarSymbolsDrawer
 
         for (int i = index1; i <= index2; i++)
         {
-            var distanceBetwwenStartplustEndPoints = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(pList[i][0], pList[i][pList[i].Count - 1]);
-            if (Compare.GT(distanceBetwwenStartplustEndPoints, distMax))
+            var endToEndDistance = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(pList[i][0], pList[i][pList[i].Count - 1]);
+            if (Compare.GT(endToEndDistance, distMax))
             {
                 pointIndex = i;
-                distMax = distanceBetwwenStartplustEndPoints;
+                distMax = endToEndDistance;
             }
         }
         return pointIndex;
@@ -596,10 +596,10 @@ internal class RebarSymbolsDrawer
         for (int j = 0; j + 1 < points.Count; j++)
 
         {
-            double distanceBetwwenStartplustEndPoints = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(points[j], points[j + 1]);
-            if (distMax.CompareTo(distanceBetwwenStartplustEndPoints) < 0)
+            double segmentLength = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(points[j], points[j + 1]);
+            if (distMax.CompareTo(segmentLength) < 0)
             {
-                distMax = distanceBetwwenStartplustEndPoints;
+                distMax = segmentLength;
                 longestSegmentIndex = j;
             }
         }
@@ -608,34 +608,34 @@ internal class RebarSymbolsDrawer
 
     public string GetDrawingCatalogPath()
     {
-        var te = String.Empty;
+        var path = String.Empty;
         var fileNameList = new List<string>();
         try
         {
             AddSettingValues(fileNameList, StringTable.GetString(49791));
 
-            if (fileNameList.Count <= 0) return te;
-            te = fileNameList[0] + @"\drawings\";
+            if (fileNameList.Count <= 0) return path;
+            path = fileNameList[0] + @"\drawings\";
 
         }
         catch (Exception)
         {
-            te = String.Empty;
+            path = String.Empty;
         }
-        return te;
+        return path;
     }
     public static String GetModelPathRoot()
     {
-        string te = String.Empty;
+        string path = String.Empty;
         try
         {
-            te = new Model().GetInfo().ModelPath + @"\modeling\macros\";
+            path = new Model().GetInfo().ModelPath + @"\modeling\macros\";
         }
         catch (Exception)
         {
-            te = String.Empty;
+            path = String.Empty;
         }
-        return te;
+        return path;
     }
     public List<List<Point>> GetRebarSetPolylines(RebarSet pRebarSet, bool center)
     {
@@ -691,18 +691,18 @@ internal class RebarSymbolsDrawer
         return pointsListList;
     }
 
-    public int FindReinforcementIndex(int theInt)
+    public int FindReinforcementIndex(int modelId)
     {
         return ReinforcementBases.FindIndex(delegate (ReinforcementBase e)
         {
             if (e.GetType().Equals(typeof(ReinforcementSetGroup)))
             {
                 return (e as ReinforcementSetGroup).GetModelIdentifiers().Any(
-              ee => ee.ID == theInt);
+              identifier => identifier.ID == modelId);
             }
 
 
-            return e.ModelIdentifier.ID == theInt;
+            return e.ModelIdentifier.ID == modelId;
         });
     }
     public void LoadSelectedDrawings()
@@ -723,21 +723,21 @@ internal class RebarSymbolsDrawer
             m_SelectedDrawingList.Add(currentDrawing);
         }
     }
-    public static void AddSettingValues(List<string> pFileNameList, string pString)
+    public static void AddSettingValues(List<string> pFileNameList, string pSettingName)
     {
-        string p = String.Empty;
-        bool pGetAdvancedOption = TeklaStructuresSettings.GetAdvancedOption(pString, ref p);
+        string settingValue = String.Empty;
+        bool pGetAdvancedOption = TeklaStructuresSettings.GetAdvancedOption(pSettingName, ref settingValue);
         if (pGetAdvancedOption)
         {
-            bool flag = p != string.Empty;
+            bool flag = settingValue != string.Empty;
             if (flag)
             {
-                p = p.Replace("\\\\", "\\");
-                string[] theString3 = p.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                settingValue = settingValue.Replace("\\\\", "\\");
+                string[] paths = settingValue.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
-                for (var l = 0; l < theString3.Length; l = l + 1)
+                for (var l = 0; l < paths.Length; l = l + 1)
                 {
-                    var thePath = theString3[l];
+                    var thePath = paths[l];
                     if (pFileNameList.Contains(thePath))
                         continue;
                     pFileNameList.Add(thePath);
@@ -945,13 +945,13 @@ internal class RebarSymbolsDrawer
         return result;
     }
 
-    public void MarkWithRebarId(DatabaseObject databaseObject, RebarSymbolBase.RebarSetInfo rebarOfMyInfo)
+    public void MarkWithRebarId(DatabaseObject databaseObject, RebarSymbolBase.RebarSetInfo rebarSetInfo)
     {
         bool userProperty = databaseObject.SetUserProperty(DrawRebarSymbolsMacro, CreatedByTag);
-        Tekla.Structures.Model.ModelObject modelRebarFather = CS_Draw_Rebar_Symbols_DR002.Tools.GetModelRebarFather(rebarOfMyInfo.RebarObject);
+        Tekla.Structures.Model.ModelObject modelRebarFather = CS_Draw_Rebar_Symbols_DR002.Tools.GetModelRebarFather(rebarSetInfo.RebarObject);
         if (modelRebarFather != null)
             databaseObject.SetUserProperty(ID_SESSION_BASED_PART_ID, modelRebarFather.Identifier.ID);
-        databaseObject.SetUserProperty(ID_SESSION_BASED_REBAR_ID, rebarOfMyInfo.RebarObject.Identifier.ID);
+        databaseObject.SetUserProperty(ID_SESSION_BASED_REBAR_ID, rebarSetInfo.RebarObject.Identifier.ID);
     }
 
     public static SymbolInfo CreateSymbolInfo(string fileName, string parameters)
