@@ -552,8 +552,7 @@ internal class DimensionLineCreator
         {
             if (reinforcementGroup.Attributes.ReinforcementVisibility != ReinforcementBase.ReinforcementVisibilityTypes.Customized)
             {
-                bool flag = false;
-                int num2 = this.GetVisibleRebarIndex(rebarGroup, reinforcementGroup, flag);
+                int num2 = this.GetVisibleRebarIndex(rebarGroup, reinforcementGroup, false);
                 if (num2 >= 0)
                 {
                     RebarGeometry rebarGeometry2 = arrayList[num2] as RebarGeometry;
@@ -853,7 +852,7 @@ internal class DimensionLineCreator
     private void InsertDimension(View view, Point startPoint, Point endPoint, Vector upDirection, double distance, string attributesName, RebarSymbolBase.RebarSetInfo rebarSetInfo)
     {
         StraightDimensionSet.StraightDimensionSetAttributes straightDimensionSetAttributes = new StraightDimensionSet.StraightDimensionSetAttributes(this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
-        bool flag = straightDimensionSetAttributes.LoadAttributes(attributesName);
+        straightDimensionSetAttributes.LoadAttributes(attributesName);
         straightDimensionSetAttributes.Placing.Placing = DimensionSetBaseAttributes.Placings.Fixed;
         StraightDimension straightDimension = new StraightDimension(view, new Point(startPoint), new Point(endPoint), upDirection, distance, straightDimensionSetAttributes);
         straightDimension.Insert();

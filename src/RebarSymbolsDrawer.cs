@@ -401,8 +401,7 @@ internal class RebarSymbolsDrawer
         var myEnum = view.GetAllObjects(typeof(T));
         while (myEnum.MoveNext())
         {
-            var boum = myEnum.Current;
-            if (boum != null)
+            if (myEnum.Current != null)
                 objectList.Add(myEnum.Current as T);
         }
         return objectList;
@@ -412,8 +411,7 @@ internal class RebarSymbolsDrawer
     {
         objectList = new List<T>();
         //Here we verify if the active drawing allows us to take the selected objects
-        bool passOnce = CheckDrawingKind();
-        if (passOnce)
+        if (CheckDrawingKind())
         {
             //Here we take al the objects selected
             DrawingObjectEnumerator myEnum = DrawingHandler.GetDrawingObjectSelector().GetSelected();
@@ -726,11 +724,9 @@ internal class RebarSymbolsDrawer
     public static void AddSettingValues(List<string> pFileNameList, string pSettingName)
     {
         string settingValue = String.Empty;
-        bool pGetAdvancedOption = TeklaStructuresSettings.GetAdvancedOption(pSettingName, ref settingValue);
-        if (pGetAdvancedOption)
+        if (TeklaStructuresSettings.GetAdvancedOption(pSettingName, ref settingValue))
         {
-            bool flag = settingValue != string.Empty;
-            if (flag)
+            if (settingValue != string.Empty)
             {
                 settingValue = settingValue.Replace("\\\\", "\\");
                 string[] paths = settingValue.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
@@ -920,8 +916,7 @@ internal class RebarSymbolsDrawer
                 //We delete the inch symbol
                 if (result.Contains(inch))
                 {
-                    int inchSymbole = result.Length;
-                    result = result.Substring(0, inchSymbole - 1);
+                    result = result.Substring(0, result.Length - 1);
                 }
                 //Splitt the right number of the fraction
                 string[] theFractionOfTheNumber = result.Split(',');
@@ -947,7 +942,7 @@ internal class RebarSymbolsDrawer
 
     public void MarkWithRebarId(DatabaseObject databaseObject, RebarSymbolBase.RebarSetInfo rebarSetInfo)
     {
-        bool userProperty = databaseObject.SetUserProperty(DrawRebarSymbolsMacro, CreatedByTag);
+        databaseObject.SetUserProperty(DrawRebarSymbolsMacro, CreatedByTag);
         Tekla.Structures.Model.ModelObject modelRebarFather = CS_Draw_Rebar_Symbols_DR002.Tools.GetModelRebarFather(rebarSetInfo.RebarObject);
         if (modelRebarFather != null)
             databaseObject.SetUserProperty(ID_SESSION_BASED_PART_ID, modelRebarFather.Identifier.ID);
