@@ -222,13 +222,13 @@ internal class DimensionLineCreator
         {
             while (enumerator.MoveNext())
             {
-                RebarSymbolBase.RebarSetInfo ff = enumerator.Current;
-                if (this.VisiblePositions.Contains(Tools.GetModelRebarClass(ff.RebarObject)) == this.VisiblePositions.IsReversed)
+                RebarSymbolBase.RebarSetInfo rebarSetInfo = enumerator.Current;
+                if (this.VisiblePositions.Contains(Tools.GetModelRebarClass(rebarSetInfo.RebarObject)) == this.VisiblePositions.IsReversed)
                 {
                     if (this.CreateOption == CreateDimensionLinesOptions.CreateM038)
                     {
                         Plugin plugin = new Plugin(partGroup.View, "M038");
-                        Point[] array = this.GetDimensionPoints(ff.RebarObject, this.drawer.ReinforcementBases[ff.SetNumber]);
+                        Point[] array = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
                         array[0].Z = 0.0;
                         array[1].Z = 0.0;
                         double val = Geo.GetDistanceBeetveenTwoPoints2D(array[0], array[1]) * (this.spacingPercent / 100.0);
@@ -243,14 +243,14 @@ internal class DimensionLineCreator
                         pluginPickerInput.Add(pickerInputTwoPoints);
                         plugin.SetPickerInput(pluginPickerInput);
                         plugin.ApplyStandardValues(this.StandardValuesName);
-                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[ff.SetNumber]);
+                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
                         plugin.Insert();
-                        this.drawer.MarkWithRebarId(plugin, ff);
+                        this.drawer.MarkWithRebarId(plugin, rebarSetInfo);
                     }
                     else if (this.CreateOption == CreateDimensionLinesOptions.CreateM042)
                     {
                         Plugin plugin2 = new Plugin(partGroup.View, "M042");
-                        Point[] array2 = this.GetDimensionPoints(ff.RebarObject, this.drawer.ReinforcementBases[ff.SetNumber]);
+                        Point[] array2 = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
                         array2[0].Z = 0.0;
                         array2[1].Z = 0.0;
                         array2[0] = Geo.MovePointOnLine(array2[0], array2[1], this.DimensionOffset);
@@ -259,33 +259,33 @@ internal class DimensionLineCreator
                         pluginPickerInput2.Add(pickerInputPoint);
                         plugin2.SetPickerInput(pluginPickerInput2);
                         plugin2.ApplyStandardValues(this.StandardValuesName);
-                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[ff.SetNumber]);
+                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
                         plugin2.Insert();
-                        this.drawer.MarkWithRebarId(plugin2, ff);
+                        this.drawer.MarkWithRebarId(plugin2, rebarSetInfo);
                     }
                     else
                     {
-                        List<StraightDimension> list = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
-                        this.CreateDistributionLine(ff, partGroup.View);
-                        List<StraightDimension> list2 = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
-                        StraightDimension straightDimension = this.FindNewDimension(list, list2);
+                        List<StraightDimension> dimensionsBefore = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
+                        this.CreateDistributionLine(rebarSetInfo, partGroup.View);
+                        List<StraightDimension> dimensionsAfter = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
+                        StraightDimension straightDimension = this.FindNewDimension(dimensionsBefore, dimensionsAfter);
                         if (straightDimension != null)
                         {
-                            list.Add(straightDimension);
+                            dimensionsBefore.Add(straightDimension);
                             if (this.CreateOption == CreateDimensionLinesOptions.ONLY_DISTRIBUTION_LINES)
                             {
                                 this.ModifyDistributionLine(straightDimension);
-                                this.drawer.MarkWithRebarId(straightDimension, ff);
+                                this.drawer.MarkWithRebarId(straightDimension, rebarSetInfo);
                             }
                             else if (this.CreateOption == CreateDimensionLinesOptions.DISTRIBUTION_LINES_AND_SMALLEST_DIMENSION_LINE || this.CreateOption == CreateDimensionLinesOptions.DISTRIBUTION_LINES_AND_2_DIMENSION_LINES)
                             {
                                 this.ModifyDistributionLine(straightDimension);
-                                this.drawer.MarkWithRebarId(straightDimension, ff);
-                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, ff);
+                                this.drawer.MarkWithRebarId(straightDimension, rebarSetInfo);
+                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, rebarSetInfo);
                             }
                             else if (this.CreateOption == CreateDimensionLinesOptions.ONLY_SMALLEST_DIMENSION_LINE || this.CreateOption == CreateDimensionLinesOptions.ONLY_2_DIMENSION_LINES)
                             {
-                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, ff);
+                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, rebarSetInfo);
                                 straightDimension.Delete();
                             }
                         }
@@ -620,32 +620,32 @@ internal class DimensionLineCreator
             point += vector;
             point2 += vector;
         }
-        Vector vector11 = Geo.GetVectorLineSegment(point2, point);
-        vector11 = vector11.GetNormal();
+        Vector direction = Geo.GetVectorLineSegment(point2, point);
+        direction = direction.GetNormal();
         if (this.Quadrant == DimensionQuadrant.ThirdQuadrant)
         {
-            if (Compare.LT(((Point)vector11).X, 0.0) || Compare.LT(((Point)vector11).Y, 0.0))
+            if (Compare.LT(((Point)direction).X, 0.0) || Compare.LT(((Point)direction).Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.FourthQuadrant)
         {
-            if (Compare.GT(((Point)vector11).X, 0.0) || Compare.LT(((Point)vector11).Y, 0.0))
+            if (Compare.GT(((Point)direction).X, 0.0) || Compare.LT(((Point)direction).Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.FirstQuadrant)
         {
-            if (Compare.LT(((Point)vector11).X, 0.0) || Compare.GT(((Point)vector11).Y, 0.0))
+            if (Compare.LT(((Point)direction).X, 0.0) || Compare.GT(((Point)direction).Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.SecondQuadrant)
         {
-            if (Compare.GT(((Point)vector11).X, 0.0) || Compare.GT(((Point)vector11).Y, 0.0))
+            if (Compare.GT(((Point)direction).X, 0.0) || Compare.GT(((Point)direction).Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
@@ -659,17 +659,17 @@ internal class DimensionLineCreator
 
     private int GetLongestRebarIndex(List<List<Point>> rebarPoints, int firstIndex, int lastIndex)
     {
-        double num = double.MinValue;
+        double maxLength = double.MinValue;
         int result = firstIndex;
         for (int i = firstIndex; i <= lastIndex; i++)
         {
             Point point = rebarPoints[i][0];
             Point point2 = rebarPoints[i][rebarPoints[i].Count - 1];
-            double val = Distance.PointToPoint(point, point2);
-            if (val > num)
+            double length = Distance.PointToPoint(point, point2);
+            if (length > maxLength)
             {
                 result = i;
-                num = val;
+                maxLength = length;
             }
         }
         return result;
@@ -679,8 +679,8 @@ internal class DimensionLineCreator
     {
         for (int i = 0; i < newDimensions.Count; i++)
         {
-            int num = oldDimensions.FindIndex((StraightDimension x) => x.IsSameDatabaseObject(newDimensions[i]));
-            if (num == -1)
+            int index = oldDimensions.FindIndex((StraightDimension x) => x.IsSameDatabaseObject(newDimensions[i]));
+            if (index == -1)
             {
                 return newDimensions[i];
             }
@@ -690,18 +690,18 @@ internal class DimensionLineCreator
 
     private Point GetFarthestPoint(Point point, ArrayList points)
     {
-        int num = 0;
-        double num2 = double.MinValue;
+        int farthestIndex = 0;
+        double maxDistance = double.MinValue;
         for (int i = 0; i < points.Count; i++)
         {
-            double distanceBeetveenTwoPoints3D = Geo.GetDistanceBeetveenTwoPoints3D(point, points[i] as Point);
-            if (distanceBeetveenTwoPoints3D > num2)
+            double distance = Geo.GetDistanceBeetveenTwoPoints3D(point, points[i] as Point);
+            if (distance > maxDistance)
             {
-                num2 = distanceBeetveenTwoPoints3D;
-                num = i;
+                maxDistance = distance;
+                farthestIndex = i;
             }
         }
-        return (points.Count <= 0) ? null : (points[num] as Point);
+        return (points.Count <= 0) ? null : (points[farthestIndex] as Point);
     }
 
     private int GetRebarLongestSegmentIndex(Reinforcement rebar, out Vector direction)
@@ -721,7 +721,7 @@ internal class DimensionLineCreator
     private int GetLongestSegmentIndex(List<Point> points, out Vector direction)
     {
         int result = 0;
-        double num = 0.0;
+        double maxLength = 0.0;
         direction = new Vector();
         if (points.Count <= 0)
         {
@@ -738,10 +738,10 @@ internal class DimensionLineCreator
                 {
                     point.Z = 0.0;
                     point2.Z = 0.0;
-                    double distanceBeetveenTwoPoints3D = Geo.GetDistanceBeetveenTwoPoints3D(point, point2);
-                    if (Compare.GT(distanceBeetveenTwoPoints3D, num))
+                    double length = Geo.GetDistanceBeetveenTwoPoints3D(point, point2);
+                    if (Compare.GT(length, maxLength))
                     {
-                        num = distanceBeetveenTwoPoints3D;
+                        maxLength = length;
                         result = i;
                         direction = new Vector(point2 - point);
                     }
@@ -777,11 +777,11 @@ internal class DimensionLineCreator
         List<int> list = new List<int>();
         int result = -1;
         rebarGroup.Select();
-        int i = rebarGroup.GetNumberOfRebars() - 1;
+        int lastIndex = rebarGroup.GetNumberOfRebars() - 1;
         if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.All)
         {
             int j = 0;
-            while (j <= i)
+            while (j <= lastIndex)
             {
                 list.Add(j);
                 j++;
@@ -791,7 +791,7 @@ internal class DimensionLineCreator
         {
             if (reversed)
             {
-                list.Add(i);
+                list.Add(lastIndex);
             }
             else
             {
@@ -806,36 +806,36 @@ internal class DimensionLineCreator
             }
             else
             {
-                list.Add(i);
+                list.Add(lastIndex);
             }
         }
         else if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
             list.Add(0);
-            list.Add(i);
+            list.Add(lastIndex);
         }
         else if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.OneInTheMiddle)
         {
-            int num = (int)((double)i * 0.35);
+            int middleIndex = (int)((double)lastIndex * 0.35);
             if (reversed)
             {
-                num = i - num;
+                middleIndex = lastIndex - middleIndex;
             }
-            list.Add(num);
+            list.Add(middleIndex);
         }
         else if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
         {
-            int num2 = (int)((double)i * 0.35);
+            int middleIndex = (int)((double)lastIndex * 0.35);
             if (reversed)
             {
-                num2 = i - num2;
-                list.Add(num2 - 1);
-                list.Add(num2);
+                middleIndex = lastIndex - middleIndex;
+                list.Add(middleIndex - 1);
+                list.Add(middleIndex);
             }
             else
             {
-                list.Add(num2);
-                list.Add(num2 + 1);
+                list.Add(middleIndex);
+                list.Add(middleIndex + 1);
             }
         }
         if (list.Count > 1)
