@@ -307,7 +307,7 @@ internal class DimensionLineCreator
         Line line = new Line(new Point(0.0, 0.0, 0.0), new Point(solid.MaximumPoint.X, 0.0, 0.0));
         Line line2 = new Line(new Point(0.0, 0.0, 0.0), new Point(0.0, solid.MaximumPoint.Y, 0.0));
         Line line3 = new Line(distributionLine.StartPoint, distributionLine.EndPoint);
-        Vector vector = new Vector(((Point)distributionLine.UpDirection).X, ((Point)distributionLine.UpDirection).Y, 0.0);
+        Vector vector = new Vector(distributionLine.UpDirection.X, distributionLine.UpDirection.Y, 0.0);
         vector.Normalize(distributionLine.Distance);
         Point point = null;
         Point point2 = null;
@@ -336,8 +336,8 @@ internal class DimensionLineCreator
             Vector vector3 = new Vector(0.0, 1.0, 0.0);
             vector3.Normalize(this.DimensionOffset * partGroup.View.Attributes.Scale);
             Point point5 = new Point(point);
-            point5.Translate(((Point)vector).X, ((Point)vector).Y, ((Point)vector).Z);
-            point5.Translate(((Point)vector3).X, ((Point)vector3).Y, ((Point)vector3).Z);
+            point5.Translate(vector.X, vector.Y, vector.Z);
+            point5.Translate(vector3.X, vector3.Y, vector3.Z);
             val = point5.Y - point.Y;
             vector2 = new Vector(0.0, 1.0, 0.0);
         }
@@ -360,8 +360,8 @@ internal class DimensionLineCreator
             Vector vector4 = new Vector(1.0, 0.0, 0.0);
             vector4.Normalize(this.DimensionOffset * partGroup.View.Attributes.Scale);
             Point point6 = new Point(point);
-            point6.Translate(((Point)vector).X, ((Point)vector).Y, ((Point)vector).Z);
-            point6.Translate(((Point)vector4).X, ((Point)vector4).Y, ((Point)vector4).Z);
+            point6.Translate(vector.X, vector.Y, vector.Z);
+            point6.Translate(vector4.X, vector4.Y, vector4.Z);
             val = point6.X - point.X;
             vector2 = new Vector(1.0, 0.0, 0.0);
         }
@@ -457,7 +457,7 @@ internal class DimensionLineCreator
         for (int i = 0; i < list2.Count; i++)
         {
             Point point3 = new Point(list2[i].X, list2[i].Y, list2[i].Z);
-            point3.Translate(((Point)vector).X, ((Point)vector).Y, ((Point)vector).Z);
+            point3.Translate(vector.X, vector.Y, vector.Z);
             list.Add(point3);
         }
         return list;
@@ -523,7 +523,7 @@ internal class DimensionLineCreator
                     if (list3 != null && list3.Count >= 2)
                     {
                         num = this.GetLongestSegmentIndex(list3, out vector3);
-                        line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), list3.ElementAt(num), list3.ElementAt(num + 1));
+                        line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), list3.ElementAt(num), list3.ElementAt(num + 1));
                         line.StartPoint.Z = 0.0;
                         line.EndPoint.Z = 0.0;
                         if (Geo.CompareTwoPoints3D(line.StartPoint, line.EndPoint) && arrayList.Count > 1)
@@ -535,12 +535,12 @@ internal class DimensionLineCreator
                             }
                             RebarGeometry rebarGeometry = arrayList[index] as RebarGeometry;
                             ArrayList points = rebarGeometry.Shape.Points;
-                            Tekla.Structures.Drawing.Line line3 = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), points[num] as Point, points[num + 1] as Point);
+                            Tekla.Structures.Drawing.Line line3 = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), points[num] as Point, points[num + 1] as Point);
                             line3.StartPoint.Z = 0.0;
                             line3.EndPoint.Z = 0.0;
                             vector = new Vector(line3.StartPoint - line.StartPoint);
                             vector.Normalize();
-                            vector3 = new Vector(((Point)vector).Y, -((Point)vector).X, ((Point)vector).Z);
+                            vector3 = new Vector(vector.Y, -vector.X, vector.Z);
                             Vector vector5 = vector3 * 10.0;
                             line.EndPoint += vector5;
                         }
@@ -559,7 +559,7 @@ internal class DimensionLineCreator
                     if (rebarGeometry2 != null)
                     {
                         ArrayList points2 = rebarGeometry2.Shape.Points;
-                        line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), points2[num] as Point, points2[num + 1] as Point);
+                        line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), points2[num] as Point, points2[num + 1] as Point);
                         line.StartPoint.Z = 0.0;
                         line.EndPoint.Z = 0.0;
                         if (Geo.CompareTwoPoints3D(line.StartPoint, line.EndPoint) && arrayList.Count > 1)
@@ -573,12 +573,12 @@ internal class DimensionLineCreator
                             if (rebarGeometry2 != null)
                             {
                                 ArrayList points3 = rebarGeometry3.Shape.Points;
-                                Tekla.Structures.Drawing.Line line4 = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), points3[num] as Point, points3[num + 1] as Point);
+                                Tekla.Structures.Drawing.Line line4 = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), points3[num] as Point, points3[num + 1] as Point);
                                 line4.StartPoint.Z = 0.0;
                                 line4.EndPoint.Z = 0.0;
                                 vector = new Vector(line4.StartPoint - line.StartPoint);
                                 vector.Normalize();
-                                Vector vector6 = new Vector(((Point)vector).Y, -((Point)vector).X, ((Point)vector).Z);
+                                Vector vector6 = new Vector(vector.Y, -vector.X, vector.Z);
                                 Vector vector7 = vector6 * 10.0;
                                 line.EndPoint += vector7;
                             }
@@ -592,7 +592,7 @@ internal class DimensionLineCreator
                 List<Point> list8 = this.GetShiftedRebarPoints(list7, 0, rebarGroup.GetNumberOfRebars() - 1, reinforcementGroup.ReinforcementCustomPosition, rebarGroup.StartPoint, rebarGroup.EndPoint, false);
                 if (list8.Count > 0 && list8.Count > num)
                 {
-                    line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), list8[num], list8[num + 1]);
+                    line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), list8[num], list8[num + 1]);
                 }
             }
         }
@@ -602,7 +602,7 @@ internal class DimensionLineCreator
             if (rebarGeometry4 != null)
             {
                 ArrayList points4 = rebarGeometry4.Shape.Points;
-                line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), new Point(points4[num] as Point), new Point(points4[num + 1] as Point));
+                line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), new Point(points4[num] as Point), new Point(points4[num + 1] as Point));
             }
         }
         if (line != null)
@@ -615,7 +615,7 @@ internal class DimensionLineCreator
             point2 += vector8;
             if (vector == null)
             {
-                vector = new Vector(((Point)vector8).Y, -((Point)vector8).X, ((Point)vector8).Z);
+                vector = new Vector(vector8.Y, -vector8.X, vector8.Z);
             }
             point += vector;
             point2 += vector;
@@ -624,28 +624,28 @@ internal class DimensionLineCreator
         direction = direction.GetNormal();
         if (this.Quadrant == DimensionQuadrant.ThirdQuadrant)
         {
-            if (Compare.LT(((Point)direction).X, 0.0) || Compare.LT(((Point)direction).Y, 0.0))
+            if (Compare.LT(direction.X, 0.0) || Compare.LT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.FourthQuadrant)
         {
-            if (Compare.GT(((Point)direction).X, 0.0) || Compare.LT(((Point)direction).Y, 0.0))
+            if (Compare.GT(direction.X, 0.0) || Compare.LT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.FirstQuadrant)
         {
-            if (Compare.LT(((Point)direction).X, 0.0) || Compare.GT(((Point)direction).Y, 0.0))
+            if (Compare.LT(direction.X, 0.0) || Compare.GT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.SecondQuadrant)
         {
-            if (Compare.GT(((Point)direction).X, 0.0) || Compare.GT(((Point)direction).Y, 0.0))
+            if (Compare.GT(direction.X, 0.0) || Compare.GT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
