@@ -140,7 +140,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
         public static List<int> GetVisibleRebarPositionsFromReinforcementGroup(int rebarCount, ReinforcementBase.ReinforcementVisibilityTypes currentVisibility, bool invertVector)
         {
             List<int> positions = new List<int>();
-            int numberOfRebars = rebarCount - 1;
+            int lastIndex = rebarCount - 1;
 
             // Constants for ReinforcementVisibilityTypes
             ReinforcementBase.ReinforcementVisibilityTypes _FIRST = ReinforcementBase.ReinforcementVisibilityTypes.First;
@@ -151,7 +151,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
             // Return a list of positions which indicate visible rebars
             if (currentVisibility == _ALL)
             {
-                for (int num = 0; num < numberOfRebars + 1; num++)
+                for (int num = 0; num < lastIndex + 1; num++)
                     positions.Add(num);
             }
             else if (currentVisibility == _FIRST)
@@ -159,45 +159,45 @@ namespace CS_Draw_Rebar_Symbols_DR002
                 if (!invertVector)
                     positions.Add(0);
                 else
-                    positions.Add(numberOfRebars);
+                    positions.Add(lastIndex);
             }
             else if (currentVisibility == _LAST)
             {
                 if (!invertVector)
-                    positions.Add(numberOfRebars);
+                    positions.Add(lastIndex);
                 else
                     positions.Add(0);
             }
             else if (currentVisibility == _FIRST_LAST)
             {
                 positions.Add(0);
-                positions.Add(numberOfRebars);
+                positions.Add(lastIndex);
             }
             else if (currentVisibility == ReinforcementBase.ReinforcementVisibilityTypes.OneInTheMiddle)
             {
-                int percent = (int)(numberOfRebars * 0.35);
+                int middleIndex = (int)(lastIndex * 0.35);
 
                 if (invertVector)
-                    percent = numberOfRebars - percent;
+                    middleIndex = lastIndex - middleIndex;
 
-                positions.Add(percent);
+                positions.Add(middleIndex);
             }
             else if (currentVisibility == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
             {
-                int percent = (int)(numberOfRebars * 0.35);
+                int middleIndex = (int)(lastIndex * 0.35);
 
                 if (!invertVector)
                 {
-                    positions.Add(percent);
-                    if (percent + 1 <= numberOfRebars)
-                        positions.Add(percent + 1);
+                    positions.Add(middleIndex);
+                    if (middleIndex + 1 <= lastIndex)
+                        positions.Add(middleIndex + 1);
                 }
                 else
                 {
-                    percent = numberOfRebars - percent;
-                    if (percent - 1 >= 0)
-                        positions.Add(percent - 1);
-                    positions.Add(percent);
+                    middleIndex = lastIndex - middleIndex;
+                    if (middleIndex - 1 >= 0)
+                        positions.Add(middleIndex - 1);
+                    positions.Add(middleIndex);
                 }
             }
 
@@ -236,9 +236,9 @@ namespace CS_Draw_Rebar_Symbols_DR002
             if (rebarSet != null)
             {
                 var first = GetFirstRebarFromRebarSet(rebarSet);
-                var current = first != null ? first.GetRebarGeometries(withHooks) : new System.Collections.ArrayList();
+                var geometries = first != null ? first.GetRebarGeometries(withHooks) : new System.Collections.ArrayList();
 
-                foreach (RebarGeometry rebarGeometry in current)
+                foreach (RebarGeometry rebarGeometry in geometries)
                 {
                     if (rebarGeometry != null)
                     {
