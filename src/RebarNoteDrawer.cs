@@ -11,7 +11,6 @@ using View = Tekla.Structures.Drawing.View;
 using TsPart = Tekla.Structures.Model.Part;
 using RepresentationTypes = Tekla.Structures.Drawing.ReinforcementBase.ReinforcementRepresentationTypes;
 using VisibilityTypes = Tekla.Structures.Drawing.ReinforcementBase.ReinforcementVisibilityTypes;
-using TeklaStructuresDotNetLibraryGeometry = pelnovel;
 
 class RebarNoteDrawer : RebarSymbolBase
 {
@@ -59,7 +58,7 @@ class RebarNoteDrawer : RebarSymbolBase
     private NoteSlot[] mNoteSlots;
     private bool mIsActive;
 
-    public RebarNoteDrawer(MainForm tekMainForm, RebarSymbolsDrawer inSymbolsDrawer) : base(tekMainForm, inSymbolsDrawer)
+    public RebarNoteDrawer(MainForm form, RebarSymbolsDrawer inSymbolsDrawer) : base(form, inSymbolsDrawer)
     {
         mNoteSlots = new NoteSlot[]{new NoteSlot(), new NoteSlot(), new NoteSlot(), new NoteSlot()};
         mIsActive = false;
@@ -116,26 +115,26 @@ class RebarNoteDrawer : RebarSymbolBase
 
                         if (needThisRebar)
                         {
-                            int [] ListOfInstancePositions = new int[2] {PositionPairs[pairIndex].GroupIndex, PositionPairs[pairIndex].GroupIndex};
+                            int [] slotIndexes = new int[2] {PositionPairs[pairIndex].GroupIndex, PositionPairs[pairIndex].GroupIndex};
 
-                            if (NoteSlots[ListOfInstancePositions[0]].FirstPosition != NotePosition.NOTHING || NoteSlots[ListOfInstancePositions[1]].SecondPosition != NotePosition.NOTHING)
+                            if (NoteSlots[slotIndexes[0]].FirstPosition != NotePosition.NOTHING || NoteSlots[slotIndexes[1]].SecondPosition != NotePosition.NOTHING)
                             {
                                 List<List<Point>> rebarPaths = drawingContext.GetRebarPolylines(rebar, true);
 
                                 if (ApplyOptions != ApplyToObjectsOptions.MESHES_ONLY)
                                 {
                                     if (reinforcementEnum.Current is SingleRebar)
-                                        RebarSets.Add(new RebarSetInfo(reinforcementEnum.Current as SingleRebar, ListOfInstancePositions, rebarIndex, rebarPaths));
+                                        RebarSets.Add(new RebarSetInfo(reinforcementEnum.Current as SingleRebar, slotIndexes, rebarIndex, rebarPaths));
                                     else if (reinforcementEnum.Current is RebarGroup)
-                                        SelectedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarGroup, ListOfInstancePositions, rebarIndex, rebarPaths));
+                                        SelectedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarGroup, slotIndexes, rebarIndex, rebarPaths));
                                     else if (reinforcementEnum.Current is RebarSet)
-                                        SelectedMeshes.Add(new RebarSetInfo(reinforcementEnum.Current as RebarSet, ListOfInstancePositions, rebarIndex, rebarPaths));
+                                        SelectedMeshes.Add(new RebarSetInfo(reinforcementEnum.Current as RebarSet, slotIndexes, rebarIndex, rebarPaths));
                                     else if (reinforcementEnum.Current is RebarStrand)
-                                        ProcessedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarStrand, ListOfInstancePositions, rebarIndex, rebarPaths));
+                                        ProcessedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarStrand, slotIndexes, rebarIndex, rebarPaths));
                                 }
 
                                 if (ApplyOptions != ApplyToObjectsOptions.REBARS_ONLY && reinforcementEnum.Current is RebarMesh)
-                                    UnmatchedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarMesh, ListOfInstancePositions, rebarIndex, rebarPaths));
+                                    UnmatchedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarMesh, slotIndexes, rebarIndex, rebarPaths));
                             }
                         }
                     }
@@ -377,7 +376,7 @@ class RebarNoteDrawer : RebarSymbolBase
         Line segmentLine = new Line(startPoint, endPoint);
         Vector direction = new Vector(segmentLine.Direction.X, segmentLine.Direction.Y, segmentLine.Direction.Z);
         Vector normal = new Vector();
-        double segmentLength = TeklaStructuresDotNetLibraryGeometry.Geo.GetDistanceBeetveenTwoPoints3D(startPoint, endPoint);
+        double segmentLength = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(startPoint, endPoint);
 
         double alongOffset = segmentLength;
         double acrossOffset = 0d;
@@ -737,14 +736,14 @@ class RebarNoteDrawer : RebarSymbolBase
 
     private Mark CreateNoteMark(View inView, DrawingObject inDrawingObject, RebarSetInfo inInfo, string inAttributesFile)
     {
-        ReinforcementBase inBaseRebarToMark = drawingContext.ReinforcementBases[inInfo.SetNumber];
+        ReinforcementBase rebarToMark = drawingContext.ReinforcementBases[inInfo.SetNumber];
 
         Point mainViewCenter = inView.RestrictionBox.GetCenterPoint();
 
-        Mark rebarMark = new Mark(inBaseRebarToMark);
-        ContainerElement markAttribute = rebarMark.Attributes.Content;
+        Mark rebarMark = new Mark(rebarToMark);
+        ContainerElement markContent = rebarMark.Attributes.Content;
 
-        markAttribute.Clear();
+        markContent.Clear();
 
         rebarMark.Attributes.LoadAttributes(inAttributesFile);
 
