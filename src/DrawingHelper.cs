@@ -5,7 +5,7 @@ internal class DrawingHelper
 {
     public const string DefaultStyleName = "standard";
 
-    public static void DrawSymbolLines(Tekla.Structures.Drawing.View dv, Tekla.Structures.Geometry3d.Point pointA, Tekla.Structures.Geometry3d.Point pointB, Tekla.Structures.Geometry3d.Point pointC)
+    public static void DrawSymbolLines(Tekla.Structures.Drawing.View view, Tekla.Structures.Geometry3d.Point pointA, Tekla.Structures.Geometry3d.Point pointB, Tekla.Structures.Geometry3d.Point pointC)
     {
         Tekla.Structures.Drawing.Line.LineAttributes configLine = new Tekla.Structures.Drawing.Line.LineAttributes();
         configLine.Line.Color = (Tekla.Structures.Drawing.DrawingColors)160;
@@ -15,8 +15,8 @@ internal class DrawingHelper
         configLine2.Line.Color = (Tekla.Structures.Drawing.DrawingColors)161;
         configLine2.Line.Type = Tekla.Structures.Drawing.LineTypes.SolidLine;
 
-        new Tekla.Structures.Drawing.Line(dv, new Tekla.Structures.Geometry3d.Point(pointA), new Tekla.Structures.Geometry3d.Point(pointB), configLine).Insert();
-        new Tekla.Structures.Drawing.Line(dv, new Tekla.Structures.Geometry3d.Point(pointA), new Tekla.Structures.Geometry3d.Point(pointC), configLine2).Insert();
+        new Tekla.Structures.Drawing.Line(view, new Tekla.Structures.Geometry3d.Point(pointA), new Tekla.Structures.Geometry3d.Point(pointB), configLine).Insert();
+        new Tekla.Structures.Drawing.Line(view, new Tekla.Structures.Geometry3d.Point(pointA), new Tekla.Structures.Geometry3d.Point(pointC), configLine2).Insert();
     }
 
     public static readonly string[] LocalizedLabels = new string[]
