@@ -228,18 +228,18 @@ internal class DimensionLineCreator
                     if (this.CreateOption == CreateDimensionLinesOptions.CreateM038)
                     {
                         Plugin plugin = new Plugin(partGroup.View, "M038");
-                        Point[] array = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
-                        array[0].Z = 0.0;
-                        array[1].Z = 0.0;
-                        double val = Geo.GetDistanceBeetveenTwoPoints2D(array[0], array[1]) * (this.spacingPercent / 100.0);
-                        if (Compare.LT(Math.Abs(val), 200.0))
+                        Point[] dimensionPoints = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
+                        dimensionPoints[0].Z = 0.0;
+                        dimensionPoints[1].Z = 0.0;
+                        double spacingLength = Geo.GetDistanceBeetveenTwoPoints2D(dimensionPoints[0], dimensionPoints[1]) * (this.spacingPercent / 100.0);
+                        if (Compare.LT(Math.Abs(spacingLength), 200.0))
                         {
-                            val = val < 0.0 ? -200.0 : 200.0;
+                            spacingLength = spacingLength < 0.0 ? -200.0 : 200.0;
                         }
-                        array[0] = Geo.MovePointOnLine(array[0], array[1], this.DimensionOffset);
-                        array[1] = Geo.MovePointOnLine(array[0], array[1], val);
+                        dimensionPoints[0] = Geo.MovePointOnLine(dimensionPoints[0], dimensionPoints[1], this.DimensionOffset);
+                        dimensionPoints[1] = Geo.MovePointOnLine(dimensionPoints[0], dimensionPoints[1], spacingLength);
                         PluginPickerInput pluginPickerInput = new PluginPickerInput();
-                        PickerInputTwoPoints pickerInputTwoPoints = new PickerInputTwoPoints(partGroup.View, array[0], array[1]);
+                        PickerInputTwoPoints pickerInputTwoPoints = new PickerInputTwoPoints(partGroup.View, dimensionPoints[0], dimensionPoints[1]);
                         pluginPickerInput.Add(pickerInputTwoPoints);
                         plugin.SetPickerInput(pluginPickerInput);
                         plugin.ApplyStandardValues(this.StandardValuesName);
@@ -250,12 +250,12 @@ internal class DimensionLineCreator
                     else if (this.CreateOption == CreateDimensionLinesOptions.CreateM042)
                     {
                         Plugin plugin2 = new Plugin(partGroup.View, "M042");
-                        Point[] array2 = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
-                        array2[0].Z = 0.0;
-                        array2[1].Z = 0.0;
-                        array2[0] = Geo.MovePointOnLine(array2[0], array2[1], this.DimensionOffset);
+                        Point[] dimensionPoints = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
+                        dimensionPoints[0].Z = 0.0;
+                        dimensionPoints[1].Z = 0.0;
+                        dimensionPoints[0] = Geo.MovePointOnLine(dimensionPoints[0], dimensionPoints[1], this.DimensionOffset);
                         PluginPickerInput pluginPickerInput2 = new PluginPickerInput();
-                        PickerInputPoint pickerInputPoint = new PickerInputPoint(partGroup.View, array2[0]);
+                        PickerInputPoint pickerInputPoint = new PickerInputPoint(partGroup.View, dimensionPoints[0]);
                         pluginPickerInput2.Add(pickerInputPoint);
                         plugin2.SetPickerInput(pluginPickerInput2);
                         plugin2.ApplyStandardValues(this.StandardValuesName);
@@ -437,10 +437,10 @@ internal class DimensionLineCreator
             }
         }
         Line line = new Line(point, point2);
-        double val = Distance.PointToLine(new Point(rebarPoints[lastIndex][0]), line);
-        int num = this.GetLongestRebarIndex(rebarPoints, firstIndex, lastIndex);
-        double val2 = Distance.PointToLine(rebarPoints[num][0], line);
-        double val3 = val * customPosition - val2;
+        double firstToLastDistance = Distance.PointToLine(new Point(rebarPoints[lastIndex][0]), line);
+        int longestIndex = this.GetLongestRebarIndex(rebarPoints, firstIndex, lastIndex);
+        double longestRebarDistance = Distance.PointToLine(rebarPoints[longestIndex][0], line);
+        double offset = firstToLastDistance * customPosition - longestRebarDistance;
         Line line2 = new Line(startPoint, endPoint);
         Vector vector = null;
         if (perpendicular)
@@ -451,9 +451,9 @@ internal class DimensionLineCreator
         {
             vector = line2.Direction;
         }
-        vector.Normalize(val3);
+        vector.Normalize(offset);
         List<Point> list = new List<Point>();
-        List<Point> list2 = rebarPoints[num];
+        List<Point> list2 = rebarPoints[longestIndex];
         for (int i = 0; i < list2.Count; i++)
         {
             Point point3 = new Point(list2[i].X, list2[i].Y, list2[i].Z);
