@@ -222,70 +222,70 @@ internal class DimensionLineCreator
         {
             while (enumerator.MoveNext())
             {
-                RebarSymbolBase.RebarSetInfo ff = enumerator.Current;
-                if (this.VisiblePositions.Contains(Tools.GetModelRebarClass(ff.RebarObject)) == this.VisiblePositions.IsReversed)
+                RebarSymbolBase.RebarSetInfo rebarSetInfo = enumerator.Current;
+                if (this.VisiblePositions.Contains(Tools.GetModelRebarClass(rebarSetInfo.RebarObject)) == this.VisiblePositions.IsReversed)
                 {
                     if (this.CreateOption == CreateDimensionLinesOptions.CreateM038)
                     {
                         Plugin plugin = new Plugin(partGroup.View, "M038");
-                        Point[] array = this.GetDimensionPoints(ff.RebarObject, this.drawer.ReinforcementBases[ff.SetNumber]);
-                        array[0].Z = 0.0;
-                        array[1].Z = 0.0;
-                        double val = Geo.GetDistanceBeetveenTwoPoints2D(array[0], array[1]) * (this.spacingPercent / 100.0);
-                        if (Compare.LT(Math.Abs(val), 200.0))
+                        Point[] dimensionPoints = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
+                        dimensionPoints[0].Z = 0.0;
+                        dimensionPoints[1].Z = 0.0;
+                        double spacingLength = Geo.GetDistanceBeetveenTwoPoints2D(dimensionPoints[0], dimensionPoints[1]) * (this.spacingPercent / 100.0);
+                        if (Compare.LT(Math.Abs(spacingLength), 200.0))
                         {
-                            val = val < 0.0 ? -200.0 : 200.0;
+                            spacingLength = spacingLength < 0.0 ? -200.0 : 200.0;
                         }
-                        array[0] = Geo.MovePointOnLine(array[0], array[1], this.DimensionOffset);
-                        array[1] = Geo.MovePointOnLine(array[0], array[1], val);
+                        dimensionPoints[0] = Geo.MovePointOnLine(dimensionPoints[0], dimensionPoints[1], this.DimensionOffset);
+                        dimensionPoints[1] = Geo.MovePointOnLine(dimensionPoints[0], dimensionPoints[1], spacingLength);
                         PluginPickerInput pluginPickerInput = new PluginPickerInput();
-                        PickerInputTwoPoints pickerInputTwoPoints = new PickerInputTwoPoints(partGroup.View, array[0], array[1]);
+                        PickerInputTwoPoints pickerInputTwoPoints = new PickerInputTwoPoints(partGroup.View, dimensionPoints[0], dimensionPoints[1]);
                         pluginPickerInput.Add(pickerInputTwoPoints);
                         plugin.SetPickerInput(pluginPickerInput);
                         plugin.ApplyStandardValues(this.StandardValuesName);
-                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[ff.SetNumber]);
+                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
                         plugin.Insert();
-                        this.drawer.MarkWithRebarId(plugin, ff);
+                        this.drawer.MarkWithRebarId(plugin, rebarSetInfo);
                     }
                     else if (this.CreateOption == CreateDimensionLinesOptions.CreateM042)
                     {
                         Plugin plugin2 = new Plugin(partGroup.View, "M042");
-                        Point[] array2 = this.GetDimensionPoints(ff.RebarObject, this.drawer.ReinforcementBases[ff.SetNumber]);
-                        array2[0].Z = 0.0;
-                        array2[1].Z = 0.0;
-                        array2[0] = Geo.MovePointOnLine(array2[0], array2[1], this.DimensionOffset);
+                        Point[] dimensionPoints = this.GetDimensionPoints(rebarSetInfo.RebarObject, this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
+                        dimensionPoints[0].Z = 0.0;
+                        dimensionPoints[1].Z = 0.0;
+                        dimensionPoints[0] = Geo.MovePointOnLine(dimensionPoints[0], dimensionPoints[1], this.DimensionOffset);
                         PluginPickerInput pluginPickerInput2 = new PluginPickerInput();
-                        PickerInputPoint pickerInputPoint = new PickerInputPoint(partGroup.View, array2[0]);
+                        PickerInputPoint pickerInputPoint = new PickerInputPoint(partGroup.View, dimensionPoints[0]);
                         pluginPickerInput2.Add(pickerInputPoint);
                         plugin2.SetPickerInput(pluginPickerInput2);
                         plugin2.ApplyStandardValues(this.StandardValuesName);
-                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[ff.SetNumber]);
+                        this.drawer.SelectSingleObject(this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
                         plugin2.Insert();
-                        this.drawer.MarkWithRebarId(plugin2, ff);
+                        this.drawer.MarkWithRebarId(plugin2, rebarSetInfo);
                     }
                     else
                     {
-                        List<StraightDimension> list = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
-                        this.CreateDistributionLine(ff, partGroup.View);
-                        List<StraightDimension> list2 = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
-                        StraightDimension straightDimension = this.FindNewDimension(list, list2);
+                        List<StraightDimension> dimensionsBefore = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
+                        this.CreateDistributionLine(rebarSetInfo, partGroup.View);
+                        List<StraightDimension> dimensionsAfter = this.drawer.GetViewObjects<StraightDimension>(partGroup.View);
+                        StraightDimension straightDimension = this.FindNewDimension(dimensionsBefore, dimensionsAfter);
                         if (straightDimension != null)
                         {
-                            list.Add(straightDimension);
+                            dimensionsBefore.Add(straightDimension);
                             if (this.CreateOption == CreateDimensionLinesOptions.ONLY_DISTRIBUTION_LINES)
                             {
                                 this.ModifyDistributionLine(straightDimension);
-                                this.drawer.MarkWithRebarId(straightDimension, ff);
+                                this.drawer.MarkWithRebarId(straightDimension, rebarSetInfo);
                             }
                             else if (this.CreateOption == CreateDimensionLinesOptions.DISTRIBUTION_LINES_AND_SMALLEST_DIMENSION_LINE || this.CreateOption == CreateDimensionLinesOptions.DISTRIBUTION_LINES_AND_2_DIMENSION_LINES)
                             {
                                 this.ModifyDistributionLine(straightDimension);
-                                this.drawer.MarkWithRebarId(straightDimension, ff);
-                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, ff);
+                                this.drawer.MarkWithRebarId(straightDimension, rebarSetInfo);
+                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, rebarSetInfo);
                             }
                             else if (this.CreateOption == CreateDimensionLinesOptions.ONLY_SMALLEST_DIMENSION_LINE || this.CreateOption == CreateDimensionLinesOptions.ONLY_2_DIMENSION_LINES)
                             {
-                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, ff);
+                                this.CreateDimensionsToPartEdges(partGroup, straightDimension, rebarSetInfo);
                                 straightDimension.Delete();
                             }
                         }
@@ -307,7 +307,7 @@ internal class DimensionLineCreator
         Line line = new Line(new Point(0.0, 0.0, 0.0), new Point(solid.MaximumPoint.X, 0.0, 0.0));
         Line line2 = new Line(new Point(0.0, 0.0, 0.0), new Point(0.0, solid.MaximumPoint.Y, 0.0));
         Line line3 = new Line(distributionLine.StartPoint, distributionLine.EndPoint);
-        Vector vector = new Vector(((Point)distributionLine.UpDirection).X, ((Point)distributionLine.UpDirection).Y, 0.0);
+        Vector vector = new Vector(distributionLine.UpDirection.X, distributionLine.UpDirection.Y, 0.0);
         vector.Normalize(distributionLine.Distance);
         Point point = null;
         Point point2 = null;
@@ -336,8 +336,8 @@ internal class DimensionLineCreator
             Vector vector3 = new Vector(0.0, 1.0, 0.0);
             vector3.Normalize(this.DimensionOffset * partGroup.View.Attributes.Scale);
             Point point5 = new Point(point);
-            point5.Translate(((Point)vector).X, ((Point)vector).Y, ((Point)vector).Z);
-            point5.Translate(((Point)vector3).X, ((Point)vector3).Y, ((Point)vector3).Z);
+            point5.Translate(vector.X, vector.Y, vector.Z);
+            point5.Translate(vector3.X, vector3.Y, vector3.Z);
             val = point5.Y - point.Y;
             vector2 = new Vector(0.0, 1.0, 0.0);
         }
@@ -360,8 +360,8 @@ internal class DimensionLineCreator
             Vector vector4 = new Vector(1.0, 0.0, 0.0);
             vector4.Normalize(this.DimensionOffset * partGroup.View.Attributes.Scale);
             Point point6 = new Point(point);
-            point6.Translate(((Point)vector).X, ((Point)vector).Y, ((Point)vector).Z);
-            point6.Translate(((Point)vector4).X, ((Point)vector4).Y, ((Point)vector4).Z);
+            point6.Translate(vector.X, vector.Y, vector.Z);
+            point6.Translate(vector4.X, vector4.Y, vector4.Z);
             val = point6.X - point.X;
             vector2 = new Vector(1.0, 0.0, 0.0);
         }
@@ -437,10 +437,10 @@ internal class DimensionLineCreator
             }
         }
         Line line = new Line(point, point2);
-        double val = Distance.PointToLine(new Point(rebarPoints[lastIndex][0]), line);
-        int num = this.GetLongestRebarIndex(rebarPoints, firstIndex, lastIndex);
-        double val2 = Distance.PointToLine(rebarPoints[num][0], line);
-        double val3 = val * customPosition - val2;
+        double firstToLastDistance = Distance.PointToLine(new Point(rebarPoints[lastIndex][0]), line);
+        int longestIndex = this.GetLongestRebarIndex(rebarPoints, firstIndex, lastIndex);
+        double longestRebarDistance = Distance.PointToLine(rebarPoints[longestIndex][0], line);
+        double offset = firstToLastDistance * customPosition - longestRebarDistance;
         Line line2 = new Line(startPoint, endPoint);
         Vector vector = null;
         if (perpendicular)
@@ -451,13 +451,13 @@ internal class DimensionLineCreator
         {
             vector = line2.Direction;
         }
-        vector.Normalize(val3);
+        vector.Normalize(offset);
         List<Point> list = new List<Point>();
-        List<Point> list2 = rebarPoints[num];
+        List<Point> list2 = rebarPoints[longestIndex];
         for (int i = 0; i < list2.Count; i++)
         {
             Point point3 = new Point(list2[i].X, list2[i].Y, list2[i].Z);
-            point3.Translate(((Point)vector).X, ((Point)vector).Y, ((Point)vector).Z);
+            point3.Translate(vector.X, vector.Y, vector.Z);
             list.Add(point3);
         }
         return list;
@@ -523,7 +523,7 @@ internal class DimensionLineCreator
                     if (list3 != null && list3.Count >= 2)
                     {
                         num = this.GetLongestSegmentIndex(list3, out vector3);
-                        line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), list3.ElementAt(num), list3.ElementAt(num + 1));
+                        line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), list3.ElementAt(num), list3.ElementAt(num + 1));
                         line.StartPoint.Z = 0.0;
                         line.EndPoint.Z = 0.0;
                         if (Geo.CompareTwoPoints3D(line.StartPoint, line.EndPoint) && arrayList.Count > 1)
@@ -535,12 +535,12 @@ internal class DimensionLineCreator
                             }
                             RebarGeometry rebarGeometry = arrayList[index] as RebarGeometry;
                             ArrayList points = rebarGeometry.Shape.Points;
-                            Tekla.Structures.Drawing.Line line3 = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), points[num] as Point, points[num + 1] as Point);
+                            Tekla.Structures.Drawing.Line line3 = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), points[num] as Point, points[num + 1] as Point);
                             line3.StartPoint.Z = 0.0;
                             line3.EndPoint.Z = 0.0;
                             vector = new Vector(line3.StartPoint - line.StartPoint);
                             vector.Normalize();
-                            vector3 = new Vector(((Point)vector).Y, -((Point)vector).X, ((Point)vector).Z);
+                            vector3 = new Vector(vector.Y, -vector.X, vector.Z);
                             Vector vector5 = vector3 * 10.0;
                             line.EndPoint += vector5;
                         }
@@ -552,15 +552,14 @@ internal class DimensionLineCreator
         {
             if (reinforcementGroup.Attributes.ReinforcementVisibility != ReinforcementBase.ReinforcementVisibilityTypes.Customized)
             {
-                bool flag = false;
-                int num2 = this.GetVisibleRebarIndex(rebarGroup, reinforcementGroup, flag);
+                int num2 = this.GetVisibleRebarIndex(rebarGroup, reinforcementGroup, false);
                 if (num2 >= 0)
                 {
                     RebarGeometry rebarGeometry2 = arrayList[num2] as RebarGeometry;
                     if (rebarGeometry2 != null)
                     {
                         ArrayList points2 = rebarGeometry2.Shape.Points;
-                        line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), points2[num] as Point, points2[num + 1] as Point);
+                        line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), points2[num] as Point, points2[num + 1] as Point);
                         line.StartPoint.Z = 0.0;
                         line.EndPoint.Z = 0.0;
                         if (Geo.CompareTwoPoints3D(line.StartPoint, line.EndPoint) && arrayList.Count > 1)
@@ -574,12 +573,12 @@ internal class DimensionLineCreator
                             if (rebarGeometry2 != null)
                             {
                                 ArrayList points3 = rebarGeometry3.Shape.Points;
-                                Tekla.Structures.Drawing.Line line4 = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), points3[num] as Point, points3[num + 1] as Point);
+                                Tekla.Structures.Drawing.Line line4 = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), points3[num] as Point, points3[num + 1] as Point);
                                 line4.StartPoint.Z = 0.0;
                                 line4.EndPoint.Z = 0.0;
                                 vector = new Vector(line4.StartPoint - line.StartPoint);
                                 vector.Normalize();
-                                Vector vector6 = new Vector(((Point)vector).Y, -((Point)vector).X, ((Point)vector).Z);
+                                Vector vector6 = new Vector(vector.Y, -vector.X, vector.Z);
                                 Vector vector7 = vector6 * 10.0;
                                 line.EndPoint += vector7;
                             }
@@ -593,7 +592,7 @@ internal class DimensionLineCreator
                 List<Point> list8 = this.GetShiftedRebarPoints(list7, 0, rebarGroup.GetNumberOfRebars() - 1, reinforcementGroup.ReinforcementCustomPosition, rebarGroup.StartPoint, rebarGroup.EndPoint, false);
                 if (list8.Count > 0 && list8.Count > num)
                 {
-                    line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), list8[num], list8[num + 1]);
+                    line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), list8[num], list8[num + 1]);
                 }
             }
         }
@@ -603,7 +602,7 @@ internal class DimensionLineCreator
             if (rebarGeometry4 != null)
             {
                 ArrayList points4 = rebarGeometry4.Shape.Points;
-                line = new Tekla.Structures.Drawing.Line(((DrawingObject)reinforcement).GetView(), new Point(points4[num] as Point), new Point(points4[num + 1] as Point));
+                line = new Tekla.Structures.Drawing.Line(reinforcement.GetView(), new Point(points4[num] as Point), new Point(points4[num + 1] as Point));
             }
         }
         if (line != null)
@@ -616,37 +615,37 @@ internal class DimensionLineCreator
             point2 += vector8;
             if (vector == null)
             {
-                vector = new Vector(((Point)vector8).Y, -((Point)vector8).X, ((Point)vector8).Z);
+                vector = new Vector(vector8.Y, -vector8.X, vector8.Z);
             }
             point += vector;
             point2 += vector;
         }
-        Vector vector11 = Geo.GetVectorLineSegment(point2, point);
-        vector11 = vector11.GetNormal();
+        Vector direction = Geo.GetVectorLineSegment(point2, point);
+        direction = direction.GetNormal();
         if (this.Quadrant == DimensionQuadrant.ThirdQuadrant)
         {
-            if (Compare.LT(((Point)vector11).X, 0.0) || Compare.LT(((Point)vector11).Y, 0.0))
+            if (Compare.LT(direction.X, 0.0) || Compare.LT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.FourthQuadrant)
         {
-            if (Compare.GT(((Point)vector11).X, 0.0) || Compare.LT(((Point)vector11).Y, 0.0))
+            if (Compare.GT(direction.X, 0.0) || Compare.LT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.FirstQuadrant)
         {
-            if (Compare.LT(((Point)vector11).X, 0.0) || Compare.GT(((Point)vector11).Y, 0.0))
+            if (Compare.LT(direction.X, 0.0) || Compare.GT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
         }
         else if (this.Quadrant == DimensionQuadrant.SecondQuadrant)
         {
-            if (Compare.GT(((Point)vector11).X, 0.0) || Compare.GT(((Point)vector11).Y, 0.0))
+            if (Compare.GT(direction.X, 0.0) || Compare.GT(direction.Y, 0.0))
             {
                 Compare.Swap<Point>(ref point, ref point2);
             }
@@ -660,17 +659,17 @@ internal class DimensionLineCreator
 
     private int GetLongestRebarIndex(List<List<Point>> rebarPoints, int firstIndex, int lastIndex)
     {
-        double num = double.MinValue;
+        double maxLength = double.MinValue;
         int result = firstIndex;
         for (int i = firstIndex; i <= lastIndex; i++)
         {
             Point point = rebarPoints[i][0];
             Point point2 = rebarPoints[i][rebarPoints[i].Count - 1];
-            double val = Distance.PointToPoint(point, point2);
-            if (val > num)
+            double length = Distance.PointToPoint(point, point2);
+            if (length > maxLength)
             {
                 result = i;
-                num = val;
+                maxLength = length;
             }
         }
         return result;
@@ -680,8 +679,8 @@ internal class DimensionLineCreator
     {
         for (int i = 0; i < newDimensions.Count; i++)
         {
-            int num = oldDimensions.FindIndex((StraightDimension x) => x.IsSameDatabaseObject(newDimensions[i]));
-            if (num == -1)
+            int index = oldDimensions.FindIndex((StraightDimension x) => x.IsSameDatabaseObject(newDimensions[i]));
+            if (index == -1)
             {
                 return newDimensions[i];
             }
@@ -691,18 +690,18 @@ internal class DimensionLineCreator
 
     private Point GetFarthestPoint(Point point, ArrayList points)
     {
-        int num = 0;
-        double num2 = double.MinValue;
+        int farthestIndex = 0;
+        double maxDistance = double.MinValue;
         for (int i = 0; i < points.Count; i++)
         {
-            double distanceBeetveenTwoPoints3D = Geo.GetDistanceBeetveenTwoPoints3D(point, points[i] as Point);
-            if (distanceBeetveenTwoPoints3D > num2)
+            double distance = Geo.GetDistanceBeetveenTwoPoints3D(point, points[i] as Point);
+            if (distance > maxDistance)
             {
-                num2 = distanceBeetveenTwoPoints3D;
-                num = i;
+                maxDistance = distance;
+                farthestIndex = i;
             }
         }
-        return (points.Count <= 0) ? null : (points[num] as Point);
+        return (points.Count <= 0) ? null : (points[farthestIndex] as Point);
     }
 
     private int GetRebarLongestSegmentIndex(Reinforcement rebar, out Vector direction)
@@ -722,7 +721,7 @@ internal class DimensionLineCreator
     private int GetLongestSegmentIndex(List<Point> points, out Vector direction)
     {
         int result = 0;
-        double num = 0.0;
+        double maxLength = 0.0;
         direction = new Vector();
         if (points.Count <= 0)
         {
@@ -739,10 +738,10 @@ internal class DimensionLineCreator
                 {
                     point.Z = 0.0;
                     point2.Z = 0.0;
-                    double distanceBeetveenTwoPoints3D = Geo.GetDistanceBeetveenTwoPoints3D(point, point2);
-                    if (Compare.GT(distanceBeetveenTwoPoints3D, num))
+                    double length = Geo.GetDistanceBeetveenTwoPoints3D(point, point2);
+                    if (Compare.GT(length, maxLength))
                     {
-                        num = distanceBeetveenTwoPoints3D;
+                        maxLength = length;
                         result = i;
                         direction = new Vector(point2 - point);
                     }
@@ -778,11 +777,11 @@ internal class DimensionLineCreator
         List<int> list = new List<int>();
         int result = -1;
         rebarGroup.Select();
-        int i = rebarGroup.GetNumberOfRebars() - 1;
+        int lastIndex = rebarGroup.GetNumberOfRebars() - 1;
         if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.All)
         {
             int j = 0;
-            while (j <= i)
+            while (j <= lastIndex)
             {
                 list.Add(j);
                 j++;
@@ -792,7 +791,7 @@ internal class DimensionLineCreator
         {
             if (reversed)
             {
-                list.Add(i);
+                list.Add(lastIndex);
             }
             else
             {
@@ -807,36 +806,36 @@ internal class DimensionLineCreator
             }
             else
             {
-                list.Add(i);
+                list.Add(lastIndex);
             }
         }
         else if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.FirstAndLast)
         {
             list.Add(0);
-            list.Add(i);
+            list.Add(lastIndex);
         }
         else if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.OneInTheMiddle)
         {
-            int num = (int)((double)i * 0.35);
+            int middleIndex = (int)((double)lastIndex * 0.35);
             if (reversed)
             {
-                num = i - num;
+                middleIndex = lastIndex - middleIndex;
             }
-            list.Add(num);
+            list.Add(middleIndex);
         }
         else if (reinforcementGroup.Attributes.ReinforcementVisibility == ReinforcementBase.ReinforcementVisibilityTypes.TwoInTheMiddle)
         {
-            int num2 = (int)((double)i * 0.35);
+            int middleIndex = (int)((double)lastIndex * 0.35);
             if (reversed)
             {
-                num2 = i - num2;
-                list.Add(num2 - 1);
-                list.Add(num2);
+                middleIndex = lastIndex - middleIndex;
+                list.Add(middleIndex - 1);
+                list.Add(middleIndex);
             }
             else
             {
-                list.Add(num2);
-                list.Add(num2 + 1);
+                list.Add(middleIndex);
+                list.Add(middleIndex + 1);
             }
         }
         if (list.Count > 1)
@@ -853,7 +852,7 @@ internal class DimensionLineCreator
     private void InsertDimension(View view, Point startPoint, Point endPoint, Vector upDirection, double distance, string attributesName, RebarSymbolBase.RebarSetInfo rebarSetInfo)
     {
         StraightDimensionSet.StraightDimensionSetAttributes straightDimensionSetAttributes = new StraightDimensionSet.StraightDimensionSetAttributes(this.drawer.ReinforcementBases[rebarSetInfo.SetNumber]);
-        bool flag = straightDimensionSetAttributes.LoadAttributes(attributesName);
+        straightDimensionSetAttributes.LoadAttributes(attributesName);
         straightDimensionSetAttributes.Placing.Placing = DimensionSetBaseAttributes.Placings.Fixed;
         StraightDimension straightDimension = new StraightDimension(view, new Point(startPoint), new Point(endPoint), upDirection, distance, straightDimensionSetAttributes);
         straightDimension.Insert();

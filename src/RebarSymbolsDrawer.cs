@@ -142,12 +142,12 @@ internal class RebarSymbolsDrawer
         if (oReinforcementBase != null)
         {
             oReinforcementBase.Select();
-            DrawingObjectEnumerator myEnum2 = oReinforcementBase.GetRelatedObjects();
-            while (myEnum2.MoveNext())
+            DrawingObjectEnumerator relatedObjects = oReinforcementBase.GetRelatedObjects();
+            while (relatedObjects.MoveNext())
             {
-                if (myEnum2.Current.GetType().Equals(typeof(T)))
+                if (relatedObjects.Current.GetType().Equals(typeof(T)))
                 {
-                    objectList.Add(myEnum2.Current as T);
+                    objectList.Add(relatedObjects.Current as T);
                 }
             }
         }
@@ -200,9 +200,9 @@ internal class RebarSymbolsDrawer
             var myObject = objectList[i] as DrawingObject;
             if (myObject != null)
             {
-                string p = string.Empty;
-                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                if (p == CreatedByTag)
+                string createdBy = string.Empty;
+                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                if (createdBy == CreatedByTag)
                 {
                     myObject.Delete();
                 }
@@ -236,15 +236,15 @@ internal class RebarSymbolsDrawer
                 var myObject = objectList[i] as DrawingObject;
                 if (myObject != null)
                 {
-                    string p = string.Empty;
-                    myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                    if (p == CreatedByTag)
+                    string createdBy = string.Empty;
+                    myObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                    if (createdBy == CreatedByTag)
                     {
-                        int point = -1;
-                        myObject.GetUserProperty(ID_SESSION_BASED_PART_ID, ref point);
+                        int partId = -1;
+                        myObject.GetUserProperty(ID_SESSION_BASED_PART_ID, ref partId);
                         foreach (PartGroup partGroup in m_PartGroups)
                         {
-                            if (point == partGroup.DrawingPart.ModelIdentifier.ID)
+                            if (partId == partGroup.DrawingPart.ModelIdentifier.ID)
                             {
                                 myObject.Delete();
                             }
@@ -279,14 +279,14 @@ internal class RebarSymbolsDrawer
             {
                 var myObject = t as DrawingObject;
                 if (myObject == null) continue;
-                string p = String.Empty;
-                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                if (p != CreatedByTag) continue;
-                int point = -1;
-                myObject.GetUserProperty(ID_SESSION_BASED_REBAR_ID, ref point);
+                string createdBy = String.Empty;
+                myObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                if (createdBy != CreatedByTag) continue;
+                int rebarId = -1;
+                myObject.GetUserProperty(ID_SESSION_BASED_REBAR_ID, ref rebarId);
                 foreach (ReinforcementBase rb in m_SelectedReinforcements)
                 {
-                    if (point == rb.ModelIdentifier.ID)
+                    if (rebarId == rb.ModelIdentifier.ID)
                     {
                         myObject.Delete();
                         break;
@@ -305,14 +305,14 @@ internal class RebarSymbolsDrawer
             for (var j = 0; j < objectList.Count; j++)
             {
                 //Si l'objet le du type DrawingObject on verifie la proprièté cs_dr002 (on sait que c'est nous qui on créé cet objet)
-                var drawingObjectx = objectList[j] as DrawingObject;
-                if (drawingObjectx == null)
+                var drawingObject = objectList[j] as DrawingObject;
+                if (drawingObject == null)
                     continue;
-                string p = String.Empty;
-                drawingObjectx.GetUserProperty(DrawRebarSymbolsMacro, ref p);
-                if (p == CreatedByTag)
+                string createdBy = String.Empty;
+                drawingObject.GetUserProperty(DrawRebarSymbolsMacro, ref createdBy);
+                if (createdBy == CreatedByTag)
                 {
-                    drawingObjectx.Delete();
+                    drawingObject.Delete();
                 }
             }
         }
@@ -401,8 +401,7 @@ internal class RebarSymbolsDrawer
         var myEnum = view.GetAllObjects(typeof(T));
         while (myEnum.MoveNext())
         {
-            var boum = myEnum.Current;
-            if (boum != null)
+            if (myEnum.Current != null)
                 objectList.Add(myEnum.Current as T);
         }
         return objectList;
@@ -412,8 +411,7 @@ internal class RebarSymbolsDrawer
     {
         objectList = new List<T>();
         //Here we verify if the active drawing allows us to take the selected objects
-        bool passOnce = CheckDrawingKind();
-        if (passOnce)
+        if (CheckDrawingKind())
         {
             //Here we take al the objects selected
             DrawingObjectEnumerator myEnum = DrawingHandler.GetDrawingObjectSelector().GetSelected();
@@ -509,24 +507,24 @@ internal class RebarSymbolsDrawer
         return theLineMesh;
     }
 
-    public void FindMeshLongestEdges(RebarMesh myRebarMesh, out int index, out int length)
+    public void FindMeshLongestEdges(RebarMesh myRebarMesh, out int index, out int count)
 
     {
         ArrayList rebarGeom = new ArrayList(myRebarMesh.GetRebarGeometries(false));
 
         //Make comparaison if main rebars
         index = 0;
-        length = 0;
+        count = 0;
 
         for (int i = 0; i < rebarGeom.Count; i++)
         {
-            ArrayList pinsThePoints = ((RebarGeometry)rebarGeom[i]).Shape.Points;
-            var theRebar1 = new Tekla.Structures.Geometry3d.Line(myRebarMesh.StartPoint, myRebarMesh.EndPoint);
-            var theMeshLine1 = new Tekla.Structures.Geometry3d.Line((Point)pinsThePoints[0], (Point)pinsThePoints[pinsThePoints.Count - 1]);
-            if (Parallel.LineToLine(theRebar1, theMeshLine1))
+            ArrayList barPoints = ((RebarGeometry)rebarGeom[i]).Shape.Points;
+            var meshLine = new Tekla.Structures.Geometry3d.Line(myRebarMesh.StartPoint, myRebarMesh.EndPoint);
+            var barLine = new Tekla.Structures.Geometry3d.Line((Point)barPoints[0], (Point)barPoints[barPoints.Count - 1]);
+            if (Parallel.LineToLine(meshLine, barLine))
             {
-                length = length + 1;
-                if (length == 1)
+                count = count + 1;
+                if (count == 1)
                 {
                     index = i;
                 }
@@ -566,11 +564,11 @@ internal class RebarSymbolsDrawer
 
         for (int i = index1; i <= index2; i++)
         {
-            var distanceBetwwenStartplustEndPoints = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(pList[i][0], pList[i][pList[i].Count - 1]);
-            if (Compare.GT(distanceBetwwenStartplustEndPoints, distMax))
+            var endToEndDistance = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(pList[i][0], pList[i][pList[i].Count - 1]);
+            if (Compare.GT(endToEndDistance, distMax))
             {
                 pointIndex = i;
-                distMax = distanceBetwwenStartplustEndPoints;
+                distMax = endToEndDistance;
             }
         }
         return pointIndex;
@@ -596,10 +594,10 @@ internal class RebarSymbolsDrawer
         for (int j = 0; j + 1 < points.Count; j++)
 
         {
-            double distanceBetwwenStartplustEndPoints = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(points[j], points[j + 1]);
-            if (distMax.CompareTo(distanceBetwwenStartplustEndPoints) < 0)
+            double segmentLength = pelnovel.Geo.GetDistanceBeetveenTwoPoints3D(points[j], points[j + 1]);
+            if (distMax.CompareTo(segmentLength) < 0)
             {
-                distMax = distanceBetwwenStartplustEndPoints;
+                distMax = segmentLength;
                 longestSegmentIndex = j;
             }
         }
@@ -608,34 +606,34 @@ internal class RebarSymbolsDrawer
 
     public string GetDrawingCatalogPath()
     {
-        var te = String.Empty;
+        var path = String.Empty;
         var fileNameList = new List<string>();
         try
         {
             AddSettingValues(fileNameList, StringTable.GetString(49791));
 
-            if (fileNameList.Count <= 0) return te;
-            te = fileNameList[0] + @"\drawings\";
+            if (fileNameList.Count <= 0) return path;
+            path = fileNameList[0] + @"\drawings\";
 
         }
         catch (Exception)
         {
-            te = String.Empty;
+            path = String.Empty;
         }
-        return te;
+        return path;
     }
     public static String GetModelPathRoot()
     {
-        string te = String.Empty;
+        string path = String.Empty;
         try
         {
-            te = new Model().GetInfo().ModelPath + @"\modeling\macros\";
+            path = new Model().GetInfo().ModelPath + @"\modeling\macros\";
         }
         catch (Exception)
         {
-            te = String.Empty;
+            path = String.Empty;
         }
-        return te;
+        return path;
     }
     public List<List<Point>> GetRebarSetPolylines(RebarSet pRebarSet, bool center)
     {
@@ -691,18 +689,18 @@ internal class RebarSymbolsDrawer
         return pointsListList;
     }
 
-    public int FindReinforcementIndex(int theInt)
+    public int FindReinforcementIndex(int modelId)
     {
         return ReinforcementBases.FindIndex(delegate (ReinforcementBase e)
         {
             if (e.GetType().Equals(typeof(ReinforcementSetGroup)))
             {
                 return (e as ReinforcementSetGroup).GetModelIdentifiers().Any(
-              ee => ee.ID == theInt);
+              identifier => identifier.ID == modelId);
             }
 
 
-            return e.ModelIdentifier.ID == theInt;
+            return e.ModelIdentifier.ID == modelId;
         });
     }
     public void LoadSelectedDrawings()
@@ -723,21 +721,19 @@ internal class RebarSymbolsDrawer
             m_SelectedDrawingList.Add(currentDrawing);
         }
     }
-    public static void AddSettingValues(List<string> pFileNameList, string pString)
+    public static void AddSettingValues(List<string> pFileNameList, string pSettingName)
     {
-        string p = String.Empty;
-        bool pGetAdvancedOption = TeklaStructuresSettings.GetAdvancedOption(pString, ref p);
-        if (pGetAdvancedOption)
+        string settingValue = String.Empty;
+        if (TeklaStructuresSettings.GetAdvancedOption(pSettingName, ref settingValue))
         {
-            bool flag = p != string.Empty;
-            if (flag)
+            if (settingValue != string.Empty)
             {
-                p = p.Replace("\\\\", "\\");
-                string[] theString3 = p.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                settingValue = settingValue.Replace("\\\\", "\\");
+                string[] paths = settingValue.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
-                for (var l = 0; l < theString3.Length; l = l + 1)
+                for (var l = 0; l < paths.Length; l = l + 1)
                 {
-                    var thePath = theString3[l];
+                    var thePath = paths[l];
                     if (pFileNameList.Contains(thePath))
                         continue;
                     pFileNameList.Add(thePath);
@@ -770,43 +766,43 @@ internal class RebarSymbolsDrawer
     {
         string measure = string.Empty;
         bool isNegativeValue = false;
-        StraightDimension _DimSet = null;
+        StraightDimension dimension = null;
 
-        var rule = default(DimensionSetBaseAttributes.DimensionValueFormats);
+        var valueFormat = default(DimensionSetBaseAttributes.DimensionValueFormats);
         if (formatIndex >= 1 && formatIndex <= 7)
         {
-            rule = (DimensionSetBaseAttributes.DimensionValueFormats)formatIndex;
+            valueFormat = (DimensionSetBaseAttributes.DimensionValueFormats)formatIndex;
         }
 
-        var valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerOne;
+        var precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerOne;
         switch (precisionIndex)
         {
             case 1:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTwo;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTwo;
                 break;
             case 2:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThree;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThree;
                 break;
             case 3:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerFour;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerFour;
                 break;
             case 4:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerEight;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerEight;
                 break;
             case 5:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerSixteen;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerSixteen;
                 break;
             case 6:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThirtyTwo;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThirtyTwo;
                 break;
             case 7:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTen;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerTen;
                 break;
             case 8:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerHundred;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerHundred;
                 break;
             case 9:
-                valueFormat = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThousand;
+                precision = DimensionSetBaseAttributes.DimensionValuePrecisions.OnePerThousand;
                 break;
             default:
                 break;
@@ -836,7 +832,7 @@ internal class RebarSymbolsDrawer
 
         var attributes = new StraightDimensionSet.StraightDimensionSetAttributes((Tekla.Structures.Drawing.ModelObject)null)
         {
-            Format = new DimensionSetBaseAttributes.DimensionFormatAttributes(valueFormat, rule, units)
+            Format = new DimensionSetBaseAttributes.DimensionFormatAttributes(precision, valueFormat, units)
         };
 
         StraightDimensionSetHandler straightDimensionSetHandler = new StraightDimensionSetHandler();
@@ -853,12 +849,12 @@ internal class RebarSymbolsDrawer
         {
             if (objs.Current is StraightDimension)
             {
-                _DimSet = (StraightDimension)objs.Current;
+                dimension = (StraightDimension)objs.Current;
                 notFound = false;
             }
         }
 
-        measure = _DimSet != null ? _DimSet.Value.GetUnformattedString() : string.Empty;
+        measure = dimension != null ? dimension.Value.GetUnformattedString() : string.Empty;
 
         if (measure.Length > 4)
         {
@@ -887,8 +883,8 @@ internal class RebarSymbolsDrawer
 
         if (straightDimensionSet != null)
             straightDimensionSet.Delete();
-        if (_DimSet != null)
-            _DimSet.Delete();
+        if (dimension != null)
+            dimension.Delete();
 
         return measure;
     }
@@ -920,14 +916,13 @@ internal class RebarSymbolsDrawer
                 //We delete the inch symbol
                 if (result.Contains(inch))
                 {
-                    int inchSymbole = result.Length;
-                    result = result.Substring(0, inchSymbole - 1);
+                    result = result.Substring(0, result.Length - 1);
                 }
                 //Splitt the right number of the fraction
                 string[] theFractionOfTheNumber = result.Split(',');
-                int denominator;
-                if (Int32.TryParse(theFractionOfTheNumber[0], out denominator))
-                    footNumberConverted += denominator;
+                int inches;
+                if (Int32.TryParse(theFractionOfTheNumber[0], out inches))
+                    footNumberConverted += inches;
 
                 if (theFractionOfTheNumber.Length > 1)
                     result = footNumberConverted.ToString() + "," + theFractionOfTheNumber[1];
@@ -945,13 +940,13 @@ internal class RebarSymbolsDrawer
         return result;
     }
 
-    public void MarkWithRebarId(DatabaseObject databaseObject, RebarSymbolBase.RebarSetInfo rebarOfMyInfo)
+    public void MarkWithRebarId(DatabaseObject databaseObject, RebarSymbolBase.RebarSetInfo rebarSetInfo)
     {
-        bool userProperty = databaseObject.SetUserProperty(DrawRebarSymbolsMacro, CreatedByTag);
-        Tekla.Structures.Model.ModelObject modelRebarFather = CS_Draw_Rebar_Symbols_DR002.Tools.GetModelRebarFather(rebarOfMyInfo.RebarObject);
+        databaseObject.SetUserProperty(DrawRebarSymbolsMacro, CreatedByTag);
+        Tekla.Structures.Model.ModelObject modelRebarFather = CS_Draw_Rebar_Symbols_DR002.Tools.GetModelRebarFather(rebarSetInfo.RebarObject);
         if (modelRebarFather != null)
             databaseObject.SetUserProperty(ID_SESSION_BASED_PART_ID, modelRebarFather.Identifier.ID);
-        databaseObject.SetUserProperty(ID_SESSION_BASED_REBAR_ID, rebarOfMyInfo.RebarObject.Identifier.ID);
+        databaseObject.SetUserProperty(ID_SESSION_BASED_REBAR_ID, rebarSetInfo.RebarObject.Identifier.ID);
     }
 
     public static SymbolInfo CreateSymbolInfo(string fileName, string parameters)
