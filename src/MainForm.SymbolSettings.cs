@@ -30,10 +30,10 @@ namespace CS_Draw_Rebar_Symbols_DR002
 				configuration.CreateOptions == RebarSymbolCreator.SymbolCreateOptionsEnum.Symbols_RealShape)
 			{
 				// Symbol
-				configuration.SymbolSettings[0].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox3.Text, ComboBox4.Text);
-				configuration.SymbolSettings[1].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox75.Text, ComboBox74.Text);
-				configuration.SymbolSettings[2].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox17.Text, ComboBox16.Text);
-				configuration.SymbolSettings[3].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox12.Text, ComboBox11.Text);
+				configuration.SymbolSettings[0].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox3.Text, ComboBox4.Text);
+				configuration.SymbolSettings[1].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox75.Text, ComboBox74.Text);
+				configuration.SymbolSettings[2].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox17.Text, ComboBox16.Text);
+				configuration.SymbolSettings[3].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox12.Text, ComboBox11.Text);
 
 				// Symbol colors
 				int[] _colorCodes =
@@ -101,11 +101,11 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
 				}
 
-				// Save the symbol X offsets
-				configuration.SymbolSettings[0].OffsetX = angles[ComboBox7.SelectedIndex];
-				configuration.SymbolSettings[1].OffsetX = angles[ComboBox20.SelectedIndex];
-				configuration.SymbolSettings[2].OffsetX = angles[ComboBox15.SelectedIndex];
-				configuration.SymbolSettings[3].OffsetX = angles[ComboBox10.SelectedIndex];
+				// Save the symbol angles
+				configuration.SymbolSettings[0].AngleOffset = angles[ComboBox7.SelectedIndex];
+				configuration.SymbolSettings[1].AngleOffset = angles[ComboBox20.SelectedIndex];
+				configuration.SymbolSettings[2].AngleOffset = angles[ComboBox15.SelectedIndex];
+				configuration.SymbolSettings[3].AngleOffset = angles[ComboBox10.SelectedIndex];
 
 				// Save the symbol directions
 				int[] _ixDirections = new int[]
@@ -128,18 +128,18 @@ namespace CS_Draw_Rebar_Symbols_DR002
 				}
 			}
 
-			// Save the symbol Y offsets
-			configuration.SymbolSettings[0].DistanceToText = ComboBox6.Text;
-			configuration.SymbolSettings[0].OffsetY = ComboBox5.Text;
+			// Save the attribute file names
+			configuration.SymbolSettings[0].RebarAttributesName = ComboBox6.Text;
+			configuration.SymbolSettings[0].MeshAttributesName = ComboBox5.Text;
 
-			configuration.SymbolSettings[1].DistanceToText = ComboBox19.Text;
-			configuration.SymbolSettings[1].OffsetY = ComboBox18.Text;
+			configuration.SymbolSettings[1].RebarAttributesName = ComboBox19.Text;
+			configuration.SymbolSettings[1].MeshAttributesName = ComboBox18.Text;
 
-			configuration.SymbolSettings[2].DistanceToText = ComboBox14.Text;
-			configuration.SymbolSettings[2].OffsetY = ComboBox13.Text;
+			configuration.SymbolSettings[2].RebarAttributesName = ComboBox14.Text;
+			configuration.SymbolSettings[2].MeshAttributesName = ComboBox13.Text;
 
-			configuration.SymbolSettings[3].DistanceToText = ComboBox9.Text;
-			configuration.SymbolSettings[3].OffsetY = ComboBox8.Text;
+			configuration.SymbolSettings[3].RebarAttributesName = ComboBox9.Text;
+			configuration.SymbolSettings[3].MeshAttributesName = ComboBox8.Text;
 
 			return true;
 		}
@@ -178,14 +178,14 @@ namespace CS_Draw_Rebar_Symbols_DR002
 			if (configuration.CreateOptions == RebarSymbolCreator.SymbolCreateOptionsEnum.OnlySymbols_NoRealShape ||
 				configuration.CreateOptions == RebarSymbolCreator.SymbolCreateOptionsEnum.Symbols_RealShape)
 			{
-				configuration.SymbolSettings[0].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox60.Text, ComboBox59.Text);
-				configuration.SymbolSettings[1].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox55.Text, ComboBox54.Text);
-				configuration.SymbolSettings[2].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox50.Text, ComboBox49.Text);
-				configuration.SymbolSettings[3].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox45.Text, ComboBox44.Text);
-				configuration.SymbolSettings[4].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox40.Text, ComboBox39.Text);
-				configuration.SymbolSettings[5].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox35.Text, ComboBox34.Text);
-				configuration.SymbolSettings[6].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox30.Text, ComboBox29.Text);
-				configuration.SymbolSettings[7].OverriddenValueStart = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox25.Text, ComboBox24.Text);
+				configuration.SymbolSettings[0].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox60.Text, ComboBox59.Text);
+				configuration.SymbolSettings[1].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox55.Text, ComboBox54.Text);
+				configuration.SymbolSettings[2].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox50.Text, ComboBox49.Text);
+				configuration.SymbolSettings[3].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox45.Text, ComboBox44.Text);
+				configuration.SymbolSettings[4].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox40.Text, ComboBox39.Text);
+				configuration.SymbolSettings[5].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox35.Text, ComboBox34.Text);
+				configuration.SymbolSettings[6].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox30.Text, ComboBox29.Text);
+				configuration.SymbolSettings[7].Symbol = RebarSymbolsDrawer.CreateSymbolInfo(ComboBox25.Text, ComboBox24.Text);
 
 				// Symbol colors
 				int[] _colorCodes =
@@ -260,15 +260,15 @@ namespace CS_Draw_Rebar_Symbols_DR002
 					}
 				}
 
-				// Save the symbol X offsets
-				configuration.SymbolSettings[0].OffsetX = angles[ComboBox58.SelectedIndex];
-				configuration.SymbolSettings[1].OffsetX = angles[ComboBox53.SelectedIndex];
-				configuration.SymbolSettings[2].OffsetX = angles[ComboBox48.SelectedIndex];
-				configuration.SymbolSettings[3].OffsetX = angles[ComboBox43.SelectedIndex];
-				configuration.SymbolSettings[4].OffsetX = angles[ComboBox38.SelectedIndex];
-				configuration.SymbolSettings[5].OffsetX = angles[ComboBox33.SelectedIndex];
-				configuration.SymbolSettings[6].OffsetX = angles[ComboBox28.SelectedIndex];
-				configuration.SymbolSettings[7].OffsetX = angles[ComboBox23.SelectedIndex];
+				// Save the symbol angles
+				configuration.SymbolSettings[0].AngleOffset = angles[ComboBox58.SelectedIndex];
+				configuration.SymbolSettings[1].AngleOffset = angles[ComboBox53.SelectedIndex];
+				configuration.SymbolSettings[2].AngleOffset = angles[ComboBox48.SelectedIndex];
+				configuration.SymbolSettings[3].AngleOffset = angles[ComboBox43.SelectedIndex];
+				configuration.SymbolSettings[4].AngleOffset = angles[ComboBox38.SelectedIndex];
+				configuration.SymbolSettings[5].AngleOffset = angles[ComboBox33.SelectedIndex];
+				configuration.SymbolSettings[6].AngleOffset = angles[ComboBox28.SelectedIndex];
+				configuration.SymbolSettings[7].AngleOffset = angles[ComboBox23.SelectedIndex];
 
 				// Save the symbol directions
 				int[] _ixDirections = new int[]
@@ -322,24 +322,24 @@ namespace CS_Draw_Rebar_Symbols_DR002
 				}
 			}
 
-			// Save the symbol Y offsets
-			configuration.SymbolSettings[0].DistanceToText = ComboBox57.Text;
-			configuration.SymbolSettings[1].DistanceToText = ComboBox52.Text;
-			configuration.SymbolSettings[2].DistanceToText = ComboBox47.Text;
-			configuration.SymbolSettings[3].DistanceToText = ComboBox42.Text;
-			configuration.SymbolSettings[4].DistanceToText = ComboBox37.Text;
-			configuration.SymbolSettings[5].DistanceToText = ComboBox32.Text;
-			configuration.SymbolSettings[6].DistanceToText = ComboBox27.Text;
-			configuration.SymbolSettings[7].DistanceToText = ComboBox22.Text;
+			// Save the attribute file names
+			configuration.SymbolSettings[0].RebarAttributesName = ComboBox57.Text;
+			configuration.SymbolSettings[1].RebarAttributesName = ComboBox52.Text;
+			configuration.SymbolSettings[2].RebarAttributesName = ComboBox47.Text;
+			configuration.SymbolSettings[3].RebarAttributesName = ComboBox42.Text;
+			configuration.SymbolSettings[4].RebarAttributesName = ComboBox37.Text;
+			configuration.SymbolSettings[5].RebarAttributesName = ComboBox32.Text;
+			configuration.SymbolSettings[6].RebarAttributesName = ComboBox27.Text;
+			configuration.SymbolSettings[7].RebarAttributesName = ComboBox22.Text;
 
-			configuration.SymbolSettings[0].OffsetY = ComboBox56.Text;
-			configuration.SymbolSettings[1].OffsetY = ComboBox51.Text;
-			configuration.SymbolSettings[2].OffsetY = ComboBox46.Text;
-			configuration.SymbolSettings[3].OffsetY = ComboBox41.Text;
-			configuration.SymbolSettings[4].OffsetY = ComboBox36.Text;
-			configuration.SymbolSettings[5].OffsetY = ComboBox31.Text;
-			configuration.SymbolSettings[6].OffsetY = ComboBox26.Text;
-			configuration.SymbolSettings[7].OffsetY = ComboBox21.Text;
+			configuration.SymbolSettings[0].MeshAttributesName = ComboBox56.Text;
+			configuration.SymbolSettings[1].MeshAttributesName = ComboBox51.Text;
+			configuration.SymbolSettings[2].MeshAttributesName = ComboBox46.Text;
+			configuration.SymbolSettings[3].MeshAttributesName = ComboBox41.Text;
+			configuration.SymbolSettings[4].MeshAttributesName = ComboBox36.Text;
+			configuration.SymbolSettings[5].MeshAttributesName = ComboBox31.Text;
+			configuration.SymbolSettings[6].MeshAttributesName = ComboBox26.Text;
+			configuration.SymbolSettings[7].MeshAttributesName = ComboBox21.Text;
 			return true;
 		}
 

@@ -138,9 +138,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
     public class SymbolSetting
     {
         #region Private fields
-        private string _meshSymbolName;
+        private string _meshAttributesName;
         private double _thickness;
-        private string _symbolName;
+        private string _rebarAttributesName;
         private DrawingColors _color;
         private SymbolDirectionOptions _direction;
         private double _height;
@@ -152,20 +152,20 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         public SymbolSetting()
         {
-            this.OverriddenValueStart = new SymbolInfo();
+            this.Symbol = new SymbolInfo();
             this.Height = RebarSymbolCreator.DefaultSymbolHeight;
         }
 
-        public string OffsetY
+        public string MeshAttributesName
         {
             get
             {
-                return _meshSymbolName;
+                return _meshAttributesName;
             }
 
             set
             {
-                _meshSymbolName = value;
+                _meshAttributesName = value;
             }
         }
 
@@ -182,16 +182,16 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        public string DistanceToText
+        public string RebarAttributesName
         {
             get
             {
-                return _symbolName;
+                return _rebarAttributesName;
             }
 
             set
             {
-                _symbolName = value;
+                _rebarAttributesName = value;
             }
         }
 
@@ -234,7 +234,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        public SymbolInfo OverriddenValueStart
+        public SymbolInfo Symbol
         {
             get
             {
@@ -260,7 +260,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
             }
         }
 
-        public double OffsetX
+        public double AngleOffset
         {
             get
             {
@@ -275,7 +275,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         public override string ToString()
         {
-            return this.OverriddenValueStart.SymbolFile + "_" + this.OverriddenValueStart.SymbolIndex.ToString();
+            return this.Symbol.SymbolFile + "_" + this.Symbol.SymbolIndex.ToString();
         }
     }
     #endregion
@@ -884,7 +884,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     /// </summary>
     private void FillReinforcementsSymbolsDrawObjectRebarGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].RebarAttributesName, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
@@ -965,7 +965,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarElement(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].RebarAttributesName, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -996,7 +996,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarSetGroup(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].RebarAttributesName, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape &&
@@ -1086,7 +1086,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarMesh(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        this.ApplyMeshAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].OffsetY, dataRebarExtension.SetNumber);
+        this.ApplyMeshAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].MeshAttributesName, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -1242,7 +1242,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     private void FillReinforcementsSymbolsDrawObjectRebarStrand(RebarSetInfo dataRebarExtension, RebarSymbolsDrawer.PartGroup partGroup)
     {
-        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].DistanceToText, dataRebarExtension.SetNumber);
+        this.LoadRebarAttributes(this.SymbolSettings[dataRebarExtension.ActualPosition].RebarAttributesName, dataRebarExtension.SetNumber);
 
 
         if (this.CreateOptions == SymbolCreateOptionsEnum.NoSymbols_NoRealShape)
@@ -1527,7 +1527,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
         }
 
 
-        return degrees + this.SymbolSettings[posIndex].OffsetX;
+        return degrees + this.SymbolSettings[posIndex].AngleOffset;
     }
     #endregion
 
@@ -1815,7 +1815,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #region Draw symbols
     private void FillReinforcementsDrawSymbol(Tekla.Structures.Drawing.View view, Point symbolPosition, double angle, RebarSetInfo dataRebarExtension)
     {
-        SymbolInfo symbolInfo = this.SymbolSettings[dataRebarExtension.ActualPosition].OverriddenValueStart;
+        SymbolInfo symbolInfo = this.SymbolSettings[dataRebarExtension.ActualPosition].Symbol;
 
         Symbol.SymbolAttributes symbolAttributes = new Symbol.SymbolAttributes();
 
