@@ -517,28 +517,28 @@ namespace CS_Draw_Rebar_Symbols_DR002
         {
             ConfigureTracing();
 
-            if (configuration.IncludeSets)
+            if (configuration.DeleteSymbols)
                 symbolsDrawer.ApplyButtonAction<Tsd.Symbol>();
 
-            if (configuration.AllowSymbolOverride)
+            if (configuration.DeleteDimensions)
             {
                 symbolsDrawer.ApplyButtonAction<Tsd.StraightDimension>();
                 symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
             }
 
-            if (configuration.ClearExistingSymbols)
+            if (configuration.DeleteLines)
                 symbolsDrawer.ApplyButtonAction<Tsd.Line>();
 
-            if (configuration.IncludeMeshes)
+            if (configuration.DeleteTexts)
             {
                 symbolsDrawer.ApplyButtonAction<Tsd.Text>();
                 symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
             }
 
-            if (noteDrawer.IsActive)
+            if (noteDrawer.DeleteNotes)
                 symbolsDrawer.ApplyButtonAction<Tsd.Mark>();
 
-            if (configuration.IncludeStrands)
+            if (configuration.DeleteRebarMarks)
                 symbolsDrawer.DeleteMarks();
 
             ProcessDrawingObjects();

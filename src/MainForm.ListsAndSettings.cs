@@ -165,7 +165,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
         private bool SaveNoteSettings()
         {
-            noteDrawer.IsActive = GetAttributeValue<int>(ComboBox64) == 0;
+            noteDrawer.DeleteNotes = GetAttributeValue<int>(ComboBox64) == 0;
 
             if (Enum.IsDefined(typeof(RebarSymbolBase.ApplyToObjectsOptions), (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex))
             { noteDrawer.ApplyOptions = (RebarSymbolBase.ApplyToObjectsOptions)ComboBox73.SelectedIndex; }

@@ -364,16 +364,16 @@ namespace CS_Draw_Rebar_Symbols_DR002
 				configuration.CreateOptions = RebarSymbolCreator.SymbolCreateOptionsEnum.NoSymbols_NoRealShape;
 			}
 
-			// Symbol creation options
-			configuration.IncludeSets = GetAttributeValue<int>(ComboBox63) == 0;
+			// Delete options
+			configuration.DeleteSymbols = GetAttributeValue<int>(ComboBox63) == 0;
 
-			configuration.AllowSymbolOverride = GetAttributeValue<int>(ComboBox61) == 0;
+			configuration.DeleteDimensions = GetAttributeValue<int>(ComboBox61) == 0;
 
-			configuration.ClearExistingSymbols = GetAttributeValue<int>(ComboBox62) == 0;
+			configuration.DeleteLines = GetAttributeValue<int>(ComboBox62) == 0;
 
-			configuration.IncludeMeshes = GetAttributeValue<int>(ComboBox86) == 0;
+			configuration.DeleteTexts = GetAttributeValue<int>(ComboBox86) == 0;
 
-			configuration.IncludeStrands = GetAttributeValue<int>(ComboBox126) == 0;
+			configuration.DeleteRebarMarks = GetAttributeValue<int>(ComboBox126) == 0;
 
 
 			if (Enum.IsDefined(typeof(RebarSymbolCreator.SymbolDependsOnEnum), (RebarSymbolCreator.SymbolDependsOnEnum)GetAttributeValue<int>(ComboBox2)))

@@ -56,12 +56,12 @@ class RebarNoteDrawer : RebarSymbolBase
 
     private bool mHasNotes;
     private NoteSlot[] mNoteSlots;
-    private bool mIsActive;
+    private bool mDeleteNotes;
 
     public RebarNoteDrawer(MainForm form, RebarSymbolsDrawer inSymbolsDrawer) : base(form, inSymbolsDrawer)
     {
         mNoteSlots = new NoteSlot[]{new NoteSlot(), new NoteSlot(), new NoteSlot(), new NoteSlot()};
-        mIsActive = false;
+        mDeleteNotes = false;
     }
 
     public bool HasNotes
@@ -76,10 +76,10 @@ class RebarNoteDrawer : RebarSymbolBase
         private set { mNoteSlots = value; }
     }
 
-    public bool IsActive
+    public bool DeleteNotes
     {
-        get { return mIsActive; }
-        set { mIsActive = value; }
+        get { return mDeleteNotes; }
+        set { mDeleteNotes = value; }
     }
 
     public void ProcessReinforcements(TsPart inPart, View inView)

@@ -303,11 +303,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
         this.DependsOn = SymbolDependsOnEnum.Class;
         this.CreateOptions = SymbolCreateOptionsEnum.NoSymbols_NoRealShape;
 
-        this.IncludeSets = false;
-        this.AllowSymbolOverride = false;
-        this.ClearExistingSymbols = false;
-        this.IncludeMeshes = false;
-        this.IncludeStrands = false;
+        this.DeleteSymbols = false;
+        this.DeleteDimensions = false;
+        this.DeleteLines = false;
+        this.DeleteTexts = false;
+        this.DeleteRebarMarks = false;
 
         this.DimensionLines = new List<DimensionLineCreator>() { new DimensionLineCreator(drawer, this.Placer),
                                                              new DimensionLineCreator(drawer, this.Placer),
@@ -325,11 +325,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
     public SymbolSetting[] SymbolSettings { get; private set; }
 
-    public bool AllowSymbolOverride { get; set; }
-    public bool ClearExistingSymbols { get; set; }
-    public bool IncludeMeshes { get; set; }
-    public bool IncludeStrands { get; set; }
-    public bool IncludeSets { get; set; }
+    public bool DeleteDimensions { get; set; }
+    public bool DeleteLines { get; set; }
+    public bool DeleteTexts { get; set; }
+    public bool DeleteRebarMarks { get; set; }
+    public bool DeleteSymbols { get; set; }
 
     public List<DimensionLineCreator> DimensionLines { get; set; }
 
