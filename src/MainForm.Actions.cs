@@ -518,25 +518,25 @@ namespace CS_Draw_Rebar_Symbols_DR002
             ConfigureTracing();
 
             if (configuration.DeleteSymbols)
-                symbolsDrawer.ApplyButtonAction<Tsd.Symbol>();
+                symbolsDrawer.DeleteMarkedObjects<Tsd.Symbol>();
 
             if (configuration.DeleteDimensions)
             {
-                symbolsDrawer.ApplyButtonAction<Tsd.StraightDimension>();
-                symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
+                symbolsDrawer.DeleteMarkedObjects<Tsd.StraightDimension>();
+                symbolsDrawer.DeleteMarkedObjects<Tsd.Plugin>();
             }
 
             if (configuration.DeleteLines)
-                symbolsDrawer.ApplyButtonAction<Tsd.Line>();
+                symbolsDrawer.DeleteMarkedObjects<Tsd.Line>();
 
             if (configuration.DeleteTexts)
             {
-                symbolsDrawer.ApplyButtonAction<Tsd.Text>();
-                symbolsDrawer.ApplyButtonAction<Tsd.Plugin>();
+                symbolsDrawer.DeleteMarkedObjects<Tsd.Text>();
+                symbolsDrawer.DeleteMarkedObjects<Tsd.Plugin>();
             }
 
             if (noteDrawer.DeleteNotes)
-                symbolsDrawer.ApplyButtonAction<Tsd.Mark>();
+                symbolsDrawer.DeleteMarkedObjects<Tsd.Mark>();
 
             if (configuration.DeleteRebarMarks)
                 symbolsDrawer.DeleteMarks();

@@ -318,7 +318,7 @@ internal class RebarSymbolsDrawer
         }
     }
     //Delete preceding Symbol
-    public void ApplyButtonAction<T>() where T : class
+    public void DeleteMarkedObjects<T>() where T : class
     {
         switch (m_Parent.ActualClickedButton)
         {
