@@ -65,7 +65,7 @@ namespace CS_Draw_Rebar_Symbols_DR002
 
 				for (int i = 0; i < _symbHeights.Length; i++)
 				{
-					if (configuration.HasBufferId(i) && !pelnovel.Compare.EQ(_symbHeights[i], pelnovel.Constants.DEF))
+					if (configuration.UsesSymbolIndex(i) && !pelnovel.Compare.EQ(_symbHeights[i], pelnovel.Constants.DEF))
 					{
 						// Check if height is a number
 						if (!ValidatePositiveValue(_symbHeights[i]))

@@ -165,10 +165,10 @@ class RebarNoteDrawer : RebarSymbolBase
 
     public void UpdateHasNotes()
     {
-        HasNotes = ShouldSkipSymbol();
+        HasNotes = HasSomethingToDraw();
     }
 
-    public override bool ShouldSkipSymbol()
+    public override bool HasSomethingToDraw()
     {
         if (ApplyOptions == ApplyToObjectsOptions.NOTHING)
             return false;

@@ -163,7 +163,7 @@ internal class RebarSymbolBase
         return PositionPairs.FindIndex(by);
     }
 
-    public virtual bool ShouldSkipSymbol()
+    public virtual bool HasSomethingToDraw()
     {
         return false;
     }

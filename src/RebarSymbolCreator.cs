@@ -340,11 +340,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
     public SymbolDependsOnEnum DependsOn { get; set; }
 
 
-    #region Bool HasBufferId
+    #region Bool UsesSymbolIndex
     /// <summary>
     /// Checks if a position pair uses the given symbol index.
     /// </summary>
-    public bool HasBufferId(int symbolIndex)
+    public bool UsesSymbolIndex(int symbolIndex)
     {
         bool result = false;
 
@@ -600,11 +600,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #endregion
 
 
-    #region Bool ShouldSkipSymbol
+    #region Bool HasSomethingToDraw
     /// <summary>
     /// Checks if any symbol option is activated for the current dependency.
     /// </summary>
-    public override bool ShouldSkipSymbol()
+    public override bool HasSomethingToDraw()
     {
         bool result = false;
 
@@ -734,7 +734,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
     #region Void RefreshHasChanges
     public void RefreshHasChanges()
     {
-        this.HasChanges = this.ShouldSkipSymbol();
+        this.HasChanges = this.HasSomethingToDraw();
     }
     #endregion
 

@@ -379,7 +379,7 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		return new AABB(minPoint, maxPoint);
 	}
 
-	public override bool ShouldSkipSymbol()
+	public override bool HasSomethingToDraw()
 	{
 		bool result = IsActive;
 		if (result)
