@@ -87,11 +87,11 @@ class RebarNoteDrawer : RebarSymbolBase
         if (ApplyOptions == ApplyToObjectsOptions.NOTHING)
             return;
 
+        SingleRebars.Clear();
+        RebarGroups.Clear();
         RebarSets.Clear();
-        SelectedRebars.Clear();
-        SelectedMeshes.Clear();
-        UnmatchedRebars.Clear();
-        ProcessedRebars.Clear();
+        Meshes.Clear();
+        Strands.Clear();
 
         ModelObjectEnumerator reinforcementEnum = inPart.GetReinforcements();
 
@@ -124,17 +124,17 @@ class RebarNoteDrawer : RebarSymbolBase
                                 if (ApplyOptions != ApplyToObjectsOptions.MESHES_ONLY)
                                 {
                                     if (reinforcementEnum.Current is SingleRebar)
-                                        RebarSets.Add(new RebarSetInfo(reinforcementEnum.Current as SingleRebar, slotIndexes, rebarIndex, rebarPaths));
+                                        SingleRebars.Add(new RebarSetInfo(reinforcementEnum.Current as SingleRebar, slotIndexes, rebarIndex, rebarPaths));
                                     else if (reinforcementEnum.Current is RebarGroup)
-                                        SelectedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarGroup, slotIndexes, rebarIndex, rebarPaths));
+                                        RebarGroups.Add(new RebarSetInfo(reinforcementEnum.Current as RebarGroup, slotIndexes, rebarIndex, rebarPaths));
                                     else if (reinforcementEnum.Current is RebarSet)
-                                        SelectedMeshes.Add(new RebarSetInfo(reinforcementEnum.Current as RebarSet, slotIndexes, rebarIndex, rebarPaths));
+                                        RebarSets.Add(new RebarSetInfo(reinforcementEnum.Current as RebarSet, slotIndexes, rebarIndex, rebarPaths));
                                     else if (reinforcementEnum.Current is RebarStrand)
-                                        ProcessedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarStrand, slotIndexes, rebarIndex, rebarPaths));
+                                        Strands.Add(new RebarSetInfo(reinforcementEnum.Current as RebarStrand, slotIndexes, rebarIndex, rebarPaths));
                                 }
 
                                 if (ApplyOptions != ApplyToObjectsOptions.REBARS_ONLY && reinforcementEnum.Current is RebarMesh)
-                                    UnmatchedRebars.Add(new RebarSetInfo(reinforcementEnum.Current as RebarMesh, slotIndexes, rebarIndex, rebarPaths));
+                                    Meshes.Add(new RebarSetInfo(reinforcementEnum.Current as RebarMesh, slotIndexes, rebarIndex, rebarPaths));
                             }
                         }
                     }
@@ -142,24 +142,24 @@ class RebarNoteDrawer : RebarSymbolBase
             }
         }
 
-        RebarSets = ExtractMatchingGroups(RebarSets);
-        foreach (RebarSetInfo singleRebarInfo in RebarSets)
+        SingleRebars = ExtractMatchingGroups(SingleRebars);
+        foreach (RebarSetInfo singleRebarInfo in SingleRebars)
             DrawSingleRebarNotes(singleRebarInfo, inView);
 
-        SelectedRebars = ExtractMatchingGroups(SelectedRebars);
-        foreach (RebarSetInfo groupInfo in SelectedRebars)
+        RebarGroups = ExtractMatchingGroups(RebarGroups);
+        foreach (RebarSetInfo groupInfo in RebarGroups)
             DrawGroupNotes(groupInfo, inView);
 
-        SelectedMeshes = ExtractMatchingGroups(SelectedMeshes);
-        foreach (RebarSetInfo setInfo in SelectedMeshes)
+        RebarSets = ExtractMatchingGroups(RebarSets);
+        foreach (RebarSetInfo setInfo in RebarSets)
             DrawGroupNotes(setInfo, inView);
 
-        UnmatchedRebars = ExtractMatchingGroups(UnmatchedRebars);
-        foreach (RebarSetInfo meshInfo in UnmatchedRebars)
+        Meshes = ExtractMatchingGroups(Meshes);
+        foreach (RebarSetInfo meshInfo in Meshes)
             DrawMeshNotes(meshInfo, inView);
 
-        ProcessedRebars = ExtractMatchingGroups(ProcessedRebars);
-        foreach (RebarSetInfo strandInfo in ProcessedRebars)
+        Strands = ExtractMatchingGroups(Strands);
+        foreach (RebarSetInfo strandInfo in Strands)
             DrawStrandNotes(strandInfo, inView);
     }
 

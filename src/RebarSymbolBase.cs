@@ -14,15 +14,15 @@ internal class RebarSymbolBase
 
     private Tekla.Structures.Drawing.PointList startPoints;
 
-    private List<RebarSetInfo> selectedRebars;
-
-    private List<RebarSetInfo> selectedMeshes;
-
-    private List<RebarSetInfo> unmatchedRebars;
-
-    private List<RebarSetInfo> processedRebars;
+    private List<RebarSetInfo> rebarGroups;
 
     private List<RebarSetInfo> rebarSets;
+
+    private List<RebarSetInfo> meshes;
+
+    private List<RebarSetInfo> strands;
+
+    private List<RebarSetInfo> singleRebars;
 
     private SymbolDrawingInstaller placer;
 
@@ -40,11 +40,11 @@ internal class RebarSymbolBase
         this.ApplyOptions = ApplyToObjectsOptions.REBARS_ONLY;
         this.StartPoints = new Tekla.Structures.Drawing.PointList();
         this.EndPoints = new Tekla.Structures.Drawing.PointList();
+        this.SingleRebars = new System.Collections.Generic.List<RebarSetInfo>();
+        this.RebarGroups = new System.Collections.Generic.List<RebarSetInfo>();
         this.RebarSets = new System.Collections.Generic.List<RebarSetInfo>();
-        this.SelectedRebars = new System.Collections.Generic.List<RebarSetInfo>();
-        this.SelectedMeshes = new System.Collections.Generic.List<RebarSetInfo>();
-        this.UnmatchedRebars = new System.Collections.Generic.List<RebarSetInfo>();
-        this.ProcessedRebars = new System.Collections.Generic.List<RebarSetInfo>();
+        this.Meshes = new System.Collections.Generic.List<RebarSetInfo>();
+        this.Strands = new System.Collections.Generic.List<RebarSetInfo>();
 
         this.PlaneHandler = null;
         this.LocalPlane = null;
@@ -68,34 +68,34 @@ internal class RebarSymbolBase
         private set { this.startPoints = value; }
     }
 
-    public List<RebarSetInfo> SelectedRebars
+    public List<RebarSetInfo> RebarGroups
     {
-        get { return selectedRebars; }
-        set { selectedRebars = value; }
-    }
-
-    public List<RebarSetInfo> SelectedMeshes
-    {
-        get { return selectedMeshes; }
-        set { selectedMeshes = value; }
-    }
-
-    public List<RebarSetInfo> UnmatchedRebars
-    {
-        get { return unmatchedRebars; }
-        set { unmatchedRebars = value; }
-    }
-
-    public List<RebarSetInfo> ProcessedRebars
-    {
-        get { return processedRebars; }
-        set { processedRebars = value; }
+        get { return rebarGroups; }
+        set { rebarGroups = value; }
     }
 
     public List<RebarSetInfo> RebarSets
     {
         get { return rebarSets; }
         set { rebarSets = value; }
+    }
+
+    public List<RebarSetInfo> Meshes
+    {
+        get { return meshes; }
+        set { meshes = value; }
+    }
+
+    public List<RebarSetInfo> Strands
+    {
+        get { return strands; }
+        set { strands = value; }
+    }
+
+    public List<RebarSetInfo> SingleRebars
+    {
+        get { return singleRebars; }
+        set { singleRebars = value; }
     }
 
     public SymbolDrawingInstaller Placer

@@ -368,11 +368,11 @@ internal class RebarSymbolCreator : RebarSymbolBase
     /// </summary>
     public void ProcessRebars(RebarSymbolsDrawer.PartGroup partGroup)
     {
+        this.SingleRebars.Clear();
+        this.RebarGroups.Clear();
         this.RebarSets.Clear();
-        this.SelectedRebars.Clear();
-        this.SelectedMeshes.Clear();
-        this.UnmatchedRebars.Clear();
-        this.ProcessedRebars.Clear();
+        this.Meshes.Clear();
+        this.Strands.Clear();
 
 
         Dictionary<Identifier, RebarSet> addedRebarSetsDictionary = new Dictionary<Identifier, RebarSet>();
@@ -462,24 +462,24 @@ internal class RebarSymbolCreator : RebarSymbolBase
                         {
                             if (reinEnum.Current is SingleRebar && !belongsToRebarSet)
                             {
-                                this.RebarSets.Add(new RebarSetInfo(reinEnum.Current as SingleRebar, symbolPositionIndex, rebarNumber, pointList));
+                                this.SingleRebars.Add(new RebarSetInfo(reinEnum.Current as SingleRebar, symbolPositionIndex, rebarNumber, pointList));
                             }
 
                             else if (reinEnum.Current is RebarGroup)
                             {
-                                this.SelectedRebars.Add(new RebarSetInfo(reinEnum.Current as RebarGroup, symbolPositionIndex, rebarNumber, pointList));
+                                this.RebarGroups.Add(new RebarSetInfo(reinEnum.Current as RebarGroup, symbolPositionIndex, rebarNumber, pointList));
                             }
 
                             else if (reinEnum.Current is RebarStrand)
                             {
-                                this.ProcessedRebars.Add(new RebarSetInfo(reinEnum.Current as RebarStrand, symbolPositionIndex, rebarNumber, pointList));
+                                this.Strands.Add(new RebarSetInfo(reinEnum.Current as RebarStrand, symbolPositionIndex, rebarNumber, pointList));
                             }
                         }
 
 
                         if (this.ApplyOptions != ApplyToObjectsOptions.REBARS_ONLY && reinEnum.Current is RebarMesh)
                         {
-                            this.UnmatchedRebars.Add(new RebarSetInfo(reinEnum.Current as RebarMesh, symbolPositionIndex, rebarNumber, pointList));
+                            this.Meshes.Add(new RebarSetInfo(reinEnum.Current as RebarMesh, symbolPositionIndex, rebarNumber, pointList));
                         }
                     }
                 }
@@ -525,7 +525,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
                     if (rebarNumber >= 0 && isSelectedRebarSame && symbolPositionIndex[0] >= 0 && symbolPositionIndex[1] >= 0)
                     {
                         List<List<Point>> pointList = this.drawingContext.GetRebarPolylines(rebarSetEnum.Current as Reinforcement, true);
-                        this.SelectedMeshes.Add(new RebarSetInfo(rebarSet, symbolPositionIndex, rebarNumber, pointList));
+                        this.RebarSets.Add(new RebarSetInfo(rebarSet, symbolPositionIndex, rebarNumber, pointList));
                     }
 
                     FillReinforcementsDrawObjectRebarSet(rebarSet, tempRebarSetSymbolsList, partGroup.View);
@@ -536,9 +536,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         //ELEMENTS
         //---------------------------------------------------
-        this.RebarSets = RebarSymbolBase.ExtractMatchingGroups(this.RebarSets);
+        this.SingleRebars = RebarSymbolBase.ExtractMatchingGroups(this.SingleRebars);
 
-        foreach (RebarSetInfo dataRebarElement in this.RebarSets)
+        foreach (RebarSetInfo dataRebarElement in this.SingleRebars)
         {
             FillReinforcementsSymbolsDrawObjectRebarElement(dataRebarElement, partGroup);
         }
@@ -547,9 +547,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         //GROUPS
         //---------------------------------------------------
-        this.SelectedRebars = RebarSymbolBase.ExtractMatchingGroups(this.SelectedRebars);
+        this.RebarGroups = RebarSymbolBase.ExtractMatchingGroups(this.RebarGroups);
 
-        foreach (RebarSetInfo dataRebarGroup in this.SelectedRebars)
+        foreach (RebarSetInfo dataRebarGroup in this.RebarGroups)
         {
             FillReinforcementsSymbolsDrawObjectRebarGroup(dataRebarGroup, partGroup);
         }
@@ -557,9 +557,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         //REBAR SETS
         //---------------------------------------------------
-        this.SelectedMeshes = RebarSymbolBase.ExtractMatchingGroups(this.SelectedMeshes);
+        this.RebarSets = RebarSymbolBase.ExtractMatchingGroups(this.RebarSets);
 
-        foreach (RebarSetInfo dataRebarGroup in this.SelectedMeshes)
+        foreach (RebarSetInfo dataRebarGroup in this.RebarSets)
         {
             FillReinforcementsSymbolsDrawObjectRebarSetGroup(dataRebarGroup, partGroup);
         }
@@ -567,9 +567,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         //MESHES
         //---------------------------------------------------
-        this.UnmatchedRebars = RebarSymbolBase.ExtractMatchingGroups(this.UnmatchedRebars);
+        this.Meshes = RebarSymbolBase.ExtractMatchingGroups(this.Meshes);
 
-        foreach (RebarSetInfo dataRebarMesh in this.UnmatchedRebars)
+        foreach (RebarSetInfo dataRebarMesh in this.Meshes)
         {
             FillReinforcementsSymbolsDrawObjectRebarMesh(dataRebarMesh, partGroup);
         }
@@ -577,9 +577,9 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         //STRANDS
         //---------------------------------------------------
-        this.ProcessedRebars = RebarSymbolBase.ExtractMatchingGroups(this.ProcessedRebars);
+        this.Strands = RebarSymbolBase.ExtractMatchingGroups(this.Strands);
 
-        foreach (RebarSetInfo dataRebarStrand in this.ProcessedRebars)
+        foreach (RebarSetInfo dataRebarStrand in this.Strands)
         {
             FillReinforcementsSymbolsDrawObjectRebarStrand(dataRebarStrand, partGroup);
         }
