@@ -52,41 +52,41 @@ class ViewSetupDialog : RebarSymbolBase
 
     public class SymbolParameters
     {
-        private double[] values;
-        private double spacing;
+        private double[] offsets;
+        private double height;
         private bool isEnabled;
-        private int index;
-        private string label;
-        private int count;
+        private int symbolIndex;
+        private string font;
+        private int angle;
         private string prefix;
-        private string suffix;
-        private int rows;
-        private int columns;
+        private string symbolFile;
+        private int color;
+        private int placing;
   
         public SymbolParameters()
         {
             IsEnabled = false;
-            Values = new double[2];
-            Spacing = 0;
-            Count = 0;
-            Rows = 0;
-            Columns = 0;
+            Offsets = new double[2];
+            Height = 0;
+            Angle = 0;
+            Color = 0;
+            Placing = 0;
             Prefix = string.Empty;
-            Suffix = StringTable.GetString(33147);
-            Index = 0;
-            Label = StringTable.GetString(33147);
+            SymbolFile = StringTable.GetString(33147);
+            SymbolIndex = 0;
+            Font = StringTable.GetString(33147);
         }
 
-        public double[] Values
+        public double[] Offsets
         {
-            get { return values; }
-            set { values = value; }
+            get { return offsets; }
+            set { offsets = value; }
         }
 
-        public double Spacing
+        public double Height
         {
-            get { return spacing; }
-            set { spacing = value; }
+            get { return height; }
+            set { height = value; }
         }
 
         public bool IsEnabled
@@ -95,22 +95,22 @@ class ViewSetupDialog : RebarSymbolBase
             set { isEnabled = value; }
         }
 
-        public int Index
+        public int SymbolIndex
         {
-            get { return index; }
-            set { index = value; }
+            get { return symbolIndex; }
+            set { symbolIndex = value; }
         }
 
-        public string Label
+        public string Font
         {
-            get { return label; }
-            set { label = value; }
+            get { return font; }
+            set { font = value; }
         }
 
-        public int Count
+        public int Angle
         {
-            get { return count; }
-            set { count = value; }
+            get { return angle; }
+            set { angle = value; }
         }
 
         public string Prefix
@@ -119,22 +119,22 @@ class ViewSetupDialog : RebarSymbolBase
             set { prefix = value; }
         }
 
-        public string Suffix
+        public string SymbolFile
         {
-            get { return suffix; }
-            set { suffix = value; }
+            get { return symbolFile; }
+            set { symbolFile = value; }
         }
 
-        public int Rows
+        public int Color
         {
-            get { return rows; }
-            set { rows = value; }
+            get { return color; }
+            set { color = value; }
         }
 
-        public int Columns
+        public int Placing
         {
-            get { return columns; }
-            set { columns = value; }
+            get { return placing; }
+            set { placing = value; }
         }
        
     }

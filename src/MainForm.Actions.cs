@@ -308,47 +308,47 @@ namespace CS_Draw_Rebar_Symbols_DR002
             try
             {
                 if (TextBox32.Text != string.Empty)
-                    start.Values[0] = double.Parse(TextBox32.Text);
+                    start.Offsets[0] = double.Parse(TextBox32.Text);
                 else
-                    start.Values[0] = 0;
+                    start.Offsets[0] = 0;
             }
             catch
             {
-                start.Values[0] = 0;
+                start.Offsets[0] = 0;
             }
 
             try
             {
                 if (TextBox33.Text != string.Empty)
-                    start.Values[1] = double.Parse(TextBox33.Text);
+                    start.Offsets[1] = double.Parse(TextBox33.Text);
                 else
-                    start.Values[1] = 0;
+                    start.Offsets[1] = 0;
             }
             catch
             {
-                start.Values[1] = 0;
+                start.Offsets[1] = 0;
             }
 
-            start.Count = ComboBox83.SelectedIndex;
-            start.Rows = ImageListComboBox49.SelectedIndex;
+            start.Angle = ComboBox83.SelectedIndex;
+            start.Color = ImageListComboBox49.SelectedIndex;
 
             try
             {
                 if (TextBox31.Text != string.Empty)
-                    start.Spacing = double.Parse(TextBox31.Text);
+                    start.Height = double.Parse(TextBox31.Text);
                 else
-                    start.Spacing = 0;
+                    start.Height = 0;
             }
             catch
             {
-                start.Spacing = 0;
+                start.Height = 0;
             }
 
-            start.Columns = ImageListComboBox48.SelectedIndex;
+            start.Placing = ImageListComboBox48.SelectedIndex;
             start.Prefix = GetAttributeValue<string>(DoubleListBox1);
-            start.Suffix = ComboBox79.SelectedItem as string;
-            start.Index = ComboBox80.SelectedIndex;
-            start.Label = ComboBox81.SelectedItem as string;
+            start.SymbolFile = ComboBox79.SelectedItem as string;
+            start.SymbolIndex = ComboBox80.SelectedIndex;
+            start.Font = ComboBox81.SelectedItem as string;
 
             ViewSetupDialog.SymbolParameters end = configuration.RebarAttributes.EndParameters;
             end.IsEnabled = ComboBox85.SelectedIndex == 0;
@@ -356,47 +356,47 @@ namespace CS_Draw_Rebar_Symbols_DR002
             try
             {
                 if (TextBox30.Text != string.Empty)
-                    end.Values[0] = double.Parse(TextBox30.Text);
+                    end.Offsets[0] = double.Parse(TextBox30.Text);
                 else
-                    end.Values[0] = 0;
+                    end.Offsets[0] = 0;
             }
             catch
             {
-                end.Values[0] = 0;
+                end.Offsets[0] = 0;
             }
 
             try
             {
                 if (TextBox34.Text != string.Empty)
-                    end.Values[1] = double.Parse(TextBox34.Text);
+                    end.Offsets[1] = double.Parse(TextBox34.Text);
                 else
-                    end.Values[1] = 0;
+                    end.Offsets[1] = 0;
             }
             catch
             {
-                end.Values[1] = 0;
+                end.Offsets[1] = 0;
             }
 
-            end.Count = ComboBox82.SelectedIndex;
-            end.Rows = ImageListComboBox47.SelectedIndex;
+            end.Angle = ComboBox82.SelectedIndex;
+            end.Color = ImageListComboBox47.SelectedIndex;
 
             try
             {
                 if (TextBox29.Text != string.Empty)
-                    end.Spacing = double.Parse(TextBox29.Text);
+                    end.Height = double.Parse(TextBox29.Text);
                 else
-                    end.Spacing = 0;
+                    end.Height = 0;
             }
             catch
             {
-                end.Spacing = 0;
+                end.Height = 0;
             }
 
-            end.Columns = ImageListComboBox46.SelectedIndex;
+            end.Placing = ImageListComboBox46.SelectedIndex;
             end.Prefix = GetAttributeValue<string>(DoubleListBox2);
-            end.Suffix = ComboBox76.SelectedItem as string;
-            end.Index = ComboBox78.SelectedIndex;
-            end.Label = ComboBox77.SelectedItem as string;
+            end.SymbolFile = ComboBox76.SelectedItem as string;
+            end.SymbolIndex = ComboBox78.SelectedIndex;
+            end.Font = ComboBox77.SelectedItem as string;
 
             return true;
         }

@@ -804,30 +804,30 @@ internal class RebarSymbolCreator : RebarSymbolBase
         plugin.TrySetAttribute(StringTable.GetString(49536), 3);
 
         plugin.TrySetAttribute(StringTable.GetString(48950), this.RebarAttributes.StartParameters.IsEnabled ? 0 : 1);
-        plugin.TrySetAttribute(StringTable.GetString(47230), this.RebarAttributes.StartParameters.Suffix);
-        plugin.TrySetAttribute(StringTable.GetString(47174), this.RebarAttributes.StartParameters.Index);
-        plugin.TrySetAttribute(StringTable.GetString(49050), this.RebarAttributes.StartParameters.Spacing);
-        plugin.TrySetAttribute(StringTable.GetString(47150), this.RebarAttributes.StartParameters.Rows);
+        plugin.TrySetAttribute(StringTable.GetString(47230), this.RebarAttributes.StartParameters.SymbolFile);
+        plugin.TrySetAttribute(StringTable.GetString(47174), this.RebarAttributes.StartParameters.SymbolIndex);
+        plugin.TrySetAttribute(StringTable.GetString(49050), this.RebarAttributes.StartParameters.Height);
+        plugin.TrySetAttribute(StringTable.GetString(47150), this.RebarAttributes.StartParameters.Color);
         plugin.TrySetAttribute(StringTable.GetString(49525), 0);
         plugin.TrySetAttribute(StringTable.GetString(48931), this.RebarAttributes.StartParameters.Prefix);
-        plugin.TrySetAttribute(StringTable.GetString(47518), this.RebarAttributes.StartParameters.Label);
-        plugin.TrySetAttribute(StringTable.GetString(47142), this.RebarAttributes.StartParameters.Values[0]);
-        plugin.TrySetAttribute(StringTable.GetString(47166), this.RebarAttributes.StartParameters.Values[1]);
-        plugin.TrySetAttribute(StringTable.GetString(47849), this.RebarAttributes.StartParameters.Count);
-        plugin.TrySetAttribute(StringTable.GetString(47568), this.RebarAttributes.StartParameters.Columns);
+        plugin.TrySetAttribute(StringTable.GetString(47518), this.RebarAttributes.StartParameters.Font);
+        plugin.TrySetAttribute(StringTable.GetString(47142), this.RebarAttributes.StartParameters.Offsets[0]);
+        plugin.TrySetAttribute(StringTable.GetString(47166), this.RebarAttributes.StartParameters.Offsets[1]);
+        plugin.TrySetAttribute(StringTable.GetString(47849), this.RebarAttributes.StartParameters.Angle);
+        plugin.TrySetAttribute(StringTable.GetString(47568), this.RebarAttributes.StartParameters.Placing);
 
         plugin.TrySetAttribute(StringTable.GetString(47719), this.RebarAttributes.EndParameters.IsEnabled ? 0 : 1);
-        plugin.TrySetAttribute(StringTable.GetString(47699), this.RebarAttributes.EndParameters.Suffix);
-        plugin.TrySetAttribute(StringTable.GetString(48070), this.RebarAttributes.EndParameters.Index);
-        plugin.TrySetAttribute(StringTable.GetString(47677), this.RebarAttributes.EndParameters.Spacing);
-        plugin.TrySetAttribute(StringTable.GetString(48124), this.RebarAttributes.EndParameters.Rows);
+        plugin.TrySetAttribute(StringTable.GetString(47699), this.RebarAttributes.EndParameters.SymbolFile);
+        plugin.TrySetAttribute(StringTable.GetString(48070), this.RebarAttributes.EndParameters.SymbolIndex);
+        plugin.TrySetAttribute(StringTable.GetString(47677), this.RebarAttributes.EndParameters.Height);
+        plugin.TrySetAttribute(StringTable.GetString(48124), this.RebarAttributes.EndParameters.Color);
         plugin.TrySetAttribute(StringTable.GetString(49531), 0);
         plugin.TrySetAttribute(StringTable.GetString(47817), this.RebarAttributes.EndParameters.Prefix);
-        plugin.TrySetAttribute(StringTable.GetString(47772), this.RebarAttributes.EndParameters.Label);
-        plugin.TrySetAttribute(StringTable.GetString(47669), this.RebarAttributes.EndParameters.Values[0]);
-        plugin.TrySetAttribute(StringTable.GetString(48038), this.RebarAttributes.EndParameters.Values[1]);
-        plugin.TrySetAttribute(StringTable.GetString(48117), this.RebarAttributes.EndParameters.Count);
-        plugin.TrySetAttribute(StringTable.GetString(47645), this.RebarAttributes.EndParameters.Columns);
+        plugin.TrySetAttribute(StringTable.GetString(47772), this.RebarAttributes.EndParameters.Font);
+        plugin.TrySetAttribute(StringTable.GetString(47669), this.RebarAttributes.EndParameters.Offsets[0]);
+        plugin.TrySetAttribute(StringTable.GetString(48038), this.RebarAttributes.EndParameters.Offsets[1]);
+        plugin.TrySetAttribute(StringTable.GetString(48117), this.RebarAttributes.EndParameters.Angle);
+        plugin.TrySetAttribute(StringTable.GetString(47645), this.RebarAttributes.EndParameters.Placing);
 
         plugin.TrySetAttribute(StringTable.GetString(47961), this.LayoutAttributes.IsActive ? 0 : 1);
         plugin.TrySetAttribute(StringTable.GetString(46270), this.LayoutAttributes.PlacementType);
