@@ -434,8 +434,8 @@ namespace CS_Draw_Rebar_Symbols_DR002
             }
 
             placer.OffsetMode = ComboBox87.SelectedIndex;
-            placer.TextStyleIndex = ComboBox89.SelectedIndex;
-            placer.FormatIndex = ComboBox92.SelectedIndex;
+            placer.PrecisionIndex = ComboBox89.SelectedIndex;
+            placer.UnitIndex = ComboBox92.SelectedIndex;
             placer.Justification = ComboBox91.SelectedIndex;
             placer.TextAttributesName = ComboBox93.Text;
 

@@ -835,8 +835,8 @@ internal class RebarSymbolCreator : RebarSymbolBase
         plugin.TrySetAttribute(StringTable.GetString(47924), this.LayoutAttributes.Offsets[1]);
         plugin.TrySetAttribute(StringTable.GetString(47914), this.LayoutAttributes.OffsetMode);
         plugin.TrySetAttribute(StringTable.GetString(47872), this.LayoutAttributes.Justification);
-        plugin.TrySetAttribute(StringTable.GetString(47939), this.LayoutAttributes.FormatIndex);
-        plugin.TrySetAttribute(StringTable.GetString(46145), this.LayoutAttributes.TextStyleIndex);
+        plugin.TrySetAttribute(StringTable.GetString(47939), this.LayoutAttributes.UnitIndex);
+        plugin.TrySetAttribute(StringTable.GetString(46145), this.LayoutAttributes.PrecisionIndex);
         plugin.TrySetAttribute(StringTable.GetString(46294), this.LayoutAttributes.NumberFormat);
         plugin.TrySetAttribute(StringTable.GetString(47957), this.LayoutAttributes.TextAttributesName);
         plugin.TrySetAttribute(StringTable.GetString(48029), this.LayoutAttributes.UseCustomLength);

@@ -22,11 +22,11 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 
 	private int offsetMode;
 
-	private int textStyleIndex;
+	private int precisionIndex;
 
 	private string textAttributesName;
 
-	private int formatIndex;
+	private int unitIndex;
 
 	public bool IsActive
 	{
@@ -112,15 +112,15 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		}
 	}
 
-	public int TextStyleIndex
+	public int PrecisionIndex
 	{
 		get
 		{
-			return textStyleIndex;
+			return precisionIndex;
 		}
 		set
 		{
-			textStyleIndex = value;
+			precisionIndex = value;
 		}
 	}
 
@@ -136,15 +136,15 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		}
 	}
 
-	public int FormatIndex
+	public int UnitIndex
 	{
 		get
 		{
-			return formatIndex;
+			return unitIndex;
 		}
 		set
 		{
-			formatIndex = value;
+			unitIndex = value;
 		}
 	}
 
@@ -156,8 +156,8 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 		Offsets = new double[2];
 		OffsetMode = 0;
 		Justification = 0;
-		FormatIndex = 0;
-		TextStyleIndex = 0;
+		UnitIndex = 0;
+		PrecisionIndex = 0;
 		NumberFormat = 0;
 		TextAttributesName = string.Empty;
 	}
@@ -230,7 +230,7 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 			{
 				length = Geo.GetDistanceBeetveenTwoPoints3D(from, to);
 			}
-			string text = drawingContext.FormatDimensionText(length, NumberFormat, TextStyleIndex, FormatIndex, view);
+			string text = drawingContext.FormatDimensionText(length, NumberFormat, PrecisionIndex, UnitIndex, view);
 			drawingObject.Attributes.Content.Clear();
 			drawingObject.Attributes.Content.Add(new TextElement(text, textAttributes.Font));
 			double offset = Offsets[0];
@@ -387,7 +387,7 @@ internal class SegmentMarkPlacer : RebarSymbolBase
 			result &= PlacementType > -1 && PlacementType < 3;
 			result &= OffsetMode == 0 || OffsetMode == 1;
 			result &= Justification > -1 && Justification < 7;
-			result &= TextStyleIndex > -1 && TextStyleIndex < 10;
+			result &= PrecisionIndex > -1 && PrecisionIndex < 10;
 			result &= NumberFormat > -1 && NumberFormat < 8;
 		}
 		return result;
