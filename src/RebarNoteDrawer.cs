@@ -223,7 +223,7 @@ class RebarNoteDrawer : RebarSymbolBase
 
         int longitudinalFirst;
         int longitudinalCount;
-        drawingContext.FindMeshLongestEdges(rebarMesh, out longitudinalFirst, out longitudinalCount);
+        drawingContext.FindMeshLongitudinalBars(rebarMesh, out longitudinalFirst, out longitudinalCount);
 
         int crossFirst = longitudinalFirst == 0 ? longitudinalCount : 0;
         int crossCount = inMeshInfo.Paths.Count - longitudinalCount;

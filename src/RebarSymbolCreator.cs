@@ -1106,7 +1106,7 @@ internal class RebarSymbolCreator : RebarSymbolBase
 
         int startingPointLongitudinal = 0;
         int longitudinalCount = 0;
-        this.drawingContext.FindMeshLongestEdges(rebarMesh, out startingPointLongitudinal, out longitudinalCount);
+        this.drawingContext.FindMeshLongitudinalBars(rebarMesh, out startingPointLongitudinal, out longitudinalCount);
 
 
         int startingPointCross = (startingPointLongitudinal == 0) ? longitudinalCount : 0;

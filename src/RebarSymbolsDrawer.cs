@@ -507,7 +507,7 @@ internal class RebarSymbolsDrawer
         return theLineMesh;
     }
 
-    public void FindMeshLongestEdges(RebarMesh myRebarMesh, out int index, out int count)
+    public void FindMeshLongitudinalBars(RebarMesh myRebarMesh, out int index, out int count)
 
     {
         ArrayList rebarGeom = new ArrayList(myRebarMesh.GetRebarGeometries(false));
