@@ -441,12 +441,12 @@ namespace pelnovel
 					        return BitConvert.TAIL_CLOCKWISE;
 				        case BitConvert.TAIL_STRAIGHT:
 					        return BitConvert.TAIL_STRAIGHT;
-				        case BitConvert.FILLTET_180:
-					        return BitConvert.FILLTET_180;
-				        case BitConvert.FILLTET_90:
-					        return BitConvert.FILLTET_90;
-				        case BitConvert.FILLTET_0:
-					        return BitConvert.FILLTET_0;
+				        case BitConvert.FILLET_180:
+					        return BitConvert.FILLET_180;
+				        case BitConvert.FILLET_90:
+					        return BitConvert.FILLET_90;
+				        case BitConvert.FILLET_0:
+					        return BitConvert.FILLET_0;
 				        case BitConvert.BEND_BACKSIDE_DIAMETER:
 					        return BitConvert.BEND_BACKSIDE_DIAMETER;
 				        case BitConvert.BEND_BACKSIDE_RADIUS:

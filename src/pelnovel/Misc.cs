@@ -25,9 +25,9 @@ namespace pelnovel
         public const string TAIL_COUNTERCLOCKWISE = ":1?";
         public const string TAIL_CLOCKWISE = ":2?";
         public const string TAIL_STRAIGHT = ":3?";
-        public const string FILLTET_180 = ":4?";
-        public const string FILLTET_90 = ":5?";
-        public const string FILLTET_0 = ":6?";
+        public const string FILLET_180 = ":4?";
+        public const string FILLET_90 = ":5?";
+        public const string FILLET_0 = ":6?";
         public const string BEND_BACKSIDE_DIAMETER = ":7?";
         public const string BEND_BACKSIDE_RADIUS = ":8?";
     }
