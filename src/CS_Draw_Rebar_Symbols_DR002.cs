@@ -340,9 +340,9 @@ internal static class Program
  
         try
         {
-            Form Interface = new MainForm();
-            Interface.Show(Tekla.Structures.TeklaStructures.MainWindow);
-            Application.Run(Interface);
+            Form mainForm = new MainForm();
+            mainForm.Show(Tekla.Structures.TeklaStructures.MainWindow);
+            Application.Run(mainForm);
         }
         catch (Exception exc)
         {
